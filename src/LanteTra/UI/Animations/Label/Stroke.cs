@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+
+namespace LanteTra.UI.Animations.Label
+{
+	public class Stroke : KeyFrame
+	{
+		Color colorS, colorE;
+		float widthS, widthE, smoothS, smoothE;
+		LanteTra.UI.Label targetLabel;
+
+		public Stroke(	Color colorS, float widthS, float smoothS,
+						Color colorE, float widthE, float smoothE)
+		{
+			this.colorS = colorS;
+			this.widthS = widthS;
+			this.smoothS = smoothS;
+
+			this.colorE = colorE;
+			this.widthE = widthE;
+			this.smoothE = smoothE;
+		}
+
+		internal override void Init(Element target)
+		{
+			this.targetLabel = target as LanteTra.UI.Label;
+			if (targetLabel == null)
+			{
+				throw new System.Exception("Need Label as target Stroke");
+			}
+			base.Init(target);
+		}
+
+		/// <summary>
+		/// Blends stroke colour, width and softness linearly with progress.
+		/// </summary>
+		public override void Update(float progress)
+		{
+			//	calculate
+			targetLabel.SDF_Effect_Stroke(  Color.Lerp(colorS, colorE, progress),
+											widthS + (widthE - widthS) * progress,
+											smoothS + (smoothE - smoothS) * progress);
+		}
+	}
+}

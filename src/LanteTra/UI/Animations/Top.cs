@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace LanteTra.UI.Animations
+{
+	public class Top : KeyFrame
+	{
+		float startValue;
+		float endValue;
+
+		SUnit unityType;
+
+		public Top(float dest)
+		{
+			endValue = dest;
+		}
+
+		internal override void Init(Element target)
+		{
+			base.Init(target);
+			Unit x = this.target.top;
+			startValue = x.value;
+			unityType = x.type;
+		}
+
+		/// <summary>
+		/// Replaces both ends. Calling it before Init has no lasting effect on the start, since
+		/// Init overwrites it with the live value.
+		/// </summary>
+		public void ChangeValues(float source, float dist)
+		{
+			endValue = dist;
+			startValue = source;
+		}
+
+		public override void Update(float progress)
+		{
+			target.top = new Unit((endValue - startValue) * progress + startValue, unityType);
+		}
+	}
+}
