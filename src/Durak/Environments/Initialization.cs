@@ -105,7 +105,7 @@ namespace Durak.Environments
 				LanteTra.UI.GUI.tapZoneSize = Screen.dpi * 0.02f;
 			};
 
-			LanteTra.Net.RequestManager.apiServer = "https://server.example/";
+			LanteTra.Net.RequestManager.apiServer = LanteTra.Application.execitionArgumants.ContainsKey("apiServer") ? LanteTra.Application.execitionArgumants["apiServer"] : "https://server.example/";
 			LanteTra.Application.InitApplication();
 
 			Durak.UI.fitilFire.PreloadPrefab();
@@ -145,7 +145,7 @@ namespace Durak.Environments
 			Atlas.LockTemporary("texture/atlas/emodji_icons/", "emodji_icons" );
 		}
 
-		private void InitPurchasing()
+		internal void InitPurchasing()
 		{
 			Purshasing.PurchasManager.Init();
 		}

@@ -4,6 +4,7 @@ using LanteTra.Net.Sockets;
 using LanteTra.UI;
 using Durak.Table ;
 using UnityEngine;
+using Texture = UnityEngine.Texture;
 
 namespace Durak.Environments
 {
@@ -17,7 +18,7 @@ namespace Durak.Environments
 
 		static Table_Classic active;
 
-		GameObject tableGO;
+		internal GameObject tableGO;
 		public UI.SplashScreen splash;
 		public AudioClip music;
 		public GameType gameType;
@@ -53,7 +54,7 @@ namespace Durak.Environments
 			
 			// The progress bar is timed, not tied to work. 23 steps of 3 every 0.1 s reach 69 by
 			// 2.3 s, the 9 s step brings it to 74, and the connect response adds 10.
-			splash = new SplashScreen();
+			splash = new UI.SplashScreen();
 			splash.AddProgressBar();
 			splash.SetProgress(0);
 			
@@ -99,7 +100,7 @@ namespace Durak.Environments
 					currentTable = Durak.Table.Table.Create(this);
 					tableGUI.SetTable(currentTable);
 					currentTable.ParseDefinition(res);
-					currentTable.SetTableGO(tableGO);
+					if (currentTable.AButton == null) currentTable.SetTableGO(tableGO);
 					tableGUI.SetTableProperty();
 					currentTable.JoinPlayers(res);
 			},

@@ -6,6 +6,7 @@ using UnityEngine.Purchasing.Security;
 
 using LanteTra;
 using LanteTra.Net.Request;
+using Application = UnityEngine.Application;
 
 
 namespace Durak.Purshasing

@@ -443,7 +443,7 @@ namespace Durak.Table
             for (int i = 0; i < players.Length; i++)
             {
                 TablePlayer player = players[i];
-                if (players != null)
+                if (player != null)
                     player.Update(Time.deltaTime);
 
                 if (player.current)
@@ -847,6 +847,7 @@ namespace Durak.Table
                     }
                 case TableState.gameInProgress:
                     {
+                        SetTableGO(environment.tableGO);
                         this.StartGame();
 
 
@@ -1491,7 +1492,7 @@ namespace Durak.Table
 
         public virtual void SetRole_Nothing()
         {
-            currentPlayerRole = PlayerActionState.secondAttacker;
+            currentPlayerRole = PlayerActionState.nothing;
             environment.tableGUI.SetPlayerNothing();
         }
 
@@ -1679,12 +1680,12 @@ namespace Durak.Table
                         var wins_format = (int.Parse(param["wstate"].ToString()));
 
                         int[] curPrizeList = new int[prizes.Count];
-                        int[] curRating = new int[ratings.Count];
+                        int[] curRating = new int[prizes.Count];
 
                         for (int i = 0; i < prizes.Count; i++)
                         {
                             curPrizeList[i] = int.Parse(prizes[i].ToString());
-                            curRating[i] = int.Parse(ratings[i].ToString());
+                            curRating[i] = i < ratings.Count ? int.Parse(ratings[i].ToString()) : 0;
                         }
 
                         GameEndingStatus curStatus = GameEndingStatus.undefiend;

@@ -24,7 +24,7 @@ namespace Durak.UI
 
 		}
 
-		void TextRebuiding(Element pSender, LanteTra.UI.Event pEvent)
+		void TextRebuiding(object pSender, EventArgs pEvent)
 		{
 			float width = v2Size.x;
 			float textWidth = title.fontParams.calculatedSize.x;

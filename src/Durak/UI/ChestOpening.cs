@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanteTra;
-using LanteTra.Time;
 using LanteTra.UI;
 using LanteTra.UI.Animations;
 using LanteTra.UI.Font;

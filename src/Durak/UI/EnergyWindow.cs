@@ -8,6 +8,7 @@ using Rect = LanteTra.UI.Rect;
 using Font = LanteTra.UI.Font.Font;
 using Event = LanteTra.UI.Event;
 using Application = LanteTra.Application;
+using Animations = LanteTra.UI.Animations;
 
 namespace Durak.UI
 {
@@ -73,7 +74,7 @@ namespace Durak.UI
 			Metrics.LogEvent ("common",
 			                  new MetricEventParam("EnergyWindow", "Open"));
 			buyUnlimitBack = new TexturedRect().SetSprite(atlas["buy_unlimit_back"], SpriteSetMode.textureAndSize).Style("top:0.35sh;center:0sh;z-index:6;").AppendTo(window).SetName("buy_unlimit_back") as TexturedRect;
-			Label unlimitLabel = new Label(BlocExtCondC, new Unit(0.021f,SUnit.screenHeight),TextAlign.left, TextVAlign.top,null).Style("top:0.017sh;left:0.085sh;width:0.2sh;color:#FFF;").SetLocalization ("energy.nolimit.title").AppendTo(buyUnlimitBack).SetName("unlimitLabel") as Label; unlimitLabel.SDF_Effect_Stroke (new Color(0,0,0), 0.5f, 0.35f);
+			Label unlimitLabel = new Label(BlocExtCondC, new Unit(0.021f,SUnit.screenHeight),TextAlign.left, TextVAlign.top,null).SetLocalization ("energy.nolimit.title").Style("top:0.017sh;left:0.085sh;width:0.2sh;color:#FFF;").AppendTo(buyUnlimitBack).SetName("unlimitLabel") as Label; unlimitLabel.SDF_Effect_Stroke (new Color(0,0,0), 0.5f, 0.35f);
 			noLimitMess = new Label(BlocExtCondC, new Unit(0.026f,SUnit.screenHeight),TextAlign.center, TextVAlign.top,null).SetText("").Style("top:0.32sh;center:0.01sh;width:0.35sh;color:#593e6a;").AppendTo(window).SetName("noLimitMess") as Label;
 			
 

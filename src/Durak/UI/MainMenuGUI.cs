@@ -22,6 +22,8 @@ namespace Durak.UI {
     using LanteTra.Serialize;
     using Rect = LanteTra.UI.Rect;
     using Font = LanteTra.UI.Font.Font;
+    using Color = UnityEngine.Color;
+    using Texture = UnityEngine.Texture;
 
     /// <summary>
     /// Builds the main menu screen: a background, a five-page slider whose pages each host one

@@ -5,6 +5,7 @@ using LanteTra.UI;
 using Rect = LanteTra.UI.Rect;
 using Font = LanteTra.UI.Font;
 using Application = LanteTra.Application;
+using Animations = LanteTra.UI.Animations;
 
 namespace Durak.UI
 {

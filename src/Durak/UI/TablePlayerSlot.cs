@@ -240,6 +240,12 @@ namespace Durak.UI {
 
 
         public void SetEmpty() {}
-        public void ShowTextBaloon(string text) {}
+        public void ShowTextBaloon(string text) {
+            // The same cloud and timing as ShowPlayerMessage, with the text given as it is.
+            mess_text.SetText(text);
+            mess_cloud.FadeIn(0.5f, () => {
+                new LanteTra.Timer(2, () => { mess_cloud.FadeOut(0.5f); }, "player_baloon_" + slot);
+            });
+        }
     }
 }

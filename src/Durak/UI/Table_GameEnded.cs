@@ -13,6 +13,7 @@ using Rect = LanteTra.UI.Rect;
 using Font = LanteTra.UI.Font.Font;
 using Event = LanteTra.UI.Event;
 using Application = LanteTra.Application;
+using Color = UnityEngine.Color;
 
 namespace Durak.UI
 {
@@ -44,7 +45,7 @@ namespace Durak.UI
 
 			// Non-pvp tables show the score on the stake background. Pvp tables, and a null table,
 			// show the rating on the rating background.
-			if (table != null && table.type != TableType.pvp)
+			if (table != null && table.type != GameType.rating)
 			{
 				ratingBackSprite = mmAtlas["stake_back"];
 				temp_raiting = PlayerState.playerScore;

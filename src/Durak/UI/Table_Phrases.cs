@@ -5,6 +5,7 @@ using LanteTra.UI.Font;
 using LanteTra.UI.Animations;
 using LanteTra.Net;
 using LanteTra.Net.Request;
+using Event = LanteTra.UI.Event;
 
 using Durak.Progress;
 using Durak.Collections;

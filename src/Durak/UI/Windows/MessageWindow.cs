@@ -32,7 +32,7 @@ namespace Durak.UI.Windows
 
         void CreateTitle(string titleLoaclId)
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
             title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization(titleLoaclId)
                 .SetName("title")
@@ -43,7 +43,7 @@ namespace Durak.UI.Windows
         void CreateMessageText(string messageLocalId)
         {
             Font font = Font.Get("BlocExtCondC");
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.03f) : new ScreenHeight(0.027f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.03f) : new ScreenHeight(0.027f);
             message = new LanteTra.UI.Label(font, fontSize, TextAlign.left, TextVAlign.top)
                 .SetLocalization(messageLocalId)
                 .Style("width:100%;pixel-correction:0,0.02,0,0.02#sh;top:0.02sh;color:#45626c;z-index:15;")
@@ -66,7 +66,7 @@ namespace Durak.UI.Windows
 
             // Outside phone_3_4 two buttons are stacked vertically (see Appear), so extra room is
             // added for the second row.
-            if(GUI.active.screenType != GUIScreenType.phone_3_4 && buttons.Count == 2)
+            if(GUI.active.screenType != ScreenType.normal && buttons.Count == 2)
             {
                 additionalHeight += 0.08f;
             }
@@ -112,7 +112,7 @@ namespace Durak.UI.Windows
 
                     // Outside phone_3_4 the first button sits above the second. On phone_3_4 they
                     // sit side by side at ±0.12 screen heights.
-                    if(GUI.active.screenType != GUIScreenType.phone_3_4)
+                    if(GUI.active.screenType != ScreenType.normal)
                     {
                         okButton.center = new Unit(0);
                         okButton.bottom = new ScreenHeight(0.09f);

@@ -39,7 +39,7 @@ namespace Durak.UI.Windows
 
         void CreateHistoryTitle()
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.034f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.034f);
             var title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization("pvp.last_winner_title")
                 .SetName("title")
@@ -144,7 +144,7 @@ namespace Durak.UI.Windows
 
         void CreateRulesTitle()
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.034f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.034f);
             var title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization("pvp.rules_title")
                 .SetName("title")
@@ -162,7 +162,7 @@ namespace Durak.UI.Windows
         {
             Canvas rulesCanvas = CreateCanvas(0.697f, 0.234f, CanvasStyle.beige);
 
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.032f) : new ScreenHeight(0.029f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.032f) : new ScreenHeight(0.029f);
             var content = new LanteTra.UI.Label(textFont, fontSize, TextAlign.left, TextVAlign.top)
                 .SetLocalization("pvp.rules_text")
                 .Style("width:100%;pixel-correction:0,0.02,0,0.02#sh;center:0sh;top:0.02sh;color:#593e6a;z-index:10;")

@@ -140,7 +140,7 @@ namespace Durak.UI.Sections.Character
 					messageBox.CreateButton("button.ok", messageBox.Close);
 				}else
 				{
-					MessageWindow messageBox = new MessageWindow("message.title2", "message.text2");
+					MessageWindow messageBox = new MessageWindow("message.title2", "message.text2", true);
 					messageBox.CreateButton("button.ok", delegate {
 						// The name changes locally only when the server answers "succes" in
 						// ChangeNameAnswer.
@@ -389,7 +389,7 @@ namespace Durak.UI.Sections.Character
 					continue;
 				}
 				
-				if(i == 0 && currentPage == 1)
+				if(nullItem && i == 0 && currentPage == 1)
 				{
 					ItemsOnPage[i].SetSprite(sprite_NoItemBack, SpriteSetMode.textureAndSize, 0, 0);
 				}

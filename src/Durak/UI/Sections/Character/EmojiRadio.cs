@@ -46,7 +46,7 @@ namespace Durak.UI.Sections.Character
 			// The collection number comes from the first id in the list: ids 5k+1 through 5k+5
 			// belong to collection k+1. For list[0] = 7, index is 2 and the slots show ids 6 to
 			// 10.
-			int index = list[0]/5 + 1;
+			int index = (list[0]-1)/5 + 1;
 			// This local hides the field of the same name; here it means "owned" for the current
 			// slot.
 			bool locked;

@@ -7,6 +7,7 @@ using LanteTra.Tools.Unity;
 using Durak.Progress;
 
 using Rect = LanteTra.UI.Rect;
+using Color = UnityEngine.Color;
 
 namespace Durak.UI.Sections.PVP
 {
@@ -84,7 +85,7 @@ namespace Durak.UI.Sections.PVP
 			AtlasSprite backSprite;
 			// PVP shows the rating on the rating background; every other game type shows the
 			// player's score on the stake background.
-			if (gameType == GameType.PVP)
+			if (gameType == GameType.rating)
 			{
 				backSprite 	= atlasGame["rating_back"];
 
@@ -395,7 +396,7 @@ namespace Durak.UI.Sections.PVP
 			// ветвление анимаций
 
 
-            AnimationCurve easeOutBack = Common.CurveDeserealize("0:0.7543478:0.07478303:0.07478303;1:1:-0.5766653:-0.5766653");
+            AnimationCurve easeOutBack = LanteTra.Tools.Unity.Common.CurveDeserealize("0:0.7543478:0.07478303:0.07478303;1:1:-0.5766653:-0.5766653");
 
             // Background and mast scale in together over 0.6 seconds with the same curve.
             backContainer.Animate (0.6f, new KeyFrame[] {

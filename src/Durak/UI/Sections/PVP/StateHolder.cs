@@ -6,6 +6,7 @@ using LanteTra.UI.Animations;
 using LanteTra.Tools.Unity;
 
 using Rect = LanteTra.UI.Rect;
+using Color = UnityEngine.Color;
 
 namespace Durak.UI.Sections.PVP
 {	
@@ -42,7 +43,7 @@ namespace Durak.UI.Sections.PVP
 			Style ("width:100%;height:0.0802sh;color:#fff5;top:0.1sh;z-index:20;");
 
 			// Phones get a wider 0.03sh horizontal correction than other screens at 0.01sh.
-			this.pixelSizeCorrect = LanteTra.UI.GUI.active.screenType == LanteTra.screenType.phone ? new StyleRect (0.03f, 0f, 0.03f, 0f, SUnit.screenHeight) : new StyleRect (0.01f, 0f, 0.01f, 0f, SUnit.screenHeight);
+			this.pixelSizeCorrect = LanteTra.UI.GUI.active.screenType == ScreenType.normal ? new StyleRect (0.03f, 0f, 0.03f, 0f, SUnit.screenHeight) : new StyleRect (0.01f, 0f, 0.01f, 0f, SUnit.screenHeight);
 
 			CreateNameLabel ();
 			CreateActionButton ();
@@ -70,7 +71,7 @@ namespace Durak.UI.Sections.PVP
 
 		void CreateNameLabel () {
 
-			Unit fonsSize = LanteTra.UI.GUI.active.screenType == LanteTra.screenType.phone ? new Unit(0.038f, SUnit.screenHeight) : new Unit(0.034f, SUnit.screenHeight);
+			Unit fonsSize = LanteTra.UI.GUI.active.screenType == ScreenType.normal ? new Unit(0.038f, SUnit.screenHeight) : new Unit(0.034f, SUnit.screenHeight);
 
             Element back = new StretchHorizontal( new ScreenHeight(0.0434f) ).SetSprite(atlas["pvp_name_back"], new Unit (58.0f))
 								.Style("width:100%;top:0.006sh;pixel-correction:0,0.2,0,0#sh;")

@@ -111,11 +111,11 @@ namespace Durak.UI.Windows.Settings
                 .AppendTo(this)
                 .SetName("buttonLangLabel") as LanteTra.UI.Label;
 
-            // Left arrow stops at the first language. When curentLangNum is 0 (current language
-            // not listed), pressing it goes to -1, and SwitchLanguage then indexes Langs[-2].
+            // Left arrow stops at the first language, and does nothing while curentLangNum is 0
+            // (current language not listed).
             var leftButton = new LeftSimpleButton(() => 
             {
-                if (curentLangNum == 1)
+                if (curentLangNum <= 1)
                     return;
                 curentLangNum--;
                 SwitchLanguage();
@@ -359,7 +359,7 @@ namespace Durak.UI.Windows.Settings
 
         void CreateSoundTitle()
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
             var title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization("settings.title")
                 .SetName("title")
@@ -403,7 +403,7 @@ namespace Durak.UI.Windows.Settings
 
         void CreateLanguageTitle()
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
             var title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization("settings.title.lang")
                 .SetName("title")
@@ -446,7 +446,7 @@ namespace Durak.UI.Windows.Settings
 
         void CreateAuthTitle()
         {
-            ScreenHeight fontSize = GUI.active.screenType == GUIScreenType.phone_3_4 ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
+            ScreenHeight fontSize = GUI.active.screenType == ScreenType.normal ? new ScreenHeight(0.037f) : new ScreenHeight(0.033f);
             var title = new LanteTra.UI.Label(fontSize, TextAlign.center, TextVAlign.top)
                 .SetLocalization("settings.title.auth")
                 .SetName("title")

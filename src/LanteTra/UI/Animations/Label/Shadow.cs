@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace LanteTra.UI.Animations.Label
 {
+	using Color = UnityEngine.Color;
 	public class Shadow : KeyFrame
 	{
 		Color colorS, colorE;

@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace LanteTra.UI.Animations.Label
 {
+	using Color = UnityEngine.Color;
 	public class Stroke : KeyFrame
 	{
 		Color colorS, colorE;

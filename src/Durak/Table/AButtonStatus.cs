@@ -1,0 +1,14 @@
+namespace Durak.Table
+{
+	/// <summary>
+	/// The frame the 3D action button shows.
+	/// </summary>
+	public enum AButtonStatus
+	{
+		Attack,
+		Defense,
+		PickupReady,
+		PickupWaiting,
+		Wait
+	}
+}

@@ -1,0 +1,24 @@
+namespace Durak.UI.Windows
+{
+	public enum BackgroundStyle
+	{
+		dark_Blue
+	}
+
+	/// <summary>
+	/// Where a window's background sits: top and height in screen heights, and its look.
+	/// </summary>
+	public class BackDefenition
+	{
+		public readonly float top;
+		public readonly float height;
+		public readonly BackgroundStyle style;
+
+		public BackDefenition(float top, float height, BackgroundStyle style)
+		{
+			this.top = top;
+			this.height = height;
+			this.style = style;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace LanteTra
+{
+	public enum AuthorizationResult
+	{
+		ok,
+		failed,
+		notAllowed
+	}
+}

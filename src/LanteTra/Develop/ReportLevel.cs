@@ -1,0 +1,10 @@
+namespace LanteTra.Develop
+{
+	public enum ReportLevel
+	{
+		log,
+		warning,
+		error,
+		critical
+	}
+}

@@ -1,0 +1,8 @@
+namespace LanteTra
+{
+	public enum Environment_State
+	{
+		remove,
+		sceneRemove
+	}
+}

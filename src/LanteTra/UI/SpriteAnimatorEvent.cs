@@ -1,0 +1,9 @@
+namespace LanteTra.UI
+{
+	public enum SpriteAnimatorEvent
+	{
+		clipChanged,
+		ended,
+		loop
+	}
+}

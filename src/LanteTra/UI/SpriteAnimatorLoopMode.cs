@@ -1,0 +1,9 @@
+namespace LanteTra.UI
+{
+	public enum SpriteAnimatorLoopMode
+	{
+		none,
+		repeat,
+		pingPong
+	}
+}

@@ -1,0 +1,25 @@
+// Part of the stand-in for Unity's engine (headless, no renderer).
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] data;
+
+		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text ?? "")) { }
+
+		internal TextAsset(byte[] data) { this.data = data; }
+
+		/// <summary>UTF-8, with a byte order mark dropped.</summary>
+		public string text
+		{
+			get
+			{
+				int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+				return System.Text.Encoding.UTF8.GetString(data, skip, data.Length - skip);
+			}
+		}
+
+		public byte[] bytes { get { return (byte[])data.Clone(); } }
+		public override string ToString() { return text; }
+	}
+}

@@ -1,0 +1,49 @@
+// Part of the stand-in for Unity's engine (headless, no renderer).
+using System;
+
+namespace UnityEngine
+{
+	public enum SystemLanguage
+	{
+		English = 10,
+		Russian = 30,
+		Unknown = 42
+	}
+
+	public class Application
+	{
+		/// <summary>Host settings: the device language, and the handler of ExternalCall/ExternalEval (logs when unset).</summary>
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static Action<string, object[]> externalHandler;
+
+		public static int targetFrameRate { get; set; } = -1;
+		public static string identifier { get; set; } = "com.lantetra.durak";
+		public static bool isQuitting { get; private set; }
+		public static event Action quitting;
+
+		public static void Quit()
+		{
+			if (isQuitting)
+				return;
+			isQuitting = true;
+			if (quitting != null)
+				quitting();
+		}
+
+		public static void ExternalCall(string functionName, params object[] args)
+		{
+			if (externalHandler != null)
+				externalHandler(functionName, args);
+			else
+				Debug.Log("ExternalCall " + functionName);
+		}
+
+		public static void ExternalEval(string script)
+		{
+			if (externalHandler != null)
+				externalHandler(null, new object[] { script });
+			else
+				Debug.Log("ExternalEval " + script);
+		}
+	}
+}

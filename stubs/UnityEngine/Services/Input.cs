@@ -1,0 +1,53 @@
+// Part of the stand-in for Unity's engine (headless, no renderer).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+		public int tapCount { get; set; }
+	}
+
+	/// <summary>State of the current frame, fed by the host through UnityStandIn.Engine.</summary>
+	public sealed class Input
+	{
+		internal static Touch[] currentTouches = new Touch[0];
+		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+
+		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
+		public static int touchCount { get { return currentTouches.Length; } }
+		public static Touch GetTouch(int index) { return currentTouches[index]; }
+		public static string inputString { get; internal set; } = "";
+		public static Vector3 mousePosition { get; internal set; }
+
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static float GetAxis(string axisName) { return 0f; }
+	}
+}
