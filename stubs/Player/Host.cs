@@ -53,7 +53,7 @@ namespace Player
 		public void Frame()
 		{
 			DateTime start = DateTime.UtcNow;
-			WWW.WaitAll(10000);
+			Engine.WaitForReplies(10000);
 			Engine.Frame(frameTime);
 			if (realTime)
 			{

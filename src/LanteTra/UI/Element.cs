@@ -156,12 +156,7 @@ namespace LanteTra.UI
 			if (parent.firstChild == null)
 				parent.firstChild = this;
 			else
-			{
-				Element last = parent.firstChild;
-				while (last.nextElement != null)
-					last = last.nextElement;
-				last.nextElement = this;
-			}
+				parent.ChildBefore(null).nextElement = this;
 			goTransform.SetParent(parent.goTransform, false);
 			if (isOuterElement)
 				parent.haveOuterElement = true;
@@ -191,13 +186,19 @@ namespace LanteTra.UI
 			if (parentNode.firstChild == this)
 				parentNode.firstChild = nextElement;
 			else
-			{
-				Element prev = parentNode.firstChild;
-				while (prev.nextElement != this)
-					prev = prev.nextElement;
-				prev.nextElement = nextElement;
-			}
+				parentNode.ChildBefore(this).nextElement = nextElement;
 			parentNode = null;
+		}
+
+		/// <summary>
+		/// The child followed by next; with null, the last child.
+		/// </summary>
+		Element ChildBefore(Element next)
+		{
+			Element child = firstChild;
+			while (child.nextElement != next)
+				child = child.nextElement;
+			return child;
 		}
 
 		public void EachChildren(Action<Element> action, bool recursive = false)

@@ -8,11 +8,7 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-		internal AssetBundle() { }
-
 		public Object mainAsset { get; internal set; }
-
-		internal void Add(string assetName, Object asset) { assets[assetName.ToLowerInvariant()] = asset; }
 
 		public bool Contains(string name) { return assets.ContainsKey(name.ToLowerInvariant()); }
 		public string[] GetAllAssetNames() { return assets.Keys.ToArray(); }

@@ -15,7 +15,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int vertexCount { get { return _vertices.Length; } }
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];

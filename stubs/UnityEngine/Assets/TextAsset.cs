@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		readonly byte[] data;
 
-		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text ?? "")) { }
-
 		internal TextAsset(byte[] data) { this.data = data; }
 
 		/// <summary>UTF-8, with a byte order mark dropped.</summary>
@@ -19,7 +17,6 @@ namespace UnityEngine
 			}
 		}
 
-		public byte[] bytes { get { return (byte[])data.Clone(); } }
 		public override string ToString() { return text; }
 	}
 }

@@ -30,12 +30,9 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
 		Color[] pixels;
-
-		public TextureFormat format { get; private set; }
 
 		/// <summary>The pixels, row by row from the bottom; clear until set (nothing is drawn into textures).</summary>
 		public Color[] GetPixels()
@@ -100,15 +97,14 @@ namespace UnityEngine
 	{
 		public static RenderTexture active { get; set; }
 
-		public RenderTexture(int width, int height, int depth)
+		RenderTexture(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
 		}
 
 		public bool Create() { return true; }
-		public void Release() { }
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height); }
 		public static void ReleaseTemporary(RenderTexture temp) { }
 	}
 }

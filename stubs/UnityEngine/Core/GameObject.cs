@@ -78,13 +78,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			Collect(this, typeof(T), list, false, true);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			List<T> list = new List<T>();

@@ -34,10 +34,9 @@ namespace UnityEngine
 		}
 
 		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) obj.OnDestroyObject(); }
 
-		/// <summary>Host hook (end of frame): advances timed destroys by dt and runs every pending one.</summary>
-		public static void FlushDestroyed(float dt)
+		/// <summary>End of frame: advances timed destroys by dt and runs every pending one.</summary>
+		internal static void FlushDestroyed(float dt)
 		{
 			for (int i = timed.Count - 1; i >= 0; i--)
 			{

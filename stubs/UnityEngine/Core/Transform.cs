@@ -1,11 +1,10 @@
 // Part of the stand-in for Unity's engine (headless, no renderer).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	/// <summary>Local pose relative to the parent; world values go through the parent chain.</summary>
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentInternal;
 		internal List<Transform> children = new List<Transform>();
@@ -13,10 +12,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
-
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Transform root
 		{
@@ -43,9 +38,9 @@ namespace UnityEngine
 
 		public Vector3 lossyScale { get { return parentInternal == null ? localScale : Vector3.Scale(parentInternal.lossyScale, localScale); } }
 
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.LookRotation(Vector3.Cross(right, value), value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value, Vector3.up); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Transform parent
 		{
@@ -89,9 +84,6 @@ namespace UnityEngine
 				p = parentInternal.InverseTransformPoint(p);
 			return Divide(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		/// <summary>A direct child by name, or a path "a/b" of children; inactive ones included.</summary>
 		public Transform Find(string n)

@@ -57,6 +57,12 @@ namespace UnityStandIn
 		public static void TypeText(string text) { nextInput += text; }
 		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 
+		/// <summary>Runs the destroys that are due now (Frame does this at its end).</summary>
+		public static void FlushDestroyed() { UnityEngine.Object.FlushDestroyed(0f); }
+
+		/// <summary>Blocks until every WWW request has its reply (or the timeout passes); true when none is left.</summary>
+		public static bool WaitForReplies(int millisecondsTimeout) { return WWW.WaitAll(millisecondsTimeout); }
+
 		/// <summary>
 		/// One frame of deltaTime seconds: clocks, input, WWW replies, Start then Update then
 		/// LateUpdate of active MonoBehaviours, then the end of frame (destroys, input reset).
@@ -80,10 +86,7 @@ namespace UnityStandIn
 				Input.held.Add(k);
 			}
 			foreach (KeyCode k in nextUp)
-			{
-				Input.up.Add(k);
 				Input.held.Remove(k);
-			}
 			nextDown.Clear();
 			nextUp.Clear();
 			WWW.Latch();
@@ -108,7 +111,6 @@ namespace UnityStandIn
 
 			UnityEngine.Object.FlushDestroyed(deltaTime);
 			Input.down.Clear();
-			Input.up.Clear();
 		}
 
 		/// <summary>Called with the exceptions thrown by MonoBehaviour messages and engine callbacks; when null they are rethrown.</summary>

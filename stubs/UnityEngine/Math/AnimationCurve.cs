@@ -29,9 +29,6 @@ namespace UnityEngine
 			System.Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
 		}
 
-		public Keyframe[] keys { get { return (Keyframe[])_keys.Clone(); } }
-		public int length { get { return _keys.Length; } }
-
 		/// <summary>Cubic Hermite between the surrounding keys, clamped outside them (Unity's default wrap).</summary>
 		public float Evaluate(float time)
 		{

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static void InitState(int seed) { rnd = new System.Random(seed); }
 
 		public static int Range(int min, int max) { return min >= max ? min : rnd.Next(min, max); }
-		public static float Range(float min, float max) { return min + (max - min) * (float)rnd.NextDouble(); }
 		public static float value { get { return (float)rnd.NextDouble(); } }
 
 		public static Vector2 insideUnitCircle

@@ -25,8 +25,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public int cullingMask { get; set; } = -1;
 
 		/// <summary>The full screen unless set.</summary>
 		public Rect pixelRect
@@ -35,16 +33,11 @@ namespace UnityEngine
 			set { _pixelRect = value; }
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-
 		public float aspect
 		{
 			get { Rect r = pixelRect; return _aspect ?? (r.height > 0f ? r.width / r.height : 1f); }
 			set { _aspect = value; }
 		}
-
-		public void ResetAspect() { _aspect = null; }
 
 		// half extents of the view at distance 1 (perspective) or in world units (orthographic)
 		Vector2 HalfExtents()
@@ -79,15 +72,6 @@ namespace UnityEngine
 			float d = orthographic ? 1f : c.z;
 			Rect r = pixelRect;
 			return new Vector3(r.x + (c.x / (d * e.x) + 1f) * 0.5f * r.width, r.y + (c.y / (d * e.y) + 1f) * 0.5f * r.height, c.z);
-		}
-
-		/// <summary>The world point at distance position.z along the view axis under the screen point.</summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Vector2 n = ToNdc(position), e = HalfExtents();
-			float d = orthographic ? 1f : position.z;
-			Transform t = transform;
-			return t.position + t.rotation * new Vector3(n.x * e.x * d, n.y * e.y * d, position.z);
 		}
 	}
 }

@@ -18,17 +18,10 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 		public static string identifier { get; set; } = "com.lantetra.durak";
+		/// <summary>Set by Quit; the host stops when it sees it.</summary>
 		public static bool isQuitting { get; private set; }
-		public static event Action quitting;
 
-		public static void Quit()
-		{
-			if (isQuitting)
-				return;
-			isQuitting = true;
-			if (quitting != null)
-				quitting();
-		}
+		public static void Quit() { isQuitting = true; }
 
 		public static void ExternalCall(string functionName, params object[] args)
 		{

@@ -37,16 +37,13 @@ namespace UnityEngine
 		internal static Touch[] currentTouches = new Touch[0];
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
 		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
 		public static int touchCount { get { return currentTouches.Length; } }
-		public static Touch GetTouch(int index) { return currentTouches[index]; }
 		public static string inputString { get; internal set; } = "";
 		public static Vector3 mousePosition { get; internal set; }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static float GetAxis(string axisName) { return 0f; }
 	}

@@ -61,9 +61,6 @@ namespace UnityEngine
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 		public AssetBundle assetBundle { get { return null; } }
 
-		/// <summary>Requests whose reply has not been handed to the game yet.</summary>
-		public static int pendingCount { get { lock (running) return running.Count; } }
-
 		async Task Fetch(string address)
 		{
 			try
@@ -87,8 +84,8 @@ namespace UnityEngine
 			arrived = true;
 		}
 
-		/// <summary>Host hook, once at the start of a frame: publishes the replies that have arrived.</summary>
-		public static void Latch()
+		/// <summary>Once at the start of a frame: publishes the replies that have arrived.</summary>
+		internal static void Latch()
 		{
 			lock (running)
 				for (int i = running.Count - 1; i >= 0; i--)
@@ -105,7 +102,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Blocks until every request has its reply (or the timeout passes); true when none is left.</summary>
-		public static bool WaitAll(int millisecondsTimeout)
+		internal static bool WaitAll(int millisecondsTimeout)
 		{
 			DateTime end = DateTime.UtcNow.AddMilliseconds(millisecondsTimeout);
 			while (true)
