@@ -19,12 +19,14 @@ namespace GameServer
 		public int[] Avatar = new int[7];
 		public Dictionary<string, List<int>> Items = new Dictionary<string, List<int>>
 		{
-			["hat"] = new List<int> { 1, 2, 3 }, ["hair"] = new List<int> { 1, 2, 3 }, ["face"] = new List<int> { 1, 2, 3 },
+			["hat"] = new List<int> { 1, 2, 3, 4, 5 }, ["hair"] = new List<int> { 1, 2, 3 }, ["face"] = new List<int> { 1, 2, 3 },
 			["beard"] = new List<int> { 1, 2 }, ["body"] = new List<int> { 1, 2, 3 }, ["other"] = new List<int> { 1, 2 }
 		};
 		public List<int> Emojies = Enumerable.Range(1, 5).ToList();
 		public List<int> Phrases = Enumerable.Range(1, 6).ToList();
 		public Table Table;
+		// Server-pushed events ({"type":..., ...}) for the envelope of this player's next reply.
+		public List<object> Events = new List<object>();
 
 		Player() { }
 

@@ -164,15 +164,24 @@ namespace GameServer
 			return Res(ok, "emojies", p.Emojies, "diamond", p.Diamond);
 		}
 
-		/// <summary>A finished game grows the jackpot and lists its winner.</summary>
-		void OnGameEnded(Player winner, int prize)
+		/// <summary>
+		/// A finished game grows the jackpot, then wins it with a chance of one in JackpotOdds: its human
+		/// player gets the gold, is listed among the last winners and is pushed player.jackpotWin.
+		/// </summary>
+		void OnGameEnded(Table table)
 		{
 			jackpot += settings.Bet / 10;
-			if (winner == null)
+			if (rng.Next(settings.JackpotOdds) != 0)
 				return;
-			lastWinners.Insert(0, new KeyValuePair<string, int>(winner.Name, prize));
-			if (lastWinners.Count > 5)
-				lastWinners.RemoveAt(5);
+			foreach (Player p in table.Seats.Where(s => !s.IsBot))
+			{
+				p.Gold += jackpot;
+				p.Events.Add(new Dictionary<string, object> { ["type"] = "player.jackpotWin", ["jackpot"] = jackpot, ["gold"] = p.Gold, ["playerScore"] = p.Score });
+				lastWinners.Insert(0, new KeyValuePair<string, int>(p.Name, jackpot));
+			}
+			if (lastWinners.Count > 10)
+				lastWinners.RemoveRange(10, lastWinners.Count - 10);
+			jackpot = 0;
 		}
 	}
 }

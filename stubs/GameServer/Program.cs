@@ -1,4 +1,4 @@
-// Stand-in for the game server: the console program, `--port N --seed N --action-limit N --bot-delay S`.
+// Stand-in for the game server: the console program, `--port N --seed N --action-limit N --bot-delay S --jackpot-odds N`.
 using System;
 using System.Globalization;
 using System.Threading;
@@ -19,8 +19,9 @@ namespace GameServer
 				case "--seed": settings.Seed = int.Parse(value); break;
 				case "--action-limit": settings.ActionLimit = int.Parse(value); break;
 				case "--bot-delay": settings.BotDelay = double.Parse(value, CultureInfo.InvariantCulture); break;
+				case "--jackpot-odds": settings.JackpotOdds = int.Parse(value); break;
 				default:
-					Console.Error.WriteLine("usage: GameServer [--port N] [--seed N] [--action-limit N] [--bot-delay S]");
+					Console.Error.WriteLine("usage: GameServer [--port N] [--seed N] [--action-limit N] [--bot-delay S] [--jackpot-odds N]");
 					return 1;
 				}
 			}

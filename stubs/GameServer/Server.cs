@@ -73,10 +73,20 @@ namespace GameServer
 		void Serve(HttpListenerContext context)
 		{
 			Dictionary<string, object> result;
+			List<object> events = null;
 			try
 			{
+				NameValueCollection q = HttpUtility.ParseQueryString(context.Request.Url.Query);
 				lock (sync)
-					result = Dispatch(HttpUtility.ParseQueryString(context.Request.Url.Query));
+				{
+					result = Dispatch(q);
+					Player p;
+					if (players.TryGetValue(q["client"] ?? "", out p) && p.Events.Count > 0)
+					{
+						events = p.Events;
+						p.Events = new List<object>();
+					}
+				}
 			}
 			catch (Exception e)
 			{
@@ -84,6 +94,8 @@ namespace GameServer
 				result = Res(invaludRequest);
 			}
 			var reply = new Dictionary<string, object> { ["result"] = result, ["srv"] = new Dictionary<string, object> { ["ts"] = Now } };
+			if (events != null)
+				reply["events"] = events;
 			var body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply, json));
 			try
 			{

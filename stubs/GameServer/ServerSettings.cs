@@ -14,6 +14,8 @@ namespace GameServer
 		public int StartGold = 1000, StartDiamond = 50, StartEnergy = 5;
 		public int MaxEnergy = 5, EnergyCooldown = 600, StartRating = 1000;
 		public int Bet = 100, RatingStep = 25;
+		// A finished game wins the jackpot for its human player with a chance of one in JackpotOdds.
+		public int JackpotOdds = 20;
 		// Prices in crystals; phrase collection k costs PhrasePrices[k-1] (the first is everyone's).
 		public int UnlimitPrice = 20, RenamePrice = 10, EmojiPrice = 15, EmojiCollections = 4;
 		public int[] PhrasePrices = { 0, 20, 40 };

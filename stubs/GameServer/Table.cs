@@ -26,7 +26,7 @@ namespace GameServer
 		public int State = WaitConfirm;
 		readonly ServerSettings settings;
 		readonly Random rng;
-		readonly Action<Player, int> ended;
+		readonly Action<Table> ended;
 		readonly List<Event> log = new List<Event>();
 		readonly List<int> deck = new List<int>(); // deck[0] is the bottom card, the trump
 		readonly List<int>[] hands = { new List<int>(), new List<int>() };
@@ -36,7 +36,7 @@ namespace GameServer
 		bool takes; // the defender said "I take"; the attacker may still add cards
 		double lastMove;
 
-		public Table(int id, Player human, Player bot, ServerSettings settings, Action<Player, int> ended)
+		public Table(int id, Player human, Player bot, ServerSettings settings, Action<Table> ended)
 		{
 			Id = id;
 			Seats = new[] { human, bot };
@@ -312,7 +312,7 @@ namespace GameServer
 				Seats[s].GameOver(prize, rating, winner < 0 ? 1 : s == winner ? 3 : 0, (int)now);
 			}
 			Emit(GameEnded, "prizeList", prizes, "rating", ratings, "wstate", winner < 0 ? 0 : 1 << winner);
-			ended(winner < 0 ? null : Seats[winner], winner < 0 ? 0 : settings.Bet);
+			ended(this);
 		}
 
 		/// <summary>Past the deadline: the defender takes; the attacker ends the bout, or leads his lowest card.</summary>

@@ -21,6 +21,8 @@ namespace Player
 			CultureInfo inv = CultureInfo.InvariantCulture;
 			Host host = new Host(int.Parse(Arg(0, "720"), inv), int.Parse(Arg(1, "1280"), inv), float.Parse(Arg(2, "320"), inv),
 				Arg(4, "src/Assets/Resources"), Arg(5, "/tmp/durak-prefs.txt"), Arg(3, "http://127.0.0.1:5123/"));
+			// Frames take wall time, as on a device: the game's clocks (localTime) are the device's.
+			host.realTime = true;
 			TextReader input = args.Length > 6 ? new StreamReader(args[6]) : Console.In;
 			host.Frame();
 			string line;

@@ -85,6 +85,16 @@ namespace Durak.Tests
 			host.Tap(e.v2Position.x + e.v2Size.x / 2, e.v2Position.y + e.v2Size.y / 2);
 		}
 
+		/// <summary>From the launch of a new player: the name, the male avatar, accept, the menu.</summary>
+		public void ToMenu(string name = "Tester")
+		{
+			Tap(() => Find<InputField>(), "the name field");
+			host.Type(name);
+			Tap(() => Named("Male Avatar Back"), "the male avatar");
+			Tap(() => Named("button"), "the accept button");
+			WaitFor(() => Named("EnterNameWindow") == null && Find<Durak.UI.BottomBar>() != null, 10, "the main menu");
+		}
+
 		public void Dispose()
 		{
 			host.Close();

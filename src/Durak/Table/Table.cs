@@ -848,6 +848,7 @@ namespace Durak.Table
                 case TableState.gameInProgress:
                     {
                         SetTableGO(environment.tableGO);
+                        environment.splash.Remove();
                         this.StartGame();
 
 
@@ -1680,13 +1681,14 @@ namespace Durak.Table
                         var wins_format = (int.Parse(param["wstate"].ToString()));
 
                         int[] curPrizeList = new int[prizes.Count];
-                        int[] curRating = new int[prizes.Count];
+                        int[] curRating = new int[ratings.Count];
 
                         for (int i = 0; i < prizes.Count; i++)
                         {
                             curPrizeList[i] = int.Parse(prizes[i].ToString());
-                            curRating[i] = i < ratings.Count ? int.Parse(ratings[i].ToString()) : 0;
                         }
+                        for (int i = 0; i < ratings.Count; i++)
+                            curRating[i] = int.Parse(ratings[i].ToString());
 
                         GameEndingStatus curStatus = GameEndingStatus.undefiend;
                         if (_currentPlayerIndex != -1)

@@ -40,7 +40,8 @@ namespace Durak.UI
 		{
 			font = Font.Get("BlocExtCondC");
 			atlas = Atlas.Get("game");
-			deckCounter = NewLabel(0.03f, "width:0.1sh;center:-0.2sh;top:0.31sh;", "LABEL: deck counter");
+			// Under the deck, which Prefabs/TableGO places at the left middle of the screen.
+			deckCounter = NewLabel(0.03f, "width:0.1sh;center:-0.2sh;top:0.55sh;", "LABEL: deck counter");
 			gameMessage = NewLabel(0.05f, "width:100%;left:0sh;top:0.45sh;z-index:20;", "LABEL: game message");
 			roleHint = NewLabel(0.025f, "width:100%;left:0sh;bottom:0.24sh;", "LABEL: role hint");
 			gameMessage.Hide();

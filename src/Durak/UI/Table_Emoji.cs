@@ -81,7 +81,7 @@ namespace Durak.UI
 			if (position < 1 || position > 4)
 				return;
 			string place = position == 1
-				? "center:-0.212sh;bottom:0.3sh;"
+				? "center:-0.212sh;bottom:0.36sh;"
 				: "center:" + (0.18f * (position - 1) - 0.177f) + "sh;top:0.17sh;";
 			TexturedRect icon = new TexturedRect()
 				.SetSprite(atlas[emojiId.ToString()], SpriteSetMode.textureAndSize)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Durak.Progress;
+using Durak.UI.Windows;
 using LanteTra.Net.Request;
 using LanteTra.UI;
 using LanteTra.UI.Font;
@@ -113,6 +114,12 @@ namespace Durak.UI.Sections.Character
 				.SetLocalization("emodji.collection." + collection)
 				.Style("width:0.5sh;left:0.059sh;top:0.02sh;color:#e2e2ff;")
 				.AppendTo(row).SetName("phraseLabel");
+			// Locked, as EmojiRadio's own tap on a collection not wholly owned.
+			row.OnTap((s, e) =>
+			{
+				MessageWindow messageBox = new MessageWindow("message.emoji.blockedcollection.title", "message.emoji.blockedcollection.message", true);
+				messageBox.CreateButton("button.ok", messageBox.Close, ButtonStyle.window_blue);
+			});
 			return row;
 		}
 

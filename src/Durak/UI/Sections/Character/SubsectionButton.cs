@@ -26,14 +26,15 @@ namespace Durak.UI.Sections.Character
 			OnTap((s, e) => onTap(this));
 		}
 
+		// The texture only: the width Character_Section set stays.
 		public void Select()
 		{
-			SetSprite(atlas["tab_active"]);
+			SetTexture(atlas["tab_active"].texture, atlas["tab_active"].uv);
 		}
 
 		public void Unselect()
 		{
-			SetSprite(atlas["tab_passive"]);
+			SetTexture(atlas["tab_passive"].texture, atlas["tab_passive"].uv);
 		}
 	}
 }
