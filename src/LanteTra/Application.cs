@@ -10,6 +10,7 @@
 //    effect at the end of it. Destroyed objects are flushed after Update.
 using System;
 using System.Collections.Generic;
+using LanteTra.DataProcess;
 using LanteTra.Develop;
 using LanteTra.Net;
 using LanteTra.UI;
@@ -66,6 +67,17 @@ namespace LanteTra
 		public static void ExternalEval(string script)
 		{
 			UnityEngine.Application.ExternalEval(script);
+		}
+
+		/// <summary>
+		/// An event from the web page: its script (Resources "sdk/js/social.vk") calls
+		/// SendMessage on this object with a JSON object whose "type" names the event, raised like
+		/// a server event.
+		/// </summary>
+		void RiceEvent(string json)
+		{
+			Dictionary<string, object> e = (Dictionary<string, object>)Json.Parse(json);
+			EvensManager.RiceEvent(e["type"].ToString(), e);
 		}
 
 		void Awake()

@@ -250,14 +250,14 @@ namespace LanteTra
             } }
 
         /// <summary>
-        /// Only the DisableFullUnload case releases assets here, and GameObjects are skipped
-        /// because Resources.UnloadAsset cannot unload them.
+        /// With DisableFullUnload the assets taken stay loaded; otherwise they are released, but
+        /// GameObjects are skipped because Resources.UnloadAsset cannot unload them.
         /// </summary>
         public override void Unload()
         {
             if (!BundleManager.unloadAllow)
                 throw new Exception("Cant't remove used asset bundle");
-            if (unloadDisabled)
+            if (!unloadDisabled)
             {
                 foreach(var pair in assetsList)
                 {

@@ -113,6 +113,10 @@ namespace GameServer
 			if (!owned.Contains(id))
 				return false;
 			Emit(type, "uid", p.Id, key, id);
+			// The bot answers in kind, so a player also sees an opponent's phrase or emoji.
+			Player other = Seats[1 - SeatOf(p)];
+			if (other.IsBot)
+				Emit(type, "uid", other.Id, key, id);
 			return true;
 		}
 

@@ -14,16 +14,18 @@ namespace Durak.Tests
 	{
 		public readonly GameServer.Server server;
 		public readonly global::Player.Host host;
-		readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+		/// <summary>The PlayerPrefs file, deleted at the end: a new one unless a launch names an earlier one's copy.</summary>
+		public readonly string prefs;
 
-		public Game(Action<GameServer.ServerSettings> configure = null)
+		public Game(Action<GameServer.ServerSettings> configure = null, string prefs = null)
 		{
+			this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
 			var settings = new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0 };
 			if (configure != null)
 				configure(settings);
 			server = new GameServer.Server(settings);
 			server.Start();
-			host = new global::Player.Host(720, 1280, 320, Resources(), prefs, "http://127.0.0.1:" + server.Port + "/");
+			host = new global::Player.Host(720, 1280, 320, Resources(), this.prefs, "http://127.0.0.1:" + server.Port + "/");
 			host.realTime = true;
 			host.Frame();
 		}
@@ -92,7 +94,7 @@ namespace Durak.Tests
 			host.Type(name);
 			Tap(() => Named("Male Avatar Back"), "the male avatar");
 			Tap(() => Named("button"), "the accept button");
-			WaitFor(() => Named("EnterNameWindow") == null && Find<Durak.UI.BottomBar>() != null, 10, "the main menu");
+			WaitFor(() => Named("EnterNameWindow") == null && Find<Durak.UI.MainMenuPageSwitcher>() != null, 10, "the main menu");
 		}
 
 		public void Dispose()

@@ -6,6 +6,7 @@ using Durak.Collections.Phrases;
 using Durak.UI;
 using Durak.UI.Sections.Character;
 using LanteTra;
+using LanteTra.UI;
 using Xunit;
 
 namespace Durak.Tests
@@ -49,6 +50,51 @@ namespace Durak.Tests
 					Assert.Equal(3, Localization.GetString("pvp.rules_text").Split('\n').Length);
 				}
 			}
+		}
+
+		[Fact]
+		public void A_launch_in_Russian_shows_every_menu_page_in_Russian() { Isolated.Run(typeof(LocalizationTests), nameof(MenuInRussian)); }
+
+		/// <summary>
+		/// With no language saved, the device's language picks the texts and is saved. Each page of
+		/// the menu, the character tabs and the coming-soon window are walked by taps.
+		/// </summary>
+		static void MenuInRussian()
+		{
+			UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.Russian;
+			using (Game game = new Game())
+			{
+				game.ToMenu();
+				Assert.Equal("ru", UnityEngine.PlayerPrefs.GetString("language"));
+				game.WaitFor(() => game.Text("СКОРО") != null, 3, "the coming-soon window in Russian");
+				NoUndefined(game);
+				game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
+				game.WaitFor(() => game.Find<Durak.UI.Windows.Window>() == null, 2, "the coming-soon window to close");
+				string[] pages = { "bottommenu.shop", "bottommenu.character", "bottommenu.pvp", "bottommenu.pvp2", "bottommenu.chests" };
+				for (int i = 0; i < pages.Length; i++)
+				{
+					game.Tap(() => game.Named("buttonIconHolder " + i), pages[i]);
+					string name = Localization.GetString(pages[i]);
+					game.WaitFor(() => game.Find<Label>(l => l.name == "Label Page " + (i + 1) + " Name" && l.text == name) != null, 3, name);
+					Assert.Matches("^[А-ЯЁ]+$", name);
+					NoUndefined(game);
+					if (i != 1)
+						continue;
+					for (int tab = 1; tab < 3; tab++)
+					{
+						game.Tap(() => game.Named("SubsectionButton " + tab), "character tab " + tab);
+						game.host.Wait(1);
+						NoUndefined(game);
+					}
+				}
+				game.WaitFor(() => game.Text("СУНДУК УДАЧИ") != null, 1, "the chests in Russian");
+			}
+		}
+
+		static void NoUndefined(Game game)
+		{
+			Label undefined = game.Find<Label>(l => l.text != null && l.text.Contains("#UNDEF#"));
+			Assert.True(undefined == null, (undefined == null ? "" : undefined.name) + " shows #UNDEF#\n" + game.host.Screen());
 		}
 
 		/// <summary>The key names of a language's files: the first word of each line that isn't a comment or a continuation.</summary>

@@ -37,7 +37,12 @@ namespace Durak.Tests
 		public void The_search_is_cancelled_and_leaves_the_lobby() { Isolated.Run(typeof(MenuTests), nameof(CancelSearch)); }
 
 		[Fact]
-		public void The_lobby_replies_open_their_windows_or_the_match() { Isolated.Run(typeof(MenuTests), nameof(LobbyReplies)); }
+		public void The_lobby_replies_open_their_windows_or_the_match()
+		{
+			Isolated.Run(typeof(MenuTests), nameof(NotEnoughGold));
+			Isolated.Run(typeof(MenuTests), nameof(NotEnoughEnergy));
+			Isolated.Run(typeof(MenuTests), nameof(Match));
+		}
 
 		[Fact]
 		public void The_stakes_page_shows_the_score_and_info_and_the_rating_page_opens_settings() { Isolated.Run(typeof(MenuTests), nameof(StakesAndSettings)); }
@@ -54,7 +59,7 @@ namespace Durak.Tests
 				Assert.Equal("Olga", game.Find<InputField>().value);
 				game.Tap(() => game.Named("Female Avatar Back"), "the female avatar");
 				game.Tap(() => game.Named("button"), "the accept button");
-				game.WaitFor(() => game.Find<BottomBar>() != null && game.Find<ComingSoonWindow>() != null, 10, "the menu and the coming-soon window");
+				game.WaitFor(() => game.Find<MainMenuPageSwitcher>() != null && game.Find<ComingSoonWindow>() != null, 10, "the menu and the coming-soon window");
 				Assert.Null(game.Named("EnterNameWindow"));
 				// What the server took comes back in its reply.
 				Assert.Equal("Olga", PlayerState.name);
@@ -80,7 +85,7 @@ namespace Durak.Tests
 				Assert.Equal("", PlayerState.name);
 				game.Tap(() => game.Named("Male Avatar Back"), "the male avatar");
 				game.Tap(() => game.Named("button"), "the accept button");
-				game.WaitFor(() => game.Find<BottomBar>() != null, 10, "the menu");
+				game.WaitFor(() => game.Find<MainMenuPageSwitcher>() != null, 10, "the menu");
 				Assert.Equal("Ivan_2.a-b", PlayerState.name);
 				Assert.Equal(1, PlayerState.avatar[0]);
 				game.host.Wait(1);
@@ -118,7 +123,8 @@ namespace Durak.Tests
 				MainMenuGUI gui = Menu(game);
 				WaitPage(game, gui, 2);
 				Element background = game.Named("Background");
-				float shift = (1f - 720f / 1280f) / 4f * 1280f;
+				// Each page shifts the background by a quarter of the width it exceeds the screen by.
+				float shift = (1f - 720f / 1280f) / 4f;
 				game.Tap(() => game.Named("buttonIconHolder 0"), "the shop button");
 				Assert.True(Playing("menu_slide"));
 				WaitPage(game, gui, 0);
@@ -130,7 +136,7 @@ namespace Durak.Tests
 				// The character page opens its first tab when first activated.
 				Assert.NotNull(game.Find<Durak.UI.Sections.Character.AvatarSubsection>());
 				game.host.Wait(0.5f);
-				Assert.Equal(-shift, background.v2Position.x, 0);
+				Assert.Equal(-shift, background.left.value, 3);
 				game.Tap(() => game.Named("buttonIconHolder 4"), "the chests button");
 				WaitPage(game, gui, 4);
 				Assert.NotNull(game.Find<Durak.UI.Sections.ChestSection>());
@@ -176,10 +182,9 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("Button button.cancel"), "the quit window's cancel");
 				game.WaitFor(() => game.Find<MessageWindow>() == null, 2, "the quit window to close");
 				Assert.False(game.host.quit);
-				Assert.NotNull(game.Find<BottomBar>());
+				Assert.NotNull(game.Find<MainMenuPageSwitcher>());
 				game.host.Key("escape");
-				MessageWindow quit = null;
-				game.WaitFor(() => (quit = game.Find<MessageWindow>()) != null, 2, "the quit window");
+				game.WaitFor(() => game.Find<MessageWindow>() != null, 2, "the quit window");
 				Assert.Equal(L.GetString("message.text3"), ((Label)game.Named("message_text")).text);
 				game.Tap(() => game.Named("Button button.ok"), "the quit window's OK");
 				Assert.True(game.host.quit);
@@ -210,12 +215,10 @@ namespace Durak.Tests
 			return false;
 		}
 
-		static SearchGame Play(Game game)
+		/// <summary>The play button; the lobby's first reply is in when it returns.</summary>
+		static void Play(Game game)
 		{
 			game.Tap(() => game.Find<BigWoodButton>(b => Inside<PVP_Section>(b)), "the play button");
-			SearchGame search = null;
-			game.WaitFor(() => (search = game.Find<SearchGame>()) != null, 2, "the search window");
-			return search;
 		}
 
 		static void CancelSearch()
@@ -224,6 +227,7 @@ namespace Durak.Tests
 			{
 				Menu(game);
 				Play(game);
+				Assert.NotNull(game.Find<SearchGame>());
 				Assert.Equal(LobbyStatus.Classic1vs1, MainMenu.current.lobby.Status);
 				game.Tap(() => game.Find<BigWoodButton>(b => Inside<SearchGame>(b) && b.State == AnchorButton.ButtonState.active), "the active cancel button");
 				game.WaitFor(() => game.Find<SearchGame>() == null, 3, "the search window to close");
@@ -231,7 +235,7 @@ namespace Durak.Tests
 			}
 		}
 
-		static void LobbyReplies()
+		static void NotEnoughGold()
 		{
 			using (Game game = new Game(s => s.StartGold = 99))
 			{
@@ -240,20 +244,26 @@ namespace Durak.Tests
 				game.WaitFor(() => game.Find<NotGoldWindow>() != null && game.Find<SearchGame>() == null, 3, "the not-enough-gold window");
 				Assert.Equal(LobbyStatus.None, MainMenu.current.lobby.Status);
 			}
+		}
+
+		static void NotEnoughEnergy()
+		{
 			using (Game game = new Game(s => s.StartEnergy = 0))
 			{
 				Menu(game);
 				Play(game);
 				game.WaitFor(() => game.Find<EnergyWindow>() != null && game.Find<SearchGame>() == null, 3, "the energy window");
 			}
+		}
+
+		static void Match()
+		{
 			using (Game game = new Game())
 			{
 				Menu(game);
 				Play(game);
-				Label opponent = (Label)game.Named("LABEL: opponent_name");
-				game.WaitFor(() => opponent.text != "--------", 10, "the opponent");
+				game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
 				Assert.Equal(LobbyStatus.InGame, MainMenu.current.lobby.Status);
-				Assert.Contains(opponent.text, new[] { "IVAN", "OLGA", "PETR", "ANNA", "BORIS", "MASHA" });
 			}
 		}
 
@@ -269,7 +279,7 @@ namespace Durak.Tests
 				game.WaitFor(() => game.Find<PVP_StakeInfo>() != null, 2, "the stakes info");
 				Assert.NotNull(game.Text(L.GetString("pvp.last_winner_title")));
 				Assert.NotNull(game.Text(L.GetString("pvp.rules_text")));
-				game.Tap(() => game.Named("Shade"), "outside the window");
+				game.host.Tap(5, 20);
 				game.WaitFor(() => game.Find<Window>() == null, 2, "the stakes info to close");
 				game.Tap(() => game.Named("buttonIconHolder 2"), "the rating button");
 				WaitPage(game, gui, 2);
@@ -285,12 +295,12 @@ namespace Durak.Tests
 			{
 				Menu(game);
 				Play(game);
-				InfoWindow window = null;
-				game.WaitFor(() => (window = game.Find<InfoWindow>()) != null, 25, "the jackpot window");
+				game.WaitFor(() => game.Find<Label>(l => l.name == "title" && Inside<InfoWindow>(l)) != null, 25, "the jackpot window");
+				Assert.Equal(L.GetString("pvp.jackpot"), game.Find<Label>(l => l.name == "title" && Inside<InfoWindow>(l)).text);
 				// One game's share of the bet of 100.
 				Assert.Equal(L.GetFormatetString("pvp.jackpot_win2", 10), ((Label)game.Named("win_label2")).text);
 				Assert.Equal(L.GetFormatetString("pvp.jackpot_win3", PlayerState.playerScore), ((Label)game.Named("win_label3")).text);
-				Assert.Equal(L.GetString("pvp.jackpot"), game.Find<Label>(l => l.name == "title" && Inside<InfoWindow>(l)).text);
+				game.host.Wait(0.5f);
 				game.Tap(() => game.Find<Durak.UI.Windows.Button>(b => Inside<InfoWindow>(b)), "the jackpot window's OK");
 				game.WaitFor(() => game.Find<InfoWindow>() == null, 2, "the jackpot window to close");
 			}

@@ -44,9 +44,10 @@ namespace Durak.Table
 
 		/// <summary>
 		/// Where card index i of n rests. The local fan spans about -0.9..0.9 (the table scales it
-		/// by 0.3) and tightens beyond six cards; opponents step one unit a card. posX falls as the
-		/// index grows: the hand holder's right axis points to the screen's left, so the first card
-		/// lies leftmost and each later one nearer the camera.
+		/// by 0.3) and tightens beyond six cards; opponents step one unit a card. posX grows with
+		/// the index, and the table lifts a card away from the camera by its posX, so where two
+		/// cards overlap the lower index lies on top: the one Table's pick loop chooses. The hand
+		/// holder's right axis points to the screen's left, so the first card lies rightmost.
 		/// </summary>
 		float TargetX(int i, int n)
 		{
@@ -54,7 +55,7 @@ namespace Durak.Table
 			float step = 1f;
 			if (current)
 				step = half > 0 ? Mathf.Min(0.35f, 0.9f / half) : 0f;
-			return (half - i) * step;
+			return (i - half) * step;
 		}
 
 		/// <summary>

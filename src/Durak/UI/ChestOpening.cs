@@ -297,6 +297,7 @@ namespace Durak.UI
             s.Add(timeRemove * 0.6f, ()=> {
                 allowTap = true;
             });
+            s.CalculateDeleys();
         }
     }
 }

@@ -218,8 +218,8 @@ namespace Durak.UI
 					if(Progress.PlayerState.energyUnlimit == false)
 					{
 					Debug.Log("Безлимит не подключен, можно покупать");
-					// Buying with crystals is decided on the server. On success, the client stores
-					// only the end time the server returns.
+					// Buying with crystals is decided on the server. On success, the client takes
+					// the crystals left and the end time the server returns.
 					Api.Execute("player.buyUnlimitEnergy24h",(ApiResponse res)=>
 					                               {
 						switch(res.responceState)
@@ -230,6 +230,7 @@ namespace Durak.UI
 								// The end time arrives as text and is parsed as whole seconds, the
 								// same unit as server time.
 								int time = int.Parse(res["unlimitEndTime"].ToString());
+								Durak.Progress.PlayerState.Apply(res.json);
 								Durak.Progress.PlayerState.setUnlimitEndTime(time);
 								Metrics.LogEvent ("common",
 								                  new MetricEventParam ("EnergyWindow",new MetricEventParam("BuyUnlimitGold","success")));

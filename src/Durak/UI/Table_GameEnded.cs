@@ -173,7 +173,7 @@ namespace Durak.UI
 
 			var button = new BigWoodButton(buttonTitle, () =>
 			{
-				table.LeaveTable();
+				table.LeaveTable(Authorization.StartAuthorization);
 			}, AnchorButton.ButtonState.deactive).Style(buttonPosition).AppendTo(window) as BigWoodButton;
 
 			// Worked example: a rating of 1200 with add_rating -30 gives a result of 1170. The

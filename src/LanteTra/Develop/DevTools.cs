@@ -29,7 +29,7 @@ namespace LanteTra.Develop
             public LogLine()
                 :base()
                 {
-                Style("width:100%;height:0.16sh;color:#fff0;");
+                Style("width:100%;height:0.081sh;color:#fff0;");
                 headerLabel = new Label(LanteTra.UI.Font.Font.Get("System"), new Unit(0.03f, SUnit.screenHeight), TextAlign.left, TextVAlign.top).SDF_SetThreshold(0.1f, 0.5f).Style("width:100%;height:100%;pixel-correction:0,0.03,0,0.03#sh;").AppendTo(this) as Label;
                 OnTap(delegate (Element s, LanteTra.UI.Event e)
                     {

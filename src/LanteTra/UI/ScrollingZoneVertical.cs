@@ -30,8 +30,8 @@ namespace LanteTra.UI
 
         public ScrollingZoneVertical()
         {
-            // Only drag is subscribed here; FingerDown is never hooked up in this class, so a new
-            // touch does not stop inertia by itself.
+            // A new touch stops inertia.
+            OnFingerDown(FingerDown);
             OnFingerDrag(FingerDrag);
         }
 

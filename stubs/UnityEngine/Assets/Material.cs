@@ -40,6 +40,7 @@ namespace UnityEngine
 		public void SetFloat(string propertyName, float value) { props[propertyName] = value; }
 		public void SetInt(string propertyName, int value) { props[propertyName] = (float)value; }
 		public void SetVector(string propertyName, Vector4 vector) { props[propertyName] = vector; }
+		public Vector4 GetVector(string propertyName) { return Get(propertyName, new Vector4()); }
 
 		internal override Object CloneObject() { return new Material(this); }
 	}

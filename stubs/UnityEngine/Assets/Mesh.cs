@@ -16,7 +16,15 @@ namespace UnityEngine
 		}
 
 		public Vector3[] normals { get; set; } = new Vector3[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
+		Vector2[] _uv = new Vector2[0];
+
+		/// <summary>Kept as a copy, as in Unity: Panel fills one shared buffer for every panel.</summary>
+		public Vector2[] uv
+		{
+			get { return (Vector2[])_uv.Clone(); }
+			set { _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
+		}
+
 		public Color[] colors { get; set; } = new Color[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Bounds bounds { get; set; }

@@ -1,6 +1,7 @@
 // Part of the stand-in for Unity's engine (headless, no renderer).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -66,6 +67,22 @@ namespace UnityEngine
 			c.go = this;
 			c.name = name;
 			components.Add(c);
+		}
+
+		/// <summary>Calls the method on each MonoBehaviour of this object that has one of that name, with the value when it takes one.</summary>
+		public void SendMessage(string methodName, object value)
+		{
+			bool received = false;
+			foreach (Component c in components.ToArray())
+			{
+				MethodInfo m = c is MonoBehaviour && !c.destroyed ? c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+				if (m == null)
+					continue;
+				received = true;
+				m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+			}
+			if (!received)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

@@ -52,7 +52,16 @@ namespace UnityStandIn
 			nextTouches.Add(new Touch { fingerId = fingerId, position = position, phase = phase, deltaPosition = deltaPosition, tapCount = 1 });
 		}
 
-		public static void KeyDown(KeyCode key) { nextDown.Add(key); }
+		/// <summary>As in Unity, Backspace and Return also type '\b' and '\n' (Input.inputString).</summary>
+		public static void KeyDown(KeyCode key)
+		{
+			nextDown.Add(key);
+			if (key == KeyCode.Backspace)
+				nextInput += "\b";
+			else if (key == KeyCode.Return)
+				nextInput += "\n";
+		}
+
 		public static void KeyUp(KeyCode key) { nextUp.Add(key); }
 		public static void TypeText(string text) { nextInput += text; }
 		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }

@@ -7,6 +7,7 @@
 //                                       a TextAsset (the file's bytes)
 //   <path>.png .jpg                     a Texture2D with the image's size (pixels are not kept)
 //   <path>.texture.txt                  a Texture2D whose size is the file's "WIDTH HEIGHT"
+//   <path>.wav .ogg .mp3                a blank AudioClip (the file is not read)
 // A Texture asked for at a path that only has a BMFont description takes its size from
 // "scaleW=N scaleH=N". Whatever else is asked for is a blank placeholder (named as the last path
 // segment): by the requested type, or for an untyped Load by the first folder: sound, music ->
@@ -121,6 +122,8 @@ namespace UnityEngine
 				return typeof(Texture2D);
 			if (Find(path, textExt) != null)
 				return typeof(TextAsset);
+			if (Find(path, ".wav", ".ogg", ".mp3") != null)
+				return typeof(AudioClip);
 			return null;
 		}
 

@@ -9,7 +9,7 @@ namespace LanteTra.Net.Sockets {
 		byte[] data;
 		int pointer;
 		int slot;
-		internal DatagrammBuilder(int slot) {
+		public DatagrammBuilder(int slot) {
 			this.slot = slot;
 			used = false;
 			data = new byte[512];

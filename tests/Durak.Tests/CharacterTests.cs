@@ -1,0 +1,310 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using Durak.Environments;
+using Durak.Progress;
+using Durak.UI;
+using Durak.UI.Sections.Character;
+using Durak.UI.Windows;
+using LanteTra.UI;
+using UnityEngine;
+using Xunit;
+using L = LanteTra.Localization;
+
+namespace Durak.Tests
+{
+	/// <summary>The character page (issue 9): the avatar, the rename, the emoji collections, the phrases.</summary>
+	public class CharacterTests
+	{
+		[Fact]
+		public void Avatar_items_change_the_look_at_once_and_reach_the_server_on_leaving_the_page() { Isolated.Run(typeof(CharacterTests), nameof(Avatar)); }
+
+		[Fact]
+		public void The_avatar_goes_packed_10_s_after_the_last_tap_and_a_face_keeps_the_plain_back() { Isolated.Run(typeof(CharacterTests), nameof(AvatarRules)); }
+
+		[Fact]
+		public void Renaming_with_the_pencil_costs_crystals_and_takes_the_servers_name() { Isolated.Run(typeof(CharacterTests), nameof(Rename)); }
+
+		[Fact]
+		public void A_wrong_name_and_too_few_crystals_open_their_windows_and_keep_the_name() { Isolated.Run(typeof(CharacterTests), nameof(RenameRefused)); }
+
+		[Fact]
+		public void A_bought_emoji_collection_becomes_active_on_a_tap_and_a_locked_one_shows_its_window() { Isolated.Run(typeof(CharacterTests), nameof(Emoji)); }
+
+		[Fact]
+		public void An_emoji_collection_opens_only_whole_and_its_fifth_emoji_stays_in_it() { Isolated.Run(typeof(CharacterTests), nameof(EmojiOwnership)); }
+
+		[Fact]
+		public void A_bought_phrase_put_in_a_slot_is_kept_and_used_at_the_table() { Isolated.Run(typeof(CharacterTests), nameof(Phrases)); }
+
+		[Fact]
+		public void The_slots_are_saved_and_loaded_at_the_next_launch()
+		{
+			try
+			{
+				Isolated.Run(typeof(CharacterTests), nameof(SaveSlots));
+				Isolated.Run(typeof(CharacterTests), nameof(LoadSlots));
+			}
+			finally
+			{
+				File.Delete(Copy);
+			}
+		}
+
+		static string Copy { get { return Path.Combine(Path.GetTempPath(), "character-slots-" + System.Environment.ProcessId + ".prefs"); } }
+
+		/// <summary>A new player's menu, the coming-soon window closed, then the character page and the tab.</summary>
+		static void Open(Game game, string tab = null, bool comingSoon = true)
+		{
+			game.ToMenu();
+			if (comingSoon)
+				game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
+			game.WaitFor(() => game.Find<Window>() == null, 2, "the coming-soon window to close");
+			game.Tap(() => game.Named("buttonIconHolder 1"), "the character button");
+			game.WaitFor(() => MainMenu.current.mainMenuGUI.MainMenuSlider.curentPageIndex == 1, 3, "the character page");
+			if (tab != null)
+				game.Tap(() => game.Named(tab), tab);
+		}
+
+		/// <summary>What the server holds of the player: its reply to player.GetState.</summary>
+		static Dictionary<string, object> Server(Game game)
+		{
+			using (HttpClient http = new HttpClient())
+			{
+				string reply = http.GetStringAsync("http://127.0.0.1:" + game.server.Port + "/?cmd=player.GetState&client=" + PlayerState.userID).Result;
+				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
+			}
+		}
+
+		static Vector2[] Uv(Element e) { return e.gameObject.GetComponent<MeshFilter>().sharedMesh.uv; }
+
+		static Vector2[] Uv(AtlasSprite s) { return new[] { new Vector2(s.uv.left, s.uv.top), new Vector2(s.uv.right, s.uv.top), new Vector2(s.uv.left, s.uv.bottom), new Vector2(s.uv.right, s.uv.bottom) }; }
+
+		static bool Inside(Element e, string name)
+		{
+			for (; e != null; e = e.parentNode)
+				if (e.name == name)
+					return true;
+			return false;
+		}
+
+		static bool Inside(Element e, Element outer)
+		{
+			for (; e != null; e = e.parentNode)
+				if (e == outer)
+					return true;
+			return false;
+		}
+
+		/// <summary>Waits for the message window of the key and closes it with its OK.</summary>
+		static void Message(Game game, string key)
+		{
+			Element window = null;
+			game.WaitFor(() => (window = game.Find<Label>(l => l.name == "message_text" && l.text == L.GetString(key))) != null, 3, "the window of " + key);
+			while (!(window is MessageWindow))
+				window = window.parentNode;
+			game.Tap(() => game.Find<Element>(b => b.name == "Button button.ok" && Inside(b, window)), "the window's OK");
+			game.WaitFor(() => window.removed, 2, "the window to close");
+		}
+
+		static void Avatar()
+		{
+			using (Game game = new Game())
+			{
+				Open(game);
+				Texture2D look = PlayerState.avatarTx;
+				game.Tap(() => game.Find<RightWoodButton>(), "the right arrow");
+				game.Tap(() => game.Named("hat_male_5"), "the fifth hat");
+				Assert.Equal(5, PlayerState.avatar[5]);
+				Assert.NotSame(look, PlayerState.avatarTx);
+				game.Tap(() => game.Find<LeftWoodButton>(), "the left arrow");
+				game.Tap(() => game.Named("hat_male_2"), "the second hat");
+				game.Tap(() => game.Named("SectionButtonBack 2"), "the hair section");
+				game.Tap(() => game.Named("hair_male_3"), "the third hair");
+				Assert.Equal(new[] { 1, 1, 1, 0, 3, 2, 0 }, PlayerState.avatar);
+				Assert.NotEqual(PlayerState.getAvatarUlong(PlayerState.avatar).ToString(), Server(game)["avatar"]);
+				game.Tap(() => game.Named("buttonIconHolder 2"), "the play button");
+				game.WaitFor(() => PlayerState.getAvatarUlong(PlayerState.avatar).ToString() == (string)Server(game)["avatar"], 3, "the server to take the avatar");
+			}
+		}
+
+		static void AvatarRules()
+		{
+			using (Game game = new Game())
+			{
+				Open(game);
+				// The server's look of a new man, unpacked: gender, body, face, mustache, hair, hat, other.
+				Assert.Equal(new[] { 1, 1, 1, 0, 1, 0, 0 }, PlayerState.avatar);
+				game.Tap(() => game.Named("SectionButtonBack 3"), "the face section");
+				game.Tap(() => game.Named("face_male_3"), "the third face");
+				// The face section has no "none" slot: its first item keeps the plain back.
+				Assert.Equal(Uv(game.Named("face_male_2")), Uv(game.Named("face_male_1")));
+				Assert.NotEqual(Uv(game.Named("face_male_3")), Uv(game.Named("face_male_1")));
+				game.Tap(() => game.Named("SectionButtonBack 4"), "the mustache section");
+				game.Tap(() => game.Named("mustache_male_2"), "the second mustache");
+				game.Tap(() => game.Named("SectionButtonBack 6"), "the other section");
+				game.Tap(() => game.Named("other_male_2"), "the second other");
+				string packed = PlayerState.getAvatarUlong(PlayerState.avatar).ToString();
+				game.host.realTime = false;
+				game.host.Wait(9.5f);
+				Assert.NotEqual(packed, Server(game)["avatar"]);
+				game.host.Wait(1f);
+				// The server unpacks it, checks each item is owned and packs it again.
+				Assert.Equal(packed, Server(game)["avatar"]);
+				Assert.Equal(new[] { 1, 1, 3, 2, 1, 0, 2 }, PlayerState.getAvatarArray(ulong.Parse(packed)));
+			}
+		}
+
+		static void Rename()
+		{
+			using (Game game = new Game())
+			{
+				Open(game);
+				game.Tap(() => game.Named("Rename Button"), "the pencil");
+				game.host.Type(new string('\b', 10) + "Ivan");
+				game.host.Key("return");
+				game.Tap(() => game.Named("Button button.ok"), "the confirm OK");
+				game.WaitFor(() => PlayerState.name == "Ivan", 3, "the new name");
+				Assert.Equal("Ivan", game.Find<InputField>(f => Inside(f, "Name Back")).value);
+				Assert.Equal("Ivan", Server(game)["name"]);
+				Assert.Equal(40L, System.Convert.ToInt64(Server(game)["diamond"]));
+			}
+		}
+
+		static void RenameRefused()
+		{
+			using (Game game = new Game(s => s.StartDiamond = 5))
+			{
+				Open(game);
+				InputField field = game.Find<InputField>(f => Inside(f, "Name Back"));
+				foreach (string name in new[] { "9lives", "Ivan" })
+				{
+					game.Tap(() => game.Named("Rename Button"), "the pencil");
+					game.host.Type(new string('\b', 10) + name);
+					game.host.Key("return");
+					if (name == "Ivan")
+						game.Tap(() => game.Named("Button button.ok"), "the confirm OK");
+					Message(game, name == "Ivan" ? "window.notcrystal.text" : "message.incorrect_format_name");
+					Assert.Equal("Tester", field.value);
+				}
+				Assert.Equal("Tester", PlayerState.name);
+				Assert.Equal("Tester", Server(game)["name"]);
+			}
+		}
+
+		static Element Row(Game game, int collection)
+		{
+			Label label = game.Find<Label>(l => l.name == "phraseLabel" && l.text == L.GetString("emodji.collection." + collection) && l.parentNode is StretchHorizontal);
+			return label == null ? null : label.parentNode;
+		}
+
+		static void Emoji()
+		{
+			using (Game game = new Game())
+			{
+				Open(game, "SubsectionButton 1");
+				game.Tap(() => game.Named("EmojiLocked 3"), "a locked collection");
+				Message(game, "message.emoji.blockedcollection.message");
+				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "EmojiLocked 2")), "the second collection's price");
+				game.WaitFor(() => Row(game, 2) is EmojiRadio, 3, "the second collection bought");
+				Assert.Equal(35L, System.Convert.ToInt64(Server(game)["diamond"]));
+				game.Tap(() => Row(game, 2), "the second collection");
+				Assert.Equal(2, PlayerState.activeEmojiCollection);
+				Assert.Null(game.Find<MessageWindow>());
+			}
+		}
+
+		static void EmojiOwnership()
+		{
+			using (Game game = new Game())
+			{
+				Open(game, "SubsectionButton 1");
+				// Collection 2 whole, and of collection 3 only its fifth emoji.
+				game.Find<EmojiSlotManager>().Remove();
+				new EmojiSlotManager(new[] { 6, 7, 8, 9, 10, 15 }).AppendTo(game.Find<EmojiSubsection>());
+				game.host.Frame();
+				Assert.Equal("EmojiLocked 1", Row(game, 1).name);
+				List<EmojiSlot> third = new List<EmojiSlot>();
+				for (Element e = Row(game, 3).firstChild; e != null; e = e.nextElement)
+					if (e is EmojiSlot)
+						third.Add((EmojiSlot)e);
+				Assert.Equal(Uv(Atlas.Get("emodji_icons")["15"]), Uv(third[4]));
+				Assert.Equal(Uv(Atlas.Get("emodji_icons")["11"]), Uv(third[0]));
+				Assert.Equal(Color.white, third[4].color);
+				Assert.NotEqual(Color.white, third[0].color);
+				game.Tap(() => Row(game, 3), "the part-owned collection");
+				Message(game, "message.emoji.blockedcollection.message");
+				Assert.Equal(1, PlayerState.activeEmojiCollection);
+				game.Tap(() => Row(game, 2), "the whole collection");
+				Assert.Equal(2, PlayerState.activeEmojiCollection);
+			}
+		}
+
+		static Label SlotText(Game game, int slot)
+		{
+			return game.Find<Label>(l => l.name == "phraseLabel" && Inside(l, "PhraseSlot " + slot));
+		}
+
+		/// <summary>Drags the phrase list up (above the tab buttons, which cover its foot) and lets it settle.</summary>
+		static void Scroll(Game game)
+		{
+			game.host.Drag(360, 850, 360, 450);
+			game.host.Wait(1f);
+		}
+
+		static void Phrases()
+		{
+			using (Game game = new Game())
+			{
+				Open(game, "SubsectionButton 2");
+				Scroll(game);
+				game.Tap(() => game.Named("Phrase 9"), "a phrase not owned");
+				game.Tap(() => game.Named("PhraseSlot 0"), "the first slot");
+				Assert.Equal(1, PlayerState.activePhrases[0]);
+				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "Collection 2")), "the second collection's price");
+				game.WaitFor(() => game.Find<ExpanderListElement>(e => e.name == "Phrase 9" && e.owned) != null, 3, "the second collection bought");
+				Assert.Equal(30L, System.Convert.ToInt64(Server(game)["diamond"]));
+				Scroll(game);
+				game.Tap(() => game.Named("Phrase 9"), "the ninth phrase");
+				game.Tap(() => game.Named("PhraseSlot 0"), "the first slot");
+				Assert.Equal(9, PlayerState.activePhrases[0]);
+				Assert.Equal("9", PlayerPrefs.GetString("activePhrases0"));
+				Assert.Equal(L.GetString("phrase.9"), SlotText(game, 0).text);
+				game.Tap(() => game.Named("buttonIconHolder 2"), "the play page");
+				game.WaitFor(() => MainMenu.current.mainMenuGUI.MainMenuSlider.curentPageIndex == 2, 3, "the play page");
+				game.Tap(() => game.Find<BigWoodButton>(b => Inside(b, "PVP Section")), "the play button");
+				game.WaitFor(() => game.Named("Timer") != null && game.Named("SplashScreen") == null, 20, "the table");
+				game.Tap(() => game.Named("PhrasesButton"), "the table's phrases button");
+				game.WaitFor(() => game.Find<Label>(l => Inside(l, "phrases_1_back")) != null, 2, "the phrase panel");
+				Assert.Equal(L.GetString("phrase.9"), game.Find<Label>(l => Inside(l, "phrases_1_back")).text);
+			}
+		}
+
+		static void SaveSlots()
+		{
+			using (Game game = new Game())
+			{
+				Open(game, "SubsectionButton 2");
+				game.Tap(() => game.Named("PhraseSlot 3"), "the fourth slot");
+				game.Tap(() => game.Named("Phrase 5"), "the fifth phrase");
+				game.Tap(() => game.Named("Phrase 2"), "the second phrase");
+				game.Tap(() => game.Named("PhraseSlot 5"), "the last slot");
+				Assert.Equal(new[] { 1, 2, 3, 5, 5, 2 }, PlayerState.activePhrases);
+				game.host.Close();
+				File.Copy(game.prefs, Copy, true);
+			}
+		}
+
+		static void LoadSlots()
+		{
+			using (Game game = new Game(null, Copy))
+			{
+				// The copy keeps the coming-soon stamp too, so that window stays away.
+				Open(game, "SubsectionButton 2", false);
+				Assert.Equal(new[] { 1, 2, 3, 5, 5, 2 }, PlayerState.activePhrases);
+				Assert.Equal(L.GetString("phrase.5"), SlotText(game, 3).text);
+				Assert.Equal(L.GetString("phrase.2"), SlotText(game, 5).text);
+			}
+		}
+	}
+}
