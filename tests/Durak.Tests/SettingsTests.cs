@@ -144,6 +144,7 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("movie_button"), "the store's unlimited energy");
 				game.host.Wait(0.3f);
 				Assert.False(PlayerState.energyUnlimit);
+				Assert.Equal(50, PlayerState.diamond);
 
 				game.Tap(() => game.Named("buy_unlimit_button"), "unlimited energy for crystals");
 				game.WaitFor(() => PlayerState.energyUnlimit, 3, "unlimited energy");
