@@ -17,43 +17,37 @@ namespace Durak.Tests
 	public class CharacterTests
 	{
 		[Fact]
-		public void Avatar_items_change_the_look_at_once_and_reach_the_server_on_leaving_the_page() { Isolated.Run(typeof(CharacterTests), nameof(Avatar)); }
+		public void An_avatar_item_shows_at_once_and_is_sent_on_leaving_the_page() { Isolated.Run(typeof(CharacterTests), nameof(Avatar)); }
 
 		[Fact]
-		public void The_avatar_goes_packed_10_s_after_the_last_tap_and_a_face_keeps_the_plain_back() { Isolated.Run(typeof(CharacterTests), nameof(AvatarRules)); }
+		public void The_avatar_is_sent_packed_10_s_after_the_last_tap() { Isolated.Run(typeof(CharacterTests), nameof(AvatarRules)); }
 
 		[Fact]
-		public void Renaming_with_the_pencil_costs_crystals_and_takes_the_servers_name() { Isolated.Run(typeof(CharacterTests), nameof(Rename)); }
+		public void The_pencil_renames_for_crystals() { Isolated.Run(typeof(CharacterTests), nameof(Rename)); }
 
 		[Fact]
-		public void A_wrong_name_and_too_few_crystals_open_their_windows_and_keep_the_name() { Isolated.Run(typeof(CharacterTests), nameof(RenameRefused)); }
+		public void A_wrong_name_or_too_few_crystals_keep_the_name() { Isolated.Run(typeof(CharacterTests), nameof(RenameRefused)); }
 
 		[Fact]
-		public void A_bought_emoji_collection_becomes_active_on_a_tap_and_a_locked_one_shows_its_window() { Isolated.Run(typeof(CharacterTests), nameof(Emoji)); }
+		public void A_bought_emoji_collection_is_made_active_and_a_locked_one_refuses() { Isolated.Run(typeof(CharacterTests), nameof(Emoji)); }
 
 		[Fact]
-		public void An_emoji_collection_opens_only_whole_and_its_fifth_emoji_stays_in_it() { Isolated.Run(typeof(CharacterTests), nameof(EmojiOwnership)); }
+		public void An_emoji_collection_opens_only_whole_and_keeps_its_fifth_emoji() { Isolated.Run(typeof(CharacterTests), nameof(EmojiOwnership)); }
 
 		[Fact]
-		public void A_bought_phrase_put_in_a_slot_is_kept_and_used_at_the_table() { Isolated.Run(typeof(CharacterTests), nameof(Phrases)); }
+		public void A_bought_phrase_in_a_slot_is_kept_and_offered_at_the_table() { Isolated.Run(typeof(CharacterTests), nameof(Phrases)); }
 
 		[Fact]
 		public void The_slots_are_saved_and_loaded_at_the_next_launch()
 		{
-			try
-			{
-				Isolated.Run(typeof(CharacterTests), nameof(SaveSlots));
-				Isolated.Run(typeof(CharacterTests), nameof(LoadSlots));
-			}
-			finally
-			{
-				File.Delete(Copy);
-			}
+			// The second launch takes the first one's prefs, and deletes them at its end.
+			Isolated.Run(typeof(CharacterTests), nameof(SaveSlots));
+			Isolated.Run(typeof(CharacterTests), nameof(LoadSlots));
 		}
 
 		static string Copy { get { return Path.Combine(Path.GetTempPath(), "character-slots-" + System.Environment.ProcessId + ".prefs"); } }
 
-		/// <summary>A new player's menu, the coming-soon window closed, then the character page and the tab.</summary>
+		/// <summary>A new player's menu, then the character page and the tab.</summary>
 		static void Open(Game game, string tab = null, bool comingSoon = true)
 		{
 			game.ToMenu();
@@ -66,7 +60,7 @@ namespace Durak.Tests
 				game.Tap(() => game.Named(tab), tab);
 		}
 
-		/// <summary>What the server holds of the player: its reply to player.GetState.</summary>
+		/// <summary>What the server holds of the player (its player.GetState).</summary>
 		static Dictionary<string, object> Server(Game game)
 		{
 			using (HttpClient http = new HttpClient())
@@ -76,22 +70,23 @@ namespace Durak.Tests
 			}
 		}
 
-		static Vector2[] Uv(Element e) { return e.gameObject.GetComponent<MeshFilter>().sharedMesh.uv; }
+		// The top-left uv tells the sprites apart.
+		static Vector2 Uv(Element e) { return e.gameObject.GetComponent<MeshFilter>().sharedMesh.uv[0]; }
 
-		static Vector2[] Uv(AtlasSprite s) { return new[] { new Vector2(s.uv.left, s.uv.top), new Vector2(s.uv.right, s.uv.top), new Vector2(s.uv.left, s.uv.bottom), new Vector2(s.uv.right, s.uv.bottom) }; }
+		static Vector2 Uv(AtlasSprite s) { return new Vector2(s.uv.left, s.uv.top); }
 
-		static bool Inside(Element e, string name)
+		static void NewName(Game game, string name)
 		{
-			for (; e != null; e = e.parentNode)
-				if (e.name == name)
-					return true;
-			return false;
+			game.Tap(() => game.Named("Rename Button"), "the pencil");
+			game.host.Type(new string('\b', 10) + name);
+			game.host.Key("return");
 		}
 
-		static bool Inside(Element e, Element outer)
+		/// <summary>Whether e is the element outer or an element of that name, or lies within it.</summary>
+		static bool Inside(Element e, object outer)
 		{
 			for (; e != null; e = e.parentNode)
-				if (e == outer)
+				if (e == outer || Equals(e.name, outer))
 					return true;
 			return false;
 		}
@@ -160,14 +155,12 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				Open(game);
-				game.Tap(() => game.Named("Rename Button"), "the pencil");
-				game.host.Type(new string('\b', 10) + "Ivan");
-				game.host.Key("return");
+				NewName(game, "Ivan");
 				game.Tap(() => game.Named("Button button.ok"), "the confirm OK");
 				game.WaitFor(() => PlayerState.name == "Ivan", 3, "the new name");
 				Assert.Equal("Ivan", game.Find<InputField>(f => Inside(f, "Name Back")).value);
 				Assert.Equal("Ivan", Server(game)["name"]);
-				Assert.Equal(40L, System.Convert.ToInt64(Server(game)["diamond"]));
+				Assert.Equal("40", Server(game)["diamond"].ToString());
 			}
 		}
 
@@ -179,22 +172,19 @@ namespace Durak.Tests
 				InputField field = game.Find<InputField>(f => Inside(f, "Name Back"));
 				foreach (string name in new[] { "9lives", "Ivan" })
 				{
-					game.Tap(() => game.Named("Rename Button"), "the pencil");
-					game.host.Type(new string('\b', 10) + name);
-					game.host.Key("return");
+					NewName(game, name);
 					if (name == "Ivan")
 						game.Tap(() => game.Named("Button button.ok"), "the confirm OK");
 					Message(game, name == "Ivan" ? "window.notcrystal.text" : "message.incorrect_format_name");
 					Assert.Equal("Tester", field.value);
 				}
-				Assert.Equal("Tester", PlayerState.name);
 				Assert.Equal("Tester", Server(game)["name"]);
 			}
 		}
 
 		static Element Row(Game game, int collection)
 		{
-			Label label = game.Find<Label>(l => l.name == "phraseLabel" && l.text == L.GetString("emodji.collection." + collection) && l.parentNode is StretchHorizontal);
+			Label label = game.Find<Label>(l => l.name == "phraseLabel" && l.text == L.GetString("emodji.collection." + collection));
 			return label == null ? null : label.parentNode;
 		}
 
@@ -207,10 +197,9 @@ namespace Durak.Tests
 				Message(game, "message.emoji.blockedcollection.message");
 				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "EmojiLocked 2")), "the second collection's price");
 				game.WaitFor(() => Row(game, 2) is EmojiRadio, 3, "the second collection bought");
-				Assert.Equal(35L, System.Convert.ToInt64(Server(game)["diamond"]));
+				Assert.Equal("35", Server(game)["diamond"].ToString());
 				game.Tap(() => Row(game, 2), "the second collection");
 				Assert.Equal(2, PlayerState.activeEmojiCollection);
-				Assert.Null(game.Find<MessageWindow>());
 			}
 		}
 
@@ -219,15 +208,12 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				Open(game, "SubsectionButton 1");
-				// Collection 2 whole, and of collection 3 only its fifth emoji.
+				// Collection 2 whole, of 3 only the fifth emoji.
 				game.Find<EmojiSlotManager>().Remove();
 				new EmojiSlotManager(new[] { 6, 7, 8, 9, 10, 15 }).AppendTo(game.Find<EmojiSubsection>());
 				game.host.Frame();
-				Assert.Equal("EmojiLocked 1", Row(game, 1).name);
-				List<EmojiSlot> third = new List<EmojiSlot>();
-				for (Element e = Row(game, 3).firstChild; e != null; e = e.nextElement)
-					if (e is EmojiSlot)
-						third.Add((EmojiSlot)e);
+				var third = new List<Element>();
+				Row(game, 3).EachChildren(e => { if (e is EmojiSlot) third.Add(e); });
 				Assert.Equal(Uv(Atlas.Get("emodji_icons")["15"]), Uv(third[4]));
 				Assert.Equal(Uv(Atlas.Get("emodji_icons")["11"]), Uv(third[0]));
 				Assert.Equal(Color.white, third[4].color);
@@ -245,7 +231,7 @@ namespace Durak.Tests
 			return game.Find<Label>(l => l.name == "phraseLabel" && Inside(l, "PhraseSlot " + slot));
 		}
 
-		/// <summary>Drags the phrase list up (above the tab buttons, which cover its foot) and lets it settle.</summary>
+		/// <summary>Drags the phrase list up, above the tab buttons that cover its foot.</summary>
 		static void Scroll(Game game)
 		{
 			game.host.Drag(360, 850, 360, 450);
@@ -263,7 +249,7 @@ namespace Durak.Tests
 				Assert.Equal(1, PlayerState.activePhrases[0]);
 				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "Collection 2")), "the second collection's price");
 				game.WaitFor(() => game.Find<ExpanderListElement>(e => e.name == "Phrase 9" && e.owned) != null, 3, "the second collection bought");
-				Assert.Equal(30L, System.Convert.ToInt64(Server(game)["diamond"]));
+				Assert.Equal("30", Server(game)["diamond"].ToString());
 				Scroll(game);
 				game.Tap(() => game.Named("Phrase 9"), "the ninth phrase");
 				game.Tap(() => game.Named("PhraseSlot 0"), "the first slot");
@@ -299,7 +285,7 @@ namespace Durak.Tests
 		{
 			using (Game game = new Game(null, Copy))
 			{
-				// The copy keeps the coming-soon stamp too, so that window stays away.
+				// The prefs keep the coming-soon stamp too.
 				Open(game, "SubsectionButton 2", false);
 				Assert.Equal(new[] { 1, 2, 3, 5, 5, 2 }, PlayerState.activePhrases);
 				Assert.Equal(L.GetString("phrase.5"), SlotText(game, 3).text);

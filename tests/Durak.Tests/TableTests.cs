@@ -42,6 +42,41 @@ namespace Durak.Tests
 			}
 		}
 
+		[Fact]
+		public void Phrases_and_emoji_show_over_the_own_seat_and_the_opponents() { Isolated.Run(typeof(TableTests), nameof(Phrases)); }
+
+		static void Phrases()
+		{
+			using (Game game = new Game())
+			{
+				ToTable(game);
+				game.Tap(() => game.Named("PhrasesButton"), "the phrases button");
+				game.Tap(() => game.Named("phrases_2_back"), "the second phrase");
+				string text = L.GetString("phrase." + PlayerState.activePhrases[1]);
+				// Our own cloud at the bottom at once; the bot's answer with the next poll (the first comes 6 s
+				// after the table opened, then every 2 s), at the top.
+				game.WaitFor(() => Clouds(game, text).Count(e => e.v2Position.y > 640) == 1, 1, "our cloud");
+				game.WaitFor(() => Clouds(game, text).Count(e => e.v2Position.y < 640) == 1, 7, "the opponent's cloud");
+				game.Tap(() => game.Named("EmojiButton"), "the emoji button");
+				game.Tap(() => game.Named("emoji_3"), "the third emoji");
+				game.WaitFor(() => Clouds(game, null, "Emoji 3").Count(e => e.v2Position.y > 640) == 1, 1, "our emoji");
+				game.WaitFor(() => Clouds(game, null, "Emoji 3").Count(e => e.v2Position.y < 640) == 1, 3, "the opponent's emoji");
+			}
+		}
+
+		static IEnumerable<Element> Clouds(Game game, string text, string name = "PhraseRootElement")
+		{
+			List<Element> found = new List<Element>();
+			game.Find<Element>(e =>
+			{
+				if (e.name == name && (text == null || ((Label)e.firstChild.firstChild).text == text))
+					found.Add(e);
+				return false;
+			});
+			// Find looks through the current GUI and the screen's, which may be one.
+			return found.Distinct();
+		}
+
 		/// <summary>From the launch: the menu, the play button, the match, the countdown, the dealt table.</summary>
 		static GameTable ToTable(Game game)
 		{
