@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Durak.Progress;
 using Durak.UI.Windows;
-using LanteTra.Net.Request;
 using LanteTra.UI;
 using LanteTra.UI.Font;
 using UnityEngine;
@@ -60,7 +59,7 @@ namespace Durak.UI.Sections.Character
 				if (list.Count < 5)
 				{
 					int collection = k;
-					new BuyButton(collectionPrice, collection, () => Buy(collection))
+					new BuyButton(collectionPrice, collection, () => ExpanderManager.Buy("player.buyEmojiCollection", collection))
 						.Style("right:0.1sh;top:0.04sh;")
 						.AppendTo(row)
 						// Clipped by the list, so it scrolls out of sight and reach with its row.
@@ -121,31 +120,6 @@ namespace Durak.UI.Sections.Character
 				messageBox.CreateButton("button.ok", messageBox.Close, ButtonStyle.window_blue);
 			});
 			return row;
-		}
-
-		/// <summary>
-		/// The reply's owned emoji and crystals go to PlayerState, whose change rebuilds this list
-		/// (EmojiSubsection).
-		/// </summary>
-		void Buy(int collection)
-		{
-			Api.Execute("player.buyEmojiCollection", (ApiResponse res) =>
-			{
-				if (res == null)
-					return;
-				switch ((ApiErrorCodes)res.responceState)
-				{
-					case ApiErrorCodes.ok:
-						PlayerState.Apply(res.json);
-						break;
-					case ApiErrorCodes.account_NotEnoughtGold:
-						new NotCrystallWindow().AppendToRoot();
-						break;
-					default:
-						Debug.Log("player.buyEmojiCollection => " + (ApiErrorCodes)res.responceState);
-						break;
-				}
-			}, new QueryParam("id", collection));
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace Durak.UI.Sections.Character
 				if (!owned)
 				{
 					int collectionId = c + 1;
-					new BuyButton(PhraseCollection.prices[c], collectionId, () => Buy(collectionId))
+					new BuyButton(PhraseCollection.prices[c], collectionId, () => Buy("player.buyPhrase", collectionId))
 						.Style("right:0.12sh;middle:0sh;")
 						.AppendTo(header)
 						// The button is an outer element; clipped by the list, it scrolls out of
@@ -99,12 +99,12 @@ namespace Durak.UI.Sections.Character
 		}
 
 		/// <summary>
-		/// The reply's owned phrases and crystals go to PlayerState, whose change rebuilds this
-		/// list (PhrasesSubsection).
+		/// Buys a phrase or emoji collection: the reply's owned items and crystals go to
+		/// PlayerState, whose change rebuilds the list (PhrasesSubsection, EmojiSubsection).
 		/// </summary>
-		void Buy(int collectionId)
+		internal static void Buy(string command, int collectionId)
 		{
-			Api.Execute("player.buyPhrase", (ApiResponse res) =>
+			Api.Execute(command, (ApiResponse res) =>
 			{
 				if (res == null)
 					return;
@@ -117,7 +117,7 @@ namespace Durak.UI.Sections.Character
 						new NotCrystallWindow().AppendToRoot();
 						break;
 					default:
-						Debug.Log("player.buyPhrase => " + (ApiErrorCodes)res.responceState);
+						Debug.Log(command + " => " + (ApiErrorCodes)res.responceState);
 						break;
 				}
 			}, new QueryParam("id", collectionId));
