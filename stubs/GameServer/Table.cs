@@ -160,7 +160,9 @@ namespace GameServer
 					FinishTake(now);
 				else if (Seats[actor].IsBot && now - lastMove >= settings.BotDelay)
 					BotMove(actor, now);
-				else if (!Seats[actor].IsBot && now >= deadline)
+				// A second past the deadline (the limit at most), so that a client's bomb, which waits half a
+				// second for a late move, has gone off first.
+				else if (!Seats[actor].IsBot && now >= deadline + Math.Min(settings.ActionLimit, 1))
 					AutoMove(actor, now);
 				else
 					break;

@@ -27,7 +27,7 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				GameTable table = ToTable(game);
-				Assert.Equal("24", ((Label)game.Named("LABEL: deck counter")).text);
+				Assert.Equal("24", Text(game, "LABEL: deck counter"));
 				Assert.Equal(6, Hand(table).Count);
 				PlayOut(game, table);
 				game.Tap(() => game.Named("GetAfterGameBonusForWatchAdvert"), "the ad bonus");
@@ -36,14 +36,14 @@ namespace Durak.Tests
 				game.Tap(() => game.Find<BigWoodButton>(b => Inside<Table_GameEnded>(b) && b.State == AnchorButton.ButtonState.active), "the done button");
 				game.WaitFor(() => LanteTra.Environment.current is MainMenu && PlayerState.rating.ToString() == server["rating"].ToString(), 5, "the menu");
 				Assert.NotEqual(1000, PlayerState.rating);
-				Assert.Equal(server["gold"].ToString(), ((Label)game.Named("GoldLabel")).text);
-				Assert.Equal(server["energy"] + "/5", ((Label)game.Named("EnergyLabel")).text);
+				Assert.Equal(server["gold"].ToString(), Text(game, "GoldLabel"));
+				Assert.Equal(server["energy"] + "/5", Text(game, "EnergyLabel"));
 				Assert.Equal(server["rating"].ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Inside<PVP_Section>(l)).text);
 			}
 		}
 
 		[Fact]
-		public void Phrases_and_emoji_show_over_the_own_seat_and_the_opponents() { Isolated.Run(typeof(TableTests), nameof(Phrases)); }
+		public void Phrases_and_emoji_show_over_both_seats() { Isolated.Run(typeof(TableTests), nameof(Phrases)); }
 
 		static void Phrases()
 		{
@@ -53,28 +53,102 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("PhrasesButton"), "the phrases button");
 				game.Tap(() => game.Named("phrases_2_back"), "the second phrase");
 				string text = L.GetString("phrase." + PlayerState.activePhrases[1]);
-				// Our own cloud at the bottom at once; the bot's answer with the next poll (the first comes 6 s
-				// after the table opened, then every 2 s), at the top.
-				game.WaitFor(() => Clouds(game, text).Count(e => e.v2Position.y > 640) == 1, 1, "our cloud");
-				game.WaitFor(() => Clouds(game, text).Count(e => e.v2Position.y < 640) == 1, 7, "the opponent's cloud");
+				// Ours at the bottom at once; the bot's answer at the top with the next poll (6 s after the table opened, then every 2 s).
+				game.WaitFor(() => Shown(game, "PhraseRootElement", false, text) == 1, 1, "our cloud");
+				game.WaitFor(() => Shown(game, "PhraseRootElement", true, text) == 1, 7, "the opponent's cloud");
 				game.Tap(() => game.Named("EmojiButton"), "the emoji button");
 				game.Tap(() => game.Named("emoji_3"), "the third emoji");
-				game.WaitFor(() => Clouds(game, null, "Emoji 3").Count(e => e.v2Position.y > 640) == 1, 1, "our emoji");
-				game.WaitFor(() => Clouds(game, null, "Emoji 3").Count(e => e.v2Position.y < 640) == 1, 3, "the opponent's emoji");
+				game.WaitFor(() => Shown(game, "Emoji 3", false) == 1, 1, "our emoji");
+				game.WaitFor(() => Shown(game, "Emoji 3", true) == 1, 3, "the opponent's emoji");
 			}
 		}
 
-		static IEnumerable<Element> Clouds(Game game, string text, string name = "PhraseRootElement")
+		[Fact]
+		public void Repeated_events_apply_once_and_done_refills_and_swaps_roles() { Isolated.Run(typeof(TableTests), nameof(Events)); }
+
+		static void Events()
 		{
-			List<Element> found = new List<Element>();
-			game.Find<Element>(e =>
+			using (Game game = new Game())
 			{
-				if (e.name == name && (text == null || ((Label)e.firstChild.firstChild).text == text))
-					found.Add(e);
-				return false;
-			});
-			// Find looks through the current GUI and the screen's, which may be one.
-			return found.Distinct();
+				GameTable table = ToTable(game);
+				Table_Classic env = (Table_Classic)LanteTra.Environment.current;
+				// Our phrase and the bot's answer wait on the server; two polls sent together both get them.
+				game.Tap(() => game.Named("PhrasesButton"), "the phrases button");
+				game.WaitFor(() => env.tableGUI.Phrases.isOpen, 1, "the open phrases");
+				game.Tap(() => game.Named("phrases_1_back"), "the first phrase");
+				env.UpdateState();
+				env.UpdateState();
+				string text = L.GetString("phrase." + PlayerState.activePhrases[0]);
+				game.WaitFor(() => Shown(game, "PhraseRootElement", true, text) > 0, 2, "the opponent's cloud");
+				game.host.Wait(0.5f);
+				Assert.Equal(1, Shown(game, "PhraseRootElement", true, text));
+				// Seed 7 deals us the first attack: one card, the bot covers it, done.
+				Assert.Equal(AButtonStatus.Attack, table.AButton.status);
+				Play(game, table, Hand(table).OrderBy(c => c.rank).First());
+				game.WaitFor(() => Idle(table) && table.GetOnTableCards().Length == 2, 3, "the cover");
+				TapButton(game, table);
+				game.WaitFor(() => game.Find<Label>(l => l.name == "Mess Text" && l.text == "Бито") != null, 2, "the done balloon");
+				game.WaitFor(() => Idle(table) && table.GetOnTableCards().Length == 1, 5, "the bot's attack");
+				Assert.Equal(AButtonStatus.Defense, table.AButton.status);
+				Assert.Equal(L.GetString("table.defend"), Text(game, "LABEL: role hint"));
+				Assert.Equal(6, Hand(table).Count);
+				Assert.Equal("x5", Text(game, "LABEL: card counter label"));
+				Assert.Equal("22", Text(game, "LABEL: deck counter"));
+			}
+		}
+
+		[Fact]
+		public void A_wrong_card_goes_back_and_the_timer_blows_up_into_a_forced_take() { Isolated.Run(typeof(TableTests), nameof(RefusalAndTimeout)); }
+
+		static void RefusalAndTimeout()
+		{
+			using (Game game = new Game(s => s.ActionLimit = 8))
+			{
+				GameTable table = ToTable(game);
+				int trump = Trump(table);
+				Play(game, table, Hand(table).OrderBy(c => c.rank).First());
+				game.WaitFor(() => Idle(table) && table.GetOnTableCards().Length == 2, 3, "the cover");
+				Card[] onTable = table.GetOnTableCards();
+				Refused(game, table, Hand(table).First(c => !onTable.Any(o => o.rank == c.rank)));
+				TapButton(game, table);
+				game.WaitFor(() => Idle(table) && table.AButton.status == AButtonStatus.Defense && table.GetOnTableCards().Length == 1, 5, "the bot's attack");
+				Card attack = table.GetOnTableCards()[0];
+				Refused(game, table, Hand(table).First(c => !Beats(c, attack, trump)));
+				// No move: the wick lights for the last 5 s, the bomb blows up, then the server takes for us.
+				int cards = Hand(table).Count;
+				game.WaitFor(() => game.Named("Wick Fire") != null, 6, "the lit wick");
+				game.WaitFor(() => Playing("table.bomb"), 7, "the bomb");
+				game.WaitFor(() => game.Named("TimerBack") == null, 1, "the blown-up bomb");
+				game.WaitFor(() => Idle(table) && Hand(table).Count > cards, 4, "the cards taken");
+				Assert.NotNull(game.Named("TimerBack"));
+			}
+		}
+
+		/// <summary>Back into the hand where it was, with the refusal sound; the table keeps its cards.</summary>
+		static void Refused(Game game, GameTable table, Card card)
+		{
+			List<Card> hand = Hand(table);
+			int index = hand.IndexOf(card), onTable = table.GetOnTableCards().Length;
+			Play(game, table, card);
+			game.WaitFor(() => Playing("table.incorrect_card"), 1, "the refusal sound");
+			game.WaitFor(() => Idle(table), 2, "the card back in the hand");
+			Assert.Equal(index, hand.IndexOf(card));
+			Assert.Equal(onTable, table.GetOnTableCards().Length);
+		}
+
+		static bool Playing(string clip)
+		{
+			var sources = (List<AudioSource>)typeof(SoundManager).GetField("sources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return sources.Any(s => s.isPlaying && s.clip.name == clip);
+		}
+
+		/// <summary>Phrase clouds or emoji of the name in the top or bottom half, with the text if given.</summary>
+		static int Shown(Game game, string name, bool top, string text = null)
+		{
+			// Find looks through the current GUI and the screen's, which may be one: the set counts each once.
+			HashSet<Element> found = new HashSet<Element>();
+			game.Find<Element>(e => e.name == name && (e.v2Position.y < 640) == top && (text == null || ((Label)e.firstChild.firstChild).text == text) && found.Add(e) && false);
+			return found.Count;
 		}
 
 		/// <summary>From the launch: the menu, the play button, the match, the countdown, the dealt table.</summary>
@@ -86,20 +160,17 @@ namespace Durak.Tests
 			game.Tap(() => game.Find<BigWoodButton>(b => Inside<PVP_Section>(b)), "the play button");
 			game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
 			Assert.NotNull(game.Find<AvatarRect>(a => Inside<SearchGame>(a)));
-			game.WaitFor(() => ((Label)game.Named("VS")).text == "1", 8, "the countdown");
+			game.WaitFor(() => Text(game, "VS") == "1", 8, "the countdown");
 			game.WaitFor(() => LanteTra.Environment.current is Table_Classic, 3, "the table");
 			Table_Classic env = (Table_Classic)LanteTra.Environment.current;
 			game.WaitFor(() => env.currentTable != null && env.currentTable.gameInProgress && game.Named("SplashScreen") == null && Idle(env.currentTable), 10, "the deal");
 			return env.currentTable;
 		}
 
-		/// <summary>
-		/// Plays as a player who sees his hand, the table and the trump: beats with the lowest card that can or
-		/// takes, attacks with the lowest card, adds a non-trump of a rank on the table or says done.
-		/// </summary>
+		/// <summary>Beats with the lowest card that can or takes; attacks with the lowest, adds a non-trump of a rank on the table or says done.</summary>
 		static void PlayOut(Game game, GameTable table)
 		{
-			int trump = Trump(game);
+			int trump = Trump(table);
 			for (int moves = 0; ; moves++)
 			{
 				Assert.True(moves < 200, "The game did not end");
@@ -152,10 +223,7 @@ namespace Durak.Tests
 			return new Vector2(s.x, Screen.height - s.y);
 		}
 
-		/// <summary>
-		/// Drags a hand card from the upper part of what shows of it (the card before it lies on top, to its
-		/// right) onto the uncovered table card, or to the next free place when there is none.
-		/// </summary>
+		/// <summary>Drags a hand card by what shows of it (the card before lies on top, to its right) onto the open table card or the next place.</summary>
 		static void Play(Game game, GameTable table, Card card)
 		{
 			List<Card> hand = Hand(table);
@@ -174,24 +242,23 @@ namespace Durak.Tests
 			game.host.Tap(p.x, p.y);
 		}
 
-		/// <summary>The trump suit, as the card under the deck shows it: from the server's gameStarted event.</summary>
-		static int Trump(Game game)
+		/// <summary>The trump suit, as the card under the deck shows it.</summary>
+		static int Trump(GameTable table)
 		{
-			foreach (Dictionary<string, object> e in (List<object>)Ask(game, "table.Synch", "&lastEvent=0")["events"])
-				if (e["type"].ToString() == "3")
-					return int.Parse(e["trumb"].ToString()) / 20;
-			return -1;
+			return (int)((Card)typeof(GameTable).GetField("trumb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table)).suit;
 		}
 
 		/// <summary>What the server answers the player to a command.</summary>
-		static Dictionary<string, object> Ask(Game game, string cmd, string query = "")
+		static Dictionary<string, object> Ask(Game game, string cmd)
 		{
 			using (HttpClient http = new HttpClient())
 			{
-				string reply = http.GetStringAsync("http://127.0.0.1:" + game.server.Port + "/?cmd=" + cmd + "&client=" + PlayerState.userID + query).Result;
+				string reply = http.GetStringAsync("http://127.0.0.1:" + game.server.Port + "/?cmd=" + cmd + "&client=" + PlayerState.userID).Result;
 				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
 			}
 		}
+
+		static string Text(Game game, string name) { return ((Label)game.Named(name)).text; }
 
 		static bool Inside<T>(Element e)
 		{
