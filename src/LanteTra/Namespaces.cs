@@ -3,7 +3,6 @@
 // Durak files import holds an internal marker class.
 namespace LanteTra.Graphic { }
 namespace LanteTra.Resource { }
-namespace LanteTra.Tools { }
 namespace LanteTra.Coroutines { static class Imported { } }
 namespace LanteTra.Serialize { static class Imported { } }
 namespace LanteTra.UI.Animator { static class Imported { } }

@@ -6,7 +6,7 @@ namespace Ads
 {
 	public static class AdNetwork
 	{
-		public static bool initialized { get; private set; }
+		static bool initialized;
 
 		public static void Initialize()
 		{

@@ -23,7 +23,6 @@ namespace Player
 		public readonly List<Exception> exceptions = new List<Exception>();
 		/// <summary>When set, each frame also takes 1/40 s of wall time (for server-side timers).</summary>
 		public bool realTime;
-		public readonly GameObject gameObject;
 		readonly int height;
 
 		public Host(int width, int height, float dpi, string resourcesFolder, string prefsFile, string apiServer)
@@ -38,7 +37,7 @@ namespace Player
 				Console.Error.WriteLine("Exception in frame " + UnityEngine.Time.frameCount + ": " + e);
 			};
 			LanteTra.Application.execitionArgumants["apiServer"] = apiServer;
-			gameObject = new GameObject("Game");
+			GameObject gameObject = new GameObject("Game");
 			gameObject.AddComponent<LanteTra.Application>();
 			gameObject.AddComponent<Durak.GameStart>();
 		}
@@ -76,9 +75,9 @@ namespace Player
 		/// <summary>A finger down and up at one point: Began, Ended, then a frame with no touch.</summary>
 		public void Tap(float x, float y)
 		{
-			Engine.AddTouch(0, ToUnity(x, y), TouchPhase.Began, Vector2.zero);
+			Engine.AddTouch(0, ToUnity(x, y), TouchPhase.Began);
 			Frame();
-			Engine.AddTouch(0, ToUnity(x, y), TouchPhase.Ended, Vector2.zero);
+			Engine.AddTouch(0, ToUnity(x, y), TouchPhase.Ended);
 			Frame();
 			Frame();
 		}
@@ -93,13 +92,9 @@ namespace Player
 			for (int s = 0; s <= steps + 2; s++)
 			{
 				TouchPhase phase = s == 0 ? TouchPhase.Began : s <= steps ? TouchPhase.Moved : s == steps + 1 ? TouchPhase.Stationary : TouchPhase.Ended;
-				float k = Mathf.Min(s, steps) / (float)steps, kPrev = Mathf.Max(0, Mathf.Min(s, steps) - 1) / (float)steps;
+				float k = Mathf.Min(s, steps) / (float)steps;
 				for (int f = 0; f < fingers; f++)
-				{
-					Vector2 p = ToUnity(x1 + (x2 - x1) * k + f * 60f, y1 + (y2 - y1) * k);
-					Vector2 prev = ToUnity(x1 + (x2 - x1) * kPrev + f * 60f, y1 + (y2 - y1) * kPrev);
-					Engine.AddTouch(f, p, phase, phase == TouchPhase.Moved ? p - prev : Vector2.zero);
-				}
+					Engine.AddTouch(f, ToUnity(x1 + (x2 - x1) * k + f * 60f, y1 + (y2 - y1) * k), phase);
 				Frame();
 			}
 			Frame();
@@ -111,7 +106,6 @@ namespace Player
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 			Engine.KeyDown(key);
 			Frame();
-			Engine.KeyUp(key);
 			Frame();
 		}
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using Durak.Environments;
 using Durak.Progress;
 using Durak.UI;
@@ -50,24 +49,11 @@ namespace Durak.Tests
 		/// <summary>A new player's menu, then the character page and the tab.</summary>
 		static void Open(Game game, string tab = null, bool comingSoon = true)
 		{
-			game.ToMenu();
-			if (comingSoon)
-				game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
-			game.WaitFor(() => game.Find<Window>() == null, 2, "the coming-soon window to close");
+			game.Menu(comingSoon);
 			game.Tap(() => game.Named("buttonIconHolder 1"), "the character button");
 			game.WaitFor(() => MainMenu.current.mainMenuGUI.MainMenuSlider.curentPageIndex == 1, 3, "the character page");
 			if (tab != null)
 				game.Tap(() => game.Named(tab), tab);
-		}
-
-		/// <summary>What the server holds of the player (its player.GetState).</summary>
-		static Dictionary<string, object> Server(Game game)
-		{
-			using (HttpClient http = new HttpClient())
-			{
-				string reply = http.GetStringAsync("http://127.0.0.1:" + game.server.Port + "/?cmd=player.GetState&client=" + PlayerState.userID).Result;
-				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
-			}
 		}
 
 		// The top-left uv tells the sprites apart.
@@ -117,9 +103,9 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("SectionButtonBack 2"), "the hair section");
 				game.Tap(() => game.Named("hair_male_3"), "the third hair");
 				Assert.Equal(new[] { 1, 1, 1, 0, 3, 2, 0 }, PlayerState.avatar);
-				Assert.NotEqual(PlayerState.getAvatarUlong(PlayerState.avatar).ToString(), Server(game)["avatar"]);
+				Assert.NotEqual(PlayerState.getAvatarUlong(PlayerState.avatar).ToString(), game.State()["avatar"]);
 				game.Tap(() => game.Named("buttonIconHolder 2"), "the play button");
-				game.WaitFor(() => PlayerState.getAvatarUlong(PlayerState.avatar).ToString() == (string)Server(game)["avatar"], 3, "the server to take the avatar");
+				game.WaitFor(() => PlayerState.getAvatarUlong(PlayerState.avatar).ToString() == (string)game.State()["avatar"], 3, "the server to take the avatar");
 			}
 		}
 
@@ -142,10 +128,10 @@ namespace Durak.Tests
 				string packed = PlayerState.getAvatarUlong(PlayerState.avatar).ToString();
 				game.host.realTime = false;
 				game.host.Wait(9.5f);
-				Assert.NotEqual(packed, Server(game)["avatar"]);
+				Assert.NotEqual(packed, game.State()["avatar"]);
 				game.host.Wait(1f);
 				// The server unpacks it, checks each item is owned and packs it again.
-				Assert.Equal(packed, Server(game)["avatar"]);
+				Assert.Equal(packed, game.State()["avatar"]);
 				Assert.Equal(new[] { 1, 1, 3, 2, 1, 0, 2 }, PlayerState.getAvatarArray(ulong.Parse(packed)));
 			}
 		}
@@ -159,8 +145,8 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("Button button.ok"), "the confirm OK");
 				game.WaitFor(() => PlayerState.name == "Ivan", 3, "the new name");
 				Assert.Equal("Ivan", game.Find<InputField>(f => Inside(f, "Name Back")).value);
-				Assert.Equal("Ivan", Server(game)["name"]);
-				Assert.Equal("40", Server(game)["diamond"].ToString());
+				Assert.Equal("Ivan", game.State()["name"]);
+				Assert.Equal("40", game.State()["diamond"].ToString());
 			}
 		}
 
@@ -178,7 +164,7 @@ namespace Durak.Tests
 					Message(game, name == "Ivan" ? "window.notcrystal.text" : "message.incorrect_format_name");
 					Assert.Equal("Tester", field.value);
 				}
-				Assert.Equal("Tester", Server(game)["name"]);
+				Assert.Equal("Tester", game.State()["name"]);
 			}
 		}
 
@@ -197,7 +183,7 @@ namespace Durak.Tests
 				Message(game, "message.emoji.blockedcollection.message");
 				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "EmojiLocked 2")), "the second collection's price");
 				game.WaitFor(() => Row(game, 2) is EmojiRadio, 3, "the second collection bought");
-				Assert.Equal("35", Server(game)["diamond"].ToString());
+				Assert.Equal("35", game.State()["diamond"].ToString());
 				game.Tap(() => Row(game, 2), "the second collection");
 				Assert.Equal(2, PlayerState.activeEmojiCollection);
 			}
@@ -249,7 +235,7 @@ namespace Durak.Tests
 				Assert.Equal(1, PlayerState.activePhrases[0]);
 				game.Tap(() => game.Find<Element>(b => b.name == "BuyButton" && Inside(b, "Collection 2")), "the second collection's price");
 				game.WaitFor(() => game.Find<ExpanderListElement>(e => e.name == "Phrase 9" && e.owned) != null, 3, "the second collection bought");
-				Assert.Equal("30", Server(game)["diamond"].ToString());
+				Assert.Equal("30", game.State()["diamond"].ToString());
 				Scroll(game);
 				game.Tap(() => game.Named("Phrase 9"), "the ninth phrase");
 				game.Tap(() => game.Named("PhraseSlot 0"), "the first slot");
@@ -258,7 +244,7 @@ namespace Durak.Tests
 				Assert.Equal(L.GetString("phrase.9"), SlotText(game, 0).text);
 				game.Tap(() => game.Named("buttonIconHolder 2"), "the play page");
 				game.WaitFor(() => MainMenu.current.mainMenuGUI.MainMenuSlider.curentPageIndex == 2, 3, "the play page");
-				game.Tap(() => game.Find<BigWoodButton>(b => Inside(b, "PVP Section")), "the play button");
+				game.Play();
 				game.WaitFor(() => game.Named("Timer") != null && game.Named("SplashScreen") == null, 20, "the table");
 				game.Tap(() => game.Named("PhrasesButton"), "the table's phrases button");
 				game.WaitFor(() => game.Find<Label>(l => Inside(l, "phrases_1_back")) != null, 2, "the phrase panel");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using LanteTra;
 using LanteTra.DataProcess;
 using LanteTra.UI;
@@ -31,7 +30,7 @@ namespace Durak.Tests
 
 			public Bare(params string[] files)
 			{
-				string folder = Folder();
+				string folder = Game.Resources();
 				Directory.CreateDirectory(Path.Combine(temp, "font/common"));
 				if (files.Length > 0)
 				{
@@ -56,11 +55,6 @@ namespace Durak.Tests
 				GUI = new LanteTra.UI.GUI(this);
 				PushEnvironment(this);
 				Frames();
-			}
-
-			static string Folder([CallerFilePath] string file = null)
-			{
-				return Path.Combine(Path.GetDirectoryName(file), "../../src/Assets/Resources");
 			}
 
 			public void Frames(int count = 1)
@@ -92,7 +86,7 @@ namespace Durak.Tests
 
 			public void Touch(TouchPhase phase, float x, float y)
 			{
-				Engine.AddTouch(0, new Vector2(x, 1280 - y), phase, Vector2.zero);
+				Engine.AddTouch(0, new Vector2(x, 1280 - y), phase);
 				Frames();
 			}
 

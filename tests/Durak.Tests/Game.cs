@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using LanteTra.UI;
 using Xunit;
@@ -30,7 +33,8 @@ namespace Durak.Tests
 			host.Frame();
 		}
 
-		static string Resources([CallerFilePath] string file = null)
+		/// <summary>The game's resources folder.</summary>
+		internal static string Resources([CallerFilePath] string file = null)
 		{
 			return Path.Combine(Path.GetDirectoryName(file), "../../src/Assets/Resources");
 		}
@@ -79,6 +83,35 @@ namespace Durak.Tests
 
 		public Label Text(string text) { return Find<Label>(l => l.text == text); }
 
+		/// <summary>The text of the label of the name.</summary>
+		public string TextOf(string name) { return ((Label)Named(name)).text; }
+
+		/// <summary>Whether e is a T or lies within one.</summary>
+		public static bool Inside<T>(Element e)
+		{
+			for (; e != null; e = e.parentNode)
+				if (e is T)
+					return true;
+			return false;
+		}
+
+		/// <summary>Whether a sound of the clip is playing.</summary>
+		public static bool Playing(string clip)
+		{
+			var sources = (List<UnityEngine.AudioSource>)typeof(SoundManager).GetField("sources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return sources.Exists(s => s.isPlaying && s.clip.name == clip);
+		}
+
+		/// <summary>What the server holds of the player (its player.GetState).</summary>
+		public Dictionary<string, object> State()
+		{
+			using (HttpClient http = new HttpClient())
+			{
+				string reply = http.GetStringAsync("http://127.0.0.1:" + server.Port + "/?cmd=player.GetState&client=" + Durak.Progress.PlayerState.userID).Result;
+				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
+			}
+		}
+
 		/// <summary>Waits for the element, then taps the middle of it.</summary>
 		public void Tap(Func<Element> element, string what)
 		{
@@ -95,6 +128,21 @@ namespace Durak.Tests
 			Tap(() => Named("Male Avatar Back"), "the male avatar");
 			Tap(() => Named("button"), "the accept button");
 			WaitFor(() => Named("EnterNameWindow") == null && Find<Durak.UI.MainMenuPageSwitcher>() != null, 10, "the main menu");
+		}
+
+		/// <summary>ToMenu, then no window open: the coming-soon window, unless the prefs keep it away, closed by its OK.</summary>
+		public void Menu(bool comingSoon = true)
+		{
+			ToMenu();
+			if (comingSoon)
+				Tap(() => Named("Button button.ok"), "the coming-soon OK");
+			WaitFor(() => Find<Durak.UI.Windows.Window>() == null, 2, "the coming-soon window to close");
+		}
+
+		/// <summary>The play page's play button; the lobby's first reply is in when it returns.</summary>
+		public void Play()
+		{
+			Tap(() => Find<Durak.UI.BigWoodButton>(b => Inside<Durak.UI.Sections.PVP.PVP_Section>(b)), "the play button");
 		}
 
 		public void Dispose()

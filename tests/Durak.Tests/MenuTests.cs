@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Durak.Environments;
 using Durak.Progress;
 using Durak.UI;
@@ -104,9 +102,7 @@ namespace Durak.Tests
 		/// <summary>The menu of a new player, with the coming-soon window closed.</summary>
 		static MainMenuGUI Menu(Game game)
 		{
-			game.ToMenu();
-			game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
-			game.WaitFor(() => game.Find<Window>() == null, 2, "the coming-soon window to close");
+			game.Menu();
 			return MainMenu.current.mainMenuGUI;
 		}
 
@@ -126,13 +122,13 @@ namespace Durak.Tests
 				// Each page shifts the background by a quarter of the width it exceeds the screen by.
 				float shift = (1f - 720f / 1280f) / 4f;
 				game.Tap(() => game.Named("buttonIconHolder 0"), "the shop button");
-				Assert.True(Playing("menu_slide"));
+				Assert.True(Game.Playing("menu_slide"));
 				WaitPage(game, gui, 0);
 				Assert.NotNull(game.Find<Durak.UI.Sections.Shop.Shop_Section>());
 				Assert.Equal(0f, background.left.value, 3);
 				game.host.Drag(500, 600, 250, 600);
 				WaitPage(game, gui, 1);
-				Assert.True(Playing("menu_slide"));
+				Assert.True(Game.Playing("menu_slide"));
 				// The character page opens its first tab when first activated.
 				Assert.NotNull(game.Find<Durak.UI.Sections.Character.AvatarSubsection>());
 				game.host.Wait(0.5f);
@@ -141,12 +137,6 @@ namespace Durak.Tests
 				WaitPage(game, gui, 4);
 				Assert.NotNull(game.Find<Durak.UI.Sections.ChestSection>());
 			}
-		}
-
-		static bool Playing(string clip)
-		{
-			var sources = (List<UnityEngine.AudioSource>)typeof(SoundManager).GetField("sources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			return sources.Exists(s => s.isPlaying && s.clip.name == clip);
 		}
 
 		static void SwipeThreshold()
@@ -185,7 +175,7 @@ namespace Durak.Tests
 				Assert.NotNull(game.Find<MainMenuPageSwitcher>());
 				game.host.Key("escape");
 				game.WaitFor(() => game.Find<MessageWindow>() != null, 2, "the quit window");
-				Assert.Equal(L.GetString("message.text3"), ((Label)game.Named("message_text")).text);
+				Assert.Equal(L.GetString("message.text3"), game.TextOf("message_text"));
 				game.Tap(() => game.Named("Button button.ok"), "the quit window's OK");
 				Assert.True(game.host.quit);
 			}
@@ -207,29 +197,15 @@ namespace Durak.Tests
 			}
 		}
 
-		static bool Inside<T>(Element e) where T : Element
-		{
-			for (; e != null; e = e.parentNode)
-				if (e is T)
-					return true;
-			return false;
-		}
-
-		/// <summary>The play button; the lobby's first reply is in when it returns.</summary>
-		static void Play(Game game)
-		{
-			game.Tap(() => game.Find<BigWoodButton>(b => Inside<PVP_Section>(b)), "the play button");
-		}
-
 		static void CancelSearch()
 		{
 			using (Game game = new Game())
 			{
 				Menu(game);
-				Play(game);
+				game.Play();
 				Assert.NotNull(game.Find<SearchGame>());
 				Assert.Equal(LobbyStatus.Classic1vs1, MainMenu.current.lobby.Status);
-				game.Tap(() => game.Find<BigWoodButton>(b => Inside<SearchGame>(b) && b.State == AnchorButton.ButtonState.active), "the active cancel button");
+				game.Tap(() => game.Find<BigWoodButton>(b => Game.Inside<SearchGame>(b) && b.State == AnchorButton.ButtonState.active), "the active cancel button");
 				game.WaitFor(() => game.Find<SearchGame>() == null, 3, "the search window to close");
 				Assert.Equal(LobbyStatus.None, MainMenu.current.lobby.Status);
 			}
@@ -240,7 +216,7 @@ namespace Durak.Tests
 			using (Game game = new Game(s => s.StartGold = 99))
 			{
 				Menu(game);
-				Play(game);
+				game.Play();
 				game.WaitFor(() => game.Find<NotGoldWindow>() != null && game.Find<SearchGame>() == null, 3, "the not-enough-gold window");
 				Assert.Equal(LobbyStatus.None, MainMenu.current.lobby.Status);
 			}
@@ -251,7 +227,7 @@ namespace Durak.Tests
 			using (Game game = new Game(s => s.StartEnergy = 0))
 			{
 				Menu(game);
-				Play(game);
+				game.Play();
 				game.WaitFor(() => game.Find<EnergyWindow>() != null && game.Find<SearchGame>() == null, 3, "the energy window");
 			}
 		}
@@ -261,7 +237,7 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				Menu(game);
-				Play(game);
+				game.Play();
 				game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
 				Assert.Equal(LobbyStatus.InGame, MainMenu.current.lobby.Status);
 			}
@@ -274,7 +250,7 @@ namespace Durak.Tests
 				MainMenuGUI gui = Menu(game);
 				game.Tap(() => game.Named("buttonIconHolder 3"), "the stakes button");
 				WaitPage(game, gui, 3);
-				Assert.Equal(PlayerState.playerScore.ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Inside<PVP_Stakes>(l)).text);
+				Assert.Equal(PlayerState.playerScore.ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Game.Inside<PVP_Stakes>(l)).text);
 				game.Tap(() => game.Find<InfoWoodButton>(), "the info button");
 				game.WaitFor(() => game.Find<PVP_StakeInfo>() != null, 2, "the stakes info");
 				Assert.NotNull(game.Text(L.GetString("pvp.last_winner_title")));
@@ -294,14 +270,14 @@ namespace Durak.Tests
 			using (Game game = new Game(s => { s.ActionLimit = 0; s.JackpotOdds = 1; }))
 			{
 				Menu(game);
-				Play(game);
-				game.WaitFor(() => game.Find<Label>(l => l.name == "title" && Inside<InfoWindow>(l)) != null, 25, "the jackpot window");
-				Assert.Equal(L.GetString("pvp.jackpot"), game.Find<Label>(l => l.name == "title" && Inside<InfoWindow>(l)).text);
+				game.Play();
+				game.WaitFor(() => game.Find<Label>(l => l.name == "title" && Game.Inside<InfoWindow>(l)) != null, 25, "the jackpot window");
+				Assert.Equal(L.GetString("pvp.jackpot"), game.Find<Label>(l => l.name == "title" && Game.Inside<InfoWindow>(l)).text);
 				// One game's share of the bet of 100.
-				Assert.Equal(L.GetFormatetString("pvp.jackpot_win2", 10), ((Label)game.Named("win_label2")).text);
-				Assert.Equal(L.GetFormatetString("pvp.jackpot_win3", PlayerState.playerScore), ((Label)game.Named("win_label3")).text);
+				Assert.Equal(L.GetFormatetString("pvp.jackpot_win2", 10), game.TextOf("win_label2"));
+				Assert.Equal(L.GetFormatetString("pvp.jackpot_win3", PlayerState.playerScore), game.TextOf("win_label3"));
 				game.host.Wait(0.5f);
-				game.Tap(() => game.Find<Durak.UI.Windows.Button>(b => Inside<InfoWindow>(b)), "the jackpot window's OK");
+				game.Tap(() => game.Find<Durak.UI.Windows.Button>(b => Game.Inside<InfoWindow>(b)), "the jackpot window's OK");
 				game.WaitFor(() => game.Find<InfoWindow>() == null, 2, "the jackpot window to close");
 			}
 		}

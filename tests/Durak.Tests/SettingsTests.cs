@@ -41,15 +41,6 @@ namespace Durak.Tests
 		[Fact]
 		public void The_console_keeps_the_eleven_newest_and_each_row_opens_its_own() { Isolated.Run(typeof(SettingsTests), nameof(ConsoleRows)); }
 
-		internal static void Menu(Game game)
-		{
-			game.ToMenu();
-			game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
-			game.WaitFor(() => game.Find<Window>() == null, 2, "the coming-soon window to close");
-		}
-
-		static string Text(Game game, string name) { return ((Label)game.Named(name)).text; }
-
 		static void OpenSettings(Game game)
 		{
 			game.Tap(() => game.Find<SettingWoodButton>(), "the settings button");
@@ -62,7 +53,7 @@ namespace Durak.Tests
 		{
 			using (Game game = new Game())
 			{
-				Menu(game);
+				game.Menu();
 				OpenSettings(game);
 				Slider music = game.Find<Slider>(), effects = game.Find<Slider>(s => s != music);
 				float y = music.v2Position.y + music.v2Size.y / 2, mid = effects.v2Position.x + effects.v2Size.x / 2;
@@ -73,15 +64,15 @@ namespace Durak.Tests
 				game.host.Drag(mid + 100, y, mid, y);
 				Assert.Equal(0.5f, Config.audio.effects, 2);
 				Assert.Equal(Config.audio.effects, SoundManager.interfaceVolume);
-				Assert.Equal(PlayerState.userID, Text(game, "ID_label"));
+				Assert.Equal(PlayerState.userID, game.TextOf("ID_label"));
 
 				Assert.Equal("en", L.prefix);
 				game.Tap(() => game.Find<LeftSimpleButton>(), "the left language arrow");
 				Assert.Equal("ru", L.prefix);
 				Assert.Equal("ru", PlayerPrefs.GetString("language"));
 				Assert.NotNull(game.Text(L.GetString("settings.title")));
-				Assert.Equal(L.GetString("bottommenu.pvp"), Text(game, "sectionTitleLabel"));
-				Assert.Equal(L.GetString("settings.language"), Text(game, "buttonLangLabel"));
+				Assert.Equal(L.GetString("bottommenu.pvp"), game.TextOf("sectionTitleLabel"));
+				Assert.Equal(L.GetString("settings.language"), game.TextOf("buttonLangLabel"));
 				Assert.Null(game.Find<Label>(l => l.text.Contains("#UNDEF#")));
 				game.host.Close();
 				File.Copy(game.prefs, Kept, true);
@@ -95,7 +86,7 @@ namespace Durak.Tests
 				// The kept stamp keeps the coming-soon window away.
 				game.ToMenu();
 				Assert.Equal("ru", L.prefix);
-				Assert.Equal(L.GetString("bottommenu.pvp"), Text(game, "sectionTitleLabel"));
+				Assert.Equal(L.GetString("bottommenu.pvp"), game.TextOf("sectionTitleLabel"));
 				Assert.Equal(0f, Config.audio.music);
 				Assert.Equal(0.5f, Config.audio.effects, 2);
 			}
@@ -105,7 +96,7 @@ namespace Durak.Tests
 		{
 			using (Game game = new Game())
 			{
-				Menu(game);
+				game.Menu();
 				OpenSettings(game);
 				game.Tap(() => game.Find<RightSimpleButton>(), "the right arrow at the last language");
 				Assert.Equal("en", L.prefix);
@@ -129,7 +120,7 @@ namespace Durak.Tests
 
 		static void OpenEnergy(Game game)
 		{
-			Menu(game);
+			game.Menu();
 			game.Tap(() => game.Named("Energy"), "the energy in the top bar");
 			game.WaitFor(() => game.Find<EnergyWindow>() != null, 2, "the energy window");
 		}
@@ -139,8 +130,8 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				OpenEnergy(game);
-				Assert.Equal("5/5", Text(game, "energyLabel"));
-				Assert.Equal(L.GetString("energy.max.title"), Text(game, "timerLabel"));
+				Assert.Equal("5/5", game.TextOf("energyLabel"));
+				Assert.Equal(L.GetString("energy.max.title"), game.TextOf("timerLabel"));
 				game.Tap(() => game.Named("movie_button"), "the store's unlimited energy");
 				game.host.Wait(0.3f);
 				Assert.False(PlayerState.energyUnlimit);
@@ -149,9 +140,9 @@ namespace Durak.Tests
 				game.Tap(() => game.Named("buy_unlimit_button"), "unlimited energy for crystals");
 				game.WaitFor(() => PlayerState.energyUnlimit, 3, "unlimited energy");
 				game.host.Frame();
-				Assert.Equal(L.GetString("energy.temination.title"), Text(game, "timerLabel"));
-				Assert.Matches("^(24:00:00|23:59:5[0-9])$", Text(game, "TIMER"));
-				Assert.Equal("30", Text(game, "CrystalsLabel"));
+				Assert.Equal(L.GetString("energy.temination.title"), game.TextOf("timerLabel"));
+				Assert.Matches("^(24:00:00|23:59:5[0-9])$", game.TextOf("TIMER"));
+				Assert.Equal("30", game.TextOf("CrystalsLabel"));
 				Assert.NotNull(game.Find<TexturedRect>(e => e.name == "unlimitIcon" && e.parentNode.name == "Energy" && e.parentNode.parentNode is TopBar));
 				game.Tap(() => game.Named("win_close_button"), "the close button");
 				game.WaitFor(() => game.Find<EnergyWindow>() == null, 2, "the energy window to close");
@@ -164,10 +155,10 @@ namespace Durak.Tests
 			{
 				OpenEnergy(game);
 				Assert.Equal(L.GetString("energy.title2"), game.Find<Label>(l => l.name == "windowTitle" && l.parentNode.name == "window").text);
-				Assert.Equal(L.GetString("energy.no_enerty"), Text(game, "timerLabel"));
-				Assert.Equal(L.GetString("energy.nolimit.mess1"), Text(game, "noLimitMess"));
+				Assert.Equal(L.GetString("energy.no_enerty"), game.TextOf("timerLabel"));
+				Assert.Equal(L.GetString("energy.nolimit.mess1"), game.TextOf("noLimitMess"));
 				Assert.Equal(0f, game.Named("energyGreenBackRect").v2Size.x);
-				Assert.Matches("^(10:00|09:5[0-9])$", Text(game, "TIMER"));
+				Assert.Matches("^(10:00|09:5[0-9])$", game.TextOf("TIMER"));
 				game.Tap(() => game.Named("buy_unlimit_button"), "unlimited energy with no crystals");
 				game.WaitFor(() => game.Find<NotCrystallWindow>() != null, 3, "the not-enough-crystals window");
 				Assert.Null(game.Find<EnergyWindow>());
@@ -179,8 +170,8 @@ namespace Durak.Tests
 			using (Game game = new Game(s => s.StartEnergy = 2))
 			{
 				OpenEnergy(game);
-				Assert.Equal("2/5", Text(game, "energyLabel"));
-				Assert.Equal(L.GetString("energy.wait.title"), Text(game, "timerLabel"));
+				Assert.Equal("2/5", game.TextOf("energyLabel"));
+				Assert.Equal(L.GetString("energy.wait.title"), game.TextOf("timerLabel"));
 				// 7% and 93% of the share, cut to a whole percent: 7 + 37.
 				Assert.Equal(0.44f * game.Named("energyBack").v2Size.x, game.Named("energyGreenBackRect").v2Size.x, 0);
 			}

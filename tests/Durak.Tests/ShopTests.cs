@@ -30,7 +30,7 @@ namespace Durak.Tests
 
 		static void Page(Game game, int page)
 		{
-			SettingsTests.Menu(game);
+			game.Menu();
 			game.Tap(() => game.Named("buttonIconHolder " + page), "the page button " + page);
 			game.WaitFor(() => MainMenu.current.mainMenuGUI.MainMenuSlider.curentPageIndex == page, 3, "page " + page);
 			game.host.Wait(0.6f);
@@ -77,10 +77,10 @@ namespace Durak.Tests
 				game.Tap(() => opening, "the second prize");
 				Assert.Empty(All<ChestRewardsOpening>(opening));
 				Assert.NotNull(game.Named("titleReward"));
-				Assert.Equal(L.GetString("reward.prize"), ((Label)game.Named("rewardInfo")).text);
+				Assert.Equal(L.GetString("reward.prize"), game.TextOf("rewardInfo"));
 				game.host.Wait(0.6f);
 				Assert.Equal(2, Prizes(opening).Count);
-				Assert.Equal(PlayerState.gold.ToString(), ((Label)game.Named("GoldLabel")).text);
+				Assert.Equal(PlayerState.gold.ToString(), game.TextOf("GoldLabel"));
 				Assert.NotEqual(1000, PlayerState.gold);
 				game.Tap(() => opening, "the prizes");
 				game.WaitFor(() => game.Find<ChestOpening>() == null, 2, "the opening to close");
@@ -153,7 +153,7 @@ namespace Durak.Tests
 				// Refused: not confirmed, so still pending in the store, and nothing credited.
 				Assert.True(StoreProduct("durak.clystal.pack3").hasReceipt);
 				Assert.Equal(50, PlayerState.diamond);
-				Assert.Equal("50", ((Label)game.Named("CrystalsLabel")).text);
+				Assert.Equal("50", game.TextOf("CrystalsLabel"));
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using Durak.Environments;
 using Durak.Progress;
@@ -27,18 +26,18 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				GameTable table = ToTable(game);
-				Assert.Equal("24", Text(game, "LABEL: deck counter"));
+				Assert.Equal("24", game.TextOf("LABEL: deck counter"));
 				Assert.Equal(6, Hand(table).Count);
 				PlayOut(game, table);
 				game.Tap(() => game.Named("GetAfterGameBonusForWatchAdvert"), "the ad bonus");
-				Dictionary<string, object> server = Ask(game, "player.GetState");
+				Dictionary<string, object> server = game.State();
 				game.WaitFor(() => PlayerState.gold.ToString() == server["gold"].ToString(), 3, "the ad bonus gold");
-				game.Tap(() => game.Find<BigWoodButton>(b => Inside<Table_GameEnded>(b) && b.State == AnchorButton.ButtonState.active), "the done button");
+				game.Tap(() => game.Find<BigWoodButton>(b => Game.Inside<Table_GameEnded>(b) && b.State == AnchorButton.ButtonState.active), "the done button");
 				game.WaitFor(() => LanteTra.Environment.current is MainMenu && PlayerState.rating.ToString() == server["rating"].ToString(), 5, "the menu");
 				Assert.NotEqual(1000, PlayerState.rating);
-				Assert.Equal(server["gold"].ToString(), Text(game, "GoldLabel"));
-				Assert.Equal(server["energy"] + "/5", Text(game, "EnergyLabel"));
-				Assert.Equal(server["rating"].ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Inside<PVP_Section>(l)).text);
+				Assert.Equal(server["gold"].ToString(), game.TextOf("GoldLabel"));
+				Assert.Equal(server["energy"] + "/5", game.TextOf("EnergyLabel"));
+				Assert.Equal(server["rating"].ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Game.Inside<PVP_Section>(l)).text);
 			}
 		}
 
@@ -90,10 +89,10 @@ namespace Durak.Tests
 				game.WaitFor(() => game.Find<Label>(l => l.name == "Mess Text" && l.text == "Бито") != null, 2, "the done balloon");
 				game.WaitFor(() => Idle(table) && table.GetOnTableCards().Length == 1, 5, "the bot's attack");
 				Assert.Equal(AButtonStatus.Defense, table.AButton.status);
-				Assert.Equal(L.GetString("table.defend"), Text(game, "LABEL: role hint"));
+				Assert.Equal(L.GetString("table.defend"), game.TextOf("LABEL: role hint"));
 				Assert.Equal(6, Hand(table).Count);
-				Assert.Equal("x5", Text(game, "LABEL: card counter label"));
-				Assert.Equal("22", Text(game, "LABEL: deck counter"));
+				Assert.Equal("x5", game.TextOf("LABEL: card counter label"));
+				Assert.Equal("22", game.TextOf("LABEL: deck counter"));
 			}
 		}
 
@@ -117,7 +116,7 @@ namespace Durak.Tests
 				// No move: the wick lights for the last 5 s, the bomb blows up, then the server takes for us.
 				int cards = Hand(table).Count;
 				game.WaitFor(() => game.Named("Wick Fire") != null, 6, "the lit wick");
-				game.WaitFor(() => Playing("table.bomb"), 7, "the bomb");
+				game.WaitFor(() => Game.Playing("table.bomb"), 7, "the bomb");
 				game.WaitFor(() => game.Named("TimerBack") == null, 1, "the blown-up bomb");
 				game.WaitFor(() => Idle(table) && Hand(table).Count > cards, 4, "the cards taken");
 				Assert.NotNull(game.Named("TimerBack"));
@@ -130,16 +129,10 @@ namespace Durak.Tests
 			List<Card> hand = Hand(table);
 			int index = hand.IndexOf(card), onTable = table.GetOnTableCards().Length;
 			Play(game, table, card);
-			game.WaitFor(() => Playing("table.incorrect_card"), 1, "the refusal sound");
+			game.WaitFor(() => Game.Playing("table.incorrect_card"), 1, "the refusal sound");
 			game.WaitFor(() => Idle(table), 2, "the card back in the hand");
 			Assert.Equal(index, hand.IndexOf(card));
 			Assert.Equal(onTable, table.GetOnTableCards().Length);
-		}
-
-		static bool Playing(string clip)
-		{
-			var sources = (List<AudioSource>)typeof(SoundManager).GetField("sources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			return sources.Any(s => s.isPlaying && s.clip.name == clip);
 		}
 
 		/// <summary>Phrase clouds or emoji of the name in the top or bottom half, with the text if given.</summary>
@@ -154,13 +147,11 @@ namespace Durak.Tests
 		/// <summary>From the launch: the menu, the play button, the match, the countdown, the dealt table.</summary>
 		static GameTable ToTable(Game game)
 		{
-			game.ToMenu();
-			game.Tap(() => game.Named("Button button.ok"), "the coming-soon OK");
-			game.WaitFor(() => game.Find<Durak.UI.Windows.Window>() == null, 2, "the coming-soon window to close");
-			game.Tap(() => game.Find<BigWoodButton>(b => Inside<PVP_Section>(b)), "the play button");
+			game.Menu();
+			game.Play();
 			game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
-			Assert.NotNull(game.Find<AvatarRect>(a => Inside<SearchGame>(a)));
-			game.WaitFor(() => Text(game, "VS") == "1", 8, "the countdown");
+			Assert.NotNull(game.Find<AvatarRect>(a => Game.Inside<SearchGame>(a)));
+			game.WaitFor(() => game.TextOf("VS") == "1", 8, "the countdown");
 			game.WaitFor(() => LanteTra.Environment.current is Table_Classic, 3, "the table");
 			Table_Classic env = (Table_Classic)LanteTra.Environment.current;
 			game.WaitFor(() => env.currentTable != null && env.currentTable.gameInProgress && game.Named("SplashScreen") == null && Idle(env.currentTable), 10, "the deal");
@@ -246,26 +237,6 @@ namespace Durak.Tests
 		static int Trump(GameTable table)
 		{
 			return (int)((Card)typeof(GameTable).GetField("trumb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table)).suit;
-		}
-
-		/// <summary>What the server answers the player to a command.</summary>
-		static Dictionary<string, object> Ask(Game game, string cmd)
-		{
-			using (HttpClient http = new HttpClient())
-			{
-				string reply = http.GetStringAsync("http://127.0.0.1:" + game.server.Port + "/?cmd=" + cmd + "&client=" + PlayerState.userID).Result;
-				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
-			}
-		}
-
-		static string Text(Game game, string name) { return ((Label)game.Named(name)).text; }
-
-		static bool Inside<T>(Element e)
-		{
-			for (; e != null; e = e.parentNode)
-				if (e is T)
-					return true;
-			return false;
 		}
 	}
 }

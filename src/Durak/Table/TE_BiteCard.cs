@@ -51,9 +51,7 @@ namespace Durak.Table
 
 		protected override bool Step()
 		{
-			float k = time < duration ? time / duration : 1f;
-			card.rotation = Quaternion.Slerp(from, table.GetCardOnTableTransform(slot, true).rotation, k);
-			return time >= duration;
+			return Turn(card, from, table.GetCardOnTableTransform(slot, true).rotation, duration);
 		}
 	}
 }

@@ -37,9 +37,7 @@ namespace Durak.Table
 
 		protected override bool Step()
 		{
-			float k = time < duration ? time / duration : 1f;
-			card.rotation = Quaternion.Slerp(from, table.GetCardOnTableTransform(tableSlot, false).rotation, k);
-			return time >= duration;
+			return Turn(card, from, table.GetCardOnTableTransform(tableSlot, false).rotation, duration);
 		}
 	}
 }

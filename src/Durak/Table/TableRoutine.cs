@@ -80,5 +80,15 @@ namespace Durak.Table
 			card.position = from.position + (to.position - from.position) * k;
 			card.rotation = Quaternion.Slerp(from.rotation, to.rotation, k);
 		}
+
+		/// <summary>
+		/// Turns a card from a start rotation to a target over duration seconds since Begin; true
+		/// once the time is up (Slerp clamps the fraction).
+		/// </summary>
+		protected bool Turn(Card card, Quaternion from, Quaternion to, float duration)
+		{
+			card.rotation = Quaternion.Slerp(from, to, time / duration);
+			return time >= duration;
+		}
 	}
 }

@@ -42,7 +42,6 @@ namespace LanteTra.UI
 
 	public enum RMode_Correction
 	{
-		none,
 		alphaSmoothStep
 	}
 
@@ -390,7 +389,7 @@ namespace LanteTra.UI
 		/// Sets values from "name:value;" pairs: width, height, left, right, center, top, bottom,
 		/// middle (Npx, N%, Nsh), z-index, position (absolute or top), color (#rgb, #rgba,
 		/// #rrggbb, #rrggbbaa), pixel-correction (top,right,bottom,left as in CSS, one value for
-		/// all, with #sh or #px) and tint.
+		/// all, with #sh or #px); tint is taken and ignored.
 		/// </summary>
 		public Element Style(string style)
 		{
@@ -417,10 +416,7 @@ namespace LanteTra.UI
 						case "position": position = value == "top" ? EPosition.calculatedTop : EPosition.absolute; break;
 						case "color": color = ParseColor(value); break;
 						case "pixel-correction": pixelSizeCorrect = ParseInset(value); break;
-						case "tint":
-							if (this is TexturedRect textured)
-								textured.tint = value;
-							break;
+						case "tint": break;
 						default: known = false; break;
 					}
 				}
@@ -865,10 +861,13 @@ namespace LanteTra.UI
 				material.SetFloat("_MeshColor", mode == RMode_MeshColor.multiplay ? 1 : 0);
 		}
 
+		/// <summary>
+		/// Turns the correction on; alphaSmoothStep is the only one.
+		/// </summary>
 		public Element Render_Correction(RMode_Correction mode)
 		{
 			if (ownMaterial)
-				material.SetFloat("_AlphaCorrection", mode == RMode_Correction.alphaSmoothStep ? 1 : 0);
+				material.SetFloat("_AlphaCorrection", 1);
 			return this;
 		}
 

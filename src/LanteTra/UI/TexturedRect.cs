@@ -15,10 +15,6 @@ namespace LanteTra.UI
 		StyleRect uv = new StyleRect(0, 1, 1, 0, SUnit.uv);
 		Vector4 _textureOffsetScale = new Vector4(0, 0, 1, 1);
 		SpriteAnimator animator;
-		/// <summary>
-		/// The "tint:" style value (e.g. overlay); kept for the shader, nothing draws it headless.
-		/// </summary>
-		public string tint;
 
 		public TexturedRect()
 		{

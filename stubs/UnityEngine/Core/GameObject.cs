@@ -11,14 +11,10 @@ namespace UnityEngine
 		Transform _transform;
 		bool _activeSelf = true;
 
-		public GameObject() : this("New Game Object") { }
-
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			this.name = name;
 			AddComponentInternal(new Transform());
-			foreach (Type t in components)
-				AddComponent(t);
 		}
 
 		GameObject(bool bare) { }
@@ -98,7 +94,7 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			List<T> list = new List<T>();
-			Collect(this, typeof(T), list, true, false);
+			Collect(this, typeof(T), list, false);
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
@@ -107,19 +103,18 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();
-			Collect(this, typeof(T), list, true, includeInactive);
+			Collect(this, typeof(T), list, includeInactive);
 			return list.ToArray();
 		}
 
-		static void Collect<T>(GameObject go, Type type, List<T> list, bool children, bool includeInactive)
+		static void Collect<T>(GameObject go, Type type, List<T> list, bool includeInactive)
 		{
 			if (includeInactive || go.activeInHierarchy)
 				foreach (Component c in go.components)
 					if (!c.destroyed && type.IsInstanceOfType(c))
 						list.Add((T)(object)c);
-			if (children)
-				foreach (Transform t in go.transform.children)
-					Collect(t.gameObject, type, list, true, includeInactive);
+			foreach (Transform t in go.transform.children)
+				Collect(t.gameObject, type, list, includeInactive);
 		}
 
 		public override string name

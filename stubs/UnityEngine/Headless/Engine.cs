@@ -26,7 +26,7 @@ namespace UnityStandIn
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static readonly List<Touch> nextTouches = new List<Touch>();
 		static string nextInput = "";
-		static readonly List<KeyCode> nextDown = new List<KeyCode>(), nextUp = new List<KeyCode>();
+		static readonly List<KeyCode> nextDown = new List<KeyCode>();
 		static float smooth = 1f / 40f;
 		static readonly List<Action> posted = new List<Action>();
 
@@ -46,10 +46,10 @@ namespace UnityStandIn
 			PlayerPrefs.Reload();
 		}
 
-		/// <summary>Input of the next frame: touches (Unity's bottom-left pixels), key presses and releases, typed text, the mouse.</summary>
-		public static void AddTouch(int fingerId, Vector2 position, TouchPhase phase, Vector2 deltaPosition)
+		/// <summary>Input of the next frame: touches (Unity's bottom-left pixels), key presses, typed text.</summary>
+		public static void AddTouch(int fingerId, Vector2 position, TouchPhase phase)
 		{
-			nextTouches.Add(new Touch { fingerId = fingerId, position = position, phase = phase, deltaPosition = deltaPosition, tapCount = 1 });
+			nextTouches.Add(new Touch { fingerId = fingerId, position = position, phase = phase });
 		}
 
 		/// <summary>As in Unity, Backspace and Return also type '\b' and '\n' (Input.inputString).</summary>
@@ -62,12 +62,7 @@ namespace UnityStandIn
 				nextInput += "\n";
 		}
 
-		public static void KeyUp(KeyCode key) { nextUp.Add(key); }
 		public static void TypeText(string text) { nextInput += text; }
-		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
-
-		/// <summary>Runs the destroys that are due now (Frame does this at its end).</summary>
-		public static void FlushDestroyed() { UnityEngine.Object.FlushDestroyed(0f); }
 
 		/// <summary>Blocks until every WWW request has its reply (or the timeout passes); true when none is left.</summary>
 		public static bool WaitForReplies(int millisecondsTimeout) { return WWW.WaitAll(millisecondsTimeout); }
@@ -90,14 +85,8 @@ namespace UnityStandIn
 			Input.inputString = nextInput;
 			nextInput = "";
 			foreach (KeyCode k in nextDown)
-			{
 				Input.down.Add(k);
-				Input.held.Add(k);
-			}
-			foreach (KeyCode k in nextUp)
-				Input.held.Remove(k);
 			nextDown.Clear();
-			nextUp.Clear();
 			WWW.Latch();
 			Action[] calls = posted.ToArray();
 			posted.Clear();

@@ -22,7 +22,7 @@ namespace UnityStandIn
 	/// </summary>
 	public class VKPage
 	{
-		public readonly GameObject receiver;
+		readonly GameObject receiver;
 		/// <summary>VK users by uid (first and last name), and the uids of friends who use the app.</summary>
 		public readonly Dictionary<ulong, string[]> users = new Dictionary<ulong, string[]>();
 		public readonly List<ulong> friends = new List<ulong>();

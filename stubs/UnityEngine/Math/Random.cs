@@ -3,10 +3,7 @@ namespace UnityEngine
 {
 	public sealed class Random
 	{
-		static System.Random rnd = new System.Random(0);
-
-		/// <summary>Host hook: reseeds the generator for reproducible runs.</summary>
-		public static void InitState(int seed) { rnd = new System.Random(seed); }
+		static readonly System.Random rnd = new System.Random(0);
 
 		public static int Range(int min, int max) { return min >= max ? min : rnd.Next(min, max); }
 		public static float value { get { return (float)rnd.NextDouble(); } }

@@ -1,14 +1,6 @@
 // Part of the stand-in for Unity's engine (headless, no renderer).
 namespace UnityEngine
 {
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
-	}
-
 	/// <summary>
 	/// Projection only (nothing is drawn). Screen points are pixels with the origin at the
 	/// bottom-left, as in Unity; the camera looks along its transform's +z.
@@ -16,7 +8,6 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		Rect? _pixelRect;
-		float? _aspect;
 
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
@@ -24,7 +15,6 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
 		/// <summary>The full screen unless set.</summary>
 		public Rect pixelRect
@@ -35,8 +25,7 @@ namespace UnityEngine
 
 		public float aspect
 		{
-			get { Rect r = pixelRect; return _aspect ?? (r.height > 0f ? r.width / r.height : 1f); }
-			set { _aspect = value; }
+			get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
 		}
 
 		// half extents of the view at distance 1 (perspective) or in world units (orthographic)

@@ -1,22 +1,16 @@
-// Part of the stand-in for Unity's engine (headless, no renderer): particles are counted, not simulated.
+// Part of the stand-in for Unity's engine (headless, no renderer): particles are not simulated.
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
 	{
 		public float startSize { get; set; } = 1f;
 		public float startSpeed { get; set; } = 5f;
-		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
 
-		public void Play() { isPlaying = true; }
+		public void Play() { }
 
-		public void Stop()
-		{
-			isPlaying = false;
-			particleCount = 0;
-		}
+		public void Stop() { }
 
-		public void Emit(int count) { particleCount += count; }
+		public void Emit(int count) { }
 	}
 
 	public sealed class ParticleSystemRenderer : Renderer

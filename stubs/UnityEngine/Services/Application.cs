@@ -17,7 +17,7 @@ namespace UnityEngine
 		public static Action<string, object[]> externalHandler;
 
 		public static int targetFrameRate { get; set; } = -1;
-		public static string identifier { get; set; } = "com.lantetra.durak";
+		public static string identifier { get; } = "com.lantetra.durak";
 		/// <summary>Set by Quit; the host stops when it sees it.</summary>
 		public static bool isQuitting { get; private set; }
 

@@ -26,25 +26,21 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// <summary>State of the current frame, fed by the host through UnityStandIn.Engine.</summary>
 	public sealed class Input
 	{
 		internal static Touch[] currentTouches = new Touch[0];
-		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
 
 		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
 		public static int touchCount { get { return currentTouches.Length; } }
 		public static string inputString { get; internal set; } = "";
-		public static Vector3 mousePosition { get; internal set; }
+		public static Vector3 mousePosition { get; }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static float GetAxis(string axisName) { return 0f; }
 	}
 }

@@ -90,7 +90,7 @@ namespace UnityEngine
 		/// <summary>Forgets the loaded assets; later loads read the files again.</summary>
 		public static void UnloadUnusedAssets() { cache.Clear(); }
 
-		static string Root { get { return UnityStandIn.Engine.resourcesFolder ?? "Resources"; } }
+		static string Root { get { return UnityStandIn.Engine.resourcesFolder; } }
 
 		static string StripExtension(string rel)
 		{

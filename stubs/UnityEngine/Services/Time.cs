@@ -5,10 +5,8 @@ namespace UnityEngine
 	public class Time
 	{
 		public static float deltaTime { get; internal set; } = 1f / 40f;
-		public static float unscaledDeltaTime { get { return deltaTime; } }
 		public static float smoothDeltaTime { get; internal set; } = 1f / 40f;
 		public static float time { get; internal set; }
-		public static float unscaledTime { get { return time; } }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}

@@ -21,8 +21,6 @@ namespace Durak.UI.Sections
 					.AppendTo(this);
 		}
 
-		public override string sectionName { get { return "chests"; } }
-
 		void Open(ChestOffer offer)
 		{
 			if (requestInFlight)

@@ -6,19 +6,18 @@ namespace Durak.UI.Windows
 	}
 
 	/// <summary>
-	/// Where a window's background sits: top and height in screen heights, and its look.
+	/// Where a window's background sits: top and height in screen heights. Its look is a single
+	/// style, which changes nothing.
 	/// </summary>
 	public class BackDefenition
 	{
 		public readonly float top;
 		public readonly float height;
-		public readonly BackgroundStyle style;
 
 		public BackDefenition(float top, float height, BackgroundStyle style)
 		{
 			this.top = top;
 			this.height = height;
-			this.style = style;
 		}
 	}
 }

@@ -9,8 +9,6 @@ namespace LanteTra.Net.Request
 		invaludRequest = 1,
 		account_NotEnoughtMoney = 10,
 		account_NotEnoughtGold = 11,
-		account_NotEnoughtEnergy = 12,
-		table_NotFound = 50,
-		parseError = 255
+		account_NotEnoughtEnergy = 12
 	}
 }

@@ -8,11 +8,8 @@ namespace Durak.UI.Sections.Character
 	/// </summary>
 	public class Subsection : Rect
 	{
-		protected Character_Section section;
-
 		public Subsection(Character_Section section)
 		{
-			this.section = section;
 			Style("width:100%;height:100%;");
 		}
 

@@ -17,8 +17,6 @@ namespace Durak.UI.Sections.PVP
 			new BigWoodButton("pvp.play", Play).Style("center:0sh;top:0.55sh;z-index:10;").AppendTo(this);
 		}
 
-		public override string sectionName { get { return "pvp"; } }
-
 		/// <summary>
 		/// The window is shown before the lobby answers, because a match may come in the very first
 		/// reply and SearchGame.findGame needs the window built. Cancel in the window leaves the

@@ -13,7 +13,5 @@ namespace Durak.UI.Sections.PVP
 			new StateHolder(StateType.stakes, () => new PVP_StakeInfo()).AppendTo(this);
 			CreateTitle("bottommenu.pvp2", 0.2f);
 		}
-
-		public override string sectionName { get { return "stakes"; } }
 	}
 }

@@ -48,8 +48,6 @@ namespace Durak.UI.Sections.Shop
 				PurchasManager.manager.onInit += ShowPrices;
 		}
 
-		public override string sectionName { get { return "shop"; } }
-
 		void ShowPrices()
 		{
 			for (int i = 0; i < priceLabels.Length; i++)
