@@ -5,8 +5,8 @@ namespace LanteTra
 {
 	/// <summary>
 	/// Runs an action once, after a delay in seconds of frame time; Application ticks the timers
-	/// every frame. A new timer replaces a pending one of the same name. The last argument is false
-	/// only at some callers and its meaning is not known, so it changes nothing.
+	/// every frame. A new timer replaces a pending one of the same name. The last argument is
+	/// accepted and ignored.
 	/// </summary>
 	public class Timer
 	{

@@ -10,12 +10,15 @@ namespace GameServer
 		const int ratingGame = 1; // Durak.GameType.rating
 		int lastTableId;
 
-		/// <summary>With `type` the player joins the queue; without it (the client's poll) a player in the queue gets a table with a bot.</summary>
+		/// <summary>
+		/// With `type` the player joins the queue, or gets back the running game he still sits at; without it (the
+		/// client's poll) a player who has waited in the queue for the match delay gets a table with a bot.
+		/// </summary>
 		Dictionary<string, object> JoinLobby(Player p, string type)
 		{
 			if (type == null)
 			{
-				if (p.InLobby)
+				if (p.InLobby && Clock - p.InLobbySince >= settings.MatchDelay)
 				{
 					p.InLobby = false;
 					lastTableId++;
@@ -25,12 +28,15 @@ namespace GameServer
 			}
 			if (type != ratingGame.ToString())
 				return Res(invaludRequest);
+			if (p.Table != null && p.Table.State == Table.InProgress)
+				return Match(p.Table);
 			LeaveTable(p);
 			if (p.Gold < settings.Bet)
 				return Res(notEnoughtMoney);
 			if (p.Energy < 1 && !p.Unlimited(Now))
 				return Res(notEnoughtEnergy);
 			p.InLobby = true;
+			p.InLobbySince = Clock;
 			return Res(ok, "lobby", 1);
 		}
 
@@ -65,7 +71,7 @@ namespace GameServer
 			switch (cmd)
 			{
 			case "table.Connect":
-				return Int(q, "table") == t.Id ? Res(ok, "table", t.Definition()) : Res(tableNotFound);
+				return Int(q, "table") == t.Id ? Res(ok, "table", t.Definition(seat)) : Res(tableNotFound);
 			case "table.Action":
 				t.Tick(Clock);
 				int e = t.Act(seat, Int(q, "action"), Int(q, "card"), Int(q, "index"), Int(q, "slot"), Clock);

@@ -14,6 +14,7 @@ namespace GameServer
 		public string Id, Name = "";
 		public uint Key;
 		public bool IsBot, InLobby, AdBonus;
+		public double InLobbySince;
 		public int Gold, Diamond, Rating, Score, Energy, MaxEnergy, EnergyRestoreTime, EnergyCooldown, UnlimitTime;
 		// {gender (0 female, 1 male), body, face, mustache, hair, hat, other}; 0 = no item.
 		public int[] Avatar = new int[7];

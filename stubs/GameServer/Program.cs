@@ -1,4 +1,4 @@
-// Stand-in for the game server: the console program, `--port N --seed N --action-limit N --bot-delay S --jackpot-odds N`.
+// Stand-in for the game server: the console program, `--port N --seed N --action-limit N --bot-delay S --jackpot-odds N --match-delay S`.
 using System;
 using System.Globalization;
 using System.Threading;
@@ -20,8 +20,9 @@ namespace GameServer
 				case "--action-limit": settings.ActionLimit = int.Parse(value); break;
 				case "--bot-delay": settings.BotDelay = double.Parse(value, CultureInfo.InvariantCulture); break;
 				case "--jackpot-odds": settings.JackpotOdds = int.Parse(value); break;
+				case "--match-delay": settings.MatchDelay = double.Parse(value, CultureInfo.InvariantCulture); break;
 				default:
-					Console.Error.WriteLine("usage: GameServer [--port N] [--seed N] [--action-limit N] [--bot-delay S] [--jackpot-odds N]");
+					Console.Error.WriteLine("usage: GameServer [--port N] [--seed N] [--action-limit N] [--bot-delay S] [--jackpot-odds N] [--match-delay S]");
 					return 1;
 				}
 			}

@@ -11,6 +11,8 @@ namespace GameServer
 		public int ActionLimit = 30;
 		// Seconds the bot waits after the last move, so that a human can follow it.
 		public double BotDelay = 1;
+		// Seconds a player waits in the lobby before the bot takes the other seat.
+		public double MatchDelay = 5;
 		public int StartGold = 1000, StartDiamond = 50, StartEnergy = 5;
 		public int MaxEnergy = 5, EnergyCooldown = 600, StartRating = 1000;
 		public int Bet = 100, RatingStep = 25;

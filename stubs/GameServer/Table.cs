@@ -94,18 +94,35 @@ namespace GameServer
 			return list;
 		}
 
-		/// <summary>The snapshot for table.Connect: always before the game (the log replays it from event 1).</summary>
-		public Dictionary<string, object> Definition()
+		/// <summary>
+		/// The snapshot for table.Connect as the seat sees it: before the game the log replays it from event 1;
+		/// a running game gives roles, the pairs on the table (attack | cover << 8), trump, deck and the seat's own hand.
+		/// </summary>
+		public Dictionary<string, object> Definition(int seat)
 		{
-			return new Dictionary<string, object>
+			bool running = State == InProgress;
+			var d = new Dictionary<string, object>
 			{
-				["id"] = Id, ["type"] = 1, ["bet"] = settings.Bet, ["state"] = WaitConfirm, ["actionLimit"] = settings.ActionLimit,
-				["actionTimeOut"] = deadline, ["lastEvent"] = 0,
-				["slots"] = Seats.Select(p => (object)new Dictionary<string, object>
+				["id"] = Id, ["type"] = 1, ["bet"] = settings.Bet, ["state"] = running ? InProgress : WaitConfirm, ["actionLimit"] = settings.ActionLimit,
+				["actionTimeOut"] = deadline, ["lastEvent"] = running ? log.Count : 0,
+				["slots"] = Seats.Select((p, s) =>
 				{
-					["id"] = p.Id, ["cards_Count"] = 0, ["cards"] = new List<int>(), ["name"] = p.Name, ["avatar"] = p.AvatarString
+					var slot = new Dictionary<string, object> { ["id"] = p.Id, ["cards_Count"] = hands[s].Count, ["name"] = p.Name, ["avatar"] = p.AvatarString };
+					if (s == seat)
+						slot["cards"] = hands[s].ToList();
+					return (object)slot;
 				}).ToList()
 			};
+			if (running)
+			{
+				d["attacker"] = attacker;
+				d["deffender"] = defender;
+				d["attacker2"] = -1;
+				d["secondTurn"] = 0;
+				d["onTable"] = onTable.Select(p => (object)(p[0] | p[1] << 8)).ToList();
+				d["deck"] = new Dictionary<string, object> { ["trumb"] = trump, ["size"] = deck.Count };
+			}
+			return d;
 		}
 
 		public bool Chat(Player p, int type, string key, int id, List<int> owned)

@@ -12,7 +12,7 @@ using L = LanteTra.Localization;
 
 namespace Durak.Tests
 {
-	/// <summary>The character page (issue 9): the avatar, the rename, the emoji collections, the phrases.</summary>
+	/// <summary>The character page: the avatar, the rename, the emoji collections, the phrases.</summary>
 	public class CharacterTests
 	{
 		[Fact]

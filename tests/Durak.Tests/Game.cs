@@ -10,8 +10,9 @@ using Xunit;
 namespace Durak.Tests
 {
 	/// <summary>
-	/// A launch of the game as a player has it: the stand-in server on a free loopback port, the
-	/// host on a 720x1280 portrait screen, frames in real time. Used inside Isolated.Run.
+	/// A launch of the game as a player has it: the stand-in server on a free loopback port (or the
+	/// given port's, started outside), the host on a 720x1280 portrait screen, frames in real time.
+	/// Used inside Isolated.Run.
 	/// </summary>
 	public sealed class Game : IDisposable
 	{
@@ -19,16 +20,22 @@ namespace Durak.Tests
 		public readonly global::Player.Host host;
 		/// <summary>The PlayerPrefs file, deleted at the end: a new one unless a launch names an earlier one's copy.</summary>
 		public readonly string prefs;
+		readonly int port;
 
-		public Game(Action<GameServer.ServerSettings> configure = null, string prefs = null)
+		public Game(Action<GameServer.ServerSettings> configure = null, string prefs = null, int port = 0)
 		{
 			this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
-			var settings = new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0 };
-			if (configure != null)
-				configure(settings);
-			server = new GameServer.Server(settings);
-			server.Start();
-			host = new global::Player.Host(720, 1280, 320, Resources(), this.prefs, "http://127.0.0.1:" + server.Port + "/");
+			this.port = port;
+			if (port == 0)
+			{
+				var settings = new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0, MatchDelay = 0 };
+				if (configure != null)
+					configure(settings);
+				server = new GameServer.Server(settings);
+				server.Start();
+				this.port = server.Port;
+			}
+			host = new global::Player.Host(720, 1280, 320, Resources(), this.prefs, "http://127.0.0.1:" + this.port + "/");
 			host.realTime = true;
 			host.Frame();
 		}
@@ -107,7 +114,7 @@ namespace Durak.Tests
 		{
 			using (HttpClient http = new HttpClient())
 			{
-				string reply = http.GetStringAsync("http://127.0.0.1:" + server.Port + "/?cmd=player.GetState&client=" + Durak.Progress.PlayerState.userID).Result;
+				string reply = http.GetStringAsync("http://127.0.0.1:" + port + "/?cmd=player.GetState&client=" + Durak.Progress.PlayerState.userID).Result;
 				return (Dictionary<string, object>)((Dictionary<string, object>)LanteTra.DataProcess.Json.Parse(reply))["result"];
 			}
 		}
@@ -148,7 +155,8 @@ namespace Durak.Tests
 		public void Dispose()
 		{
 			host.Close();
-			server.Stop();
+			if (server != null)
+				server.Stop();
 			File.Delete(prefs);
 		}
 	}

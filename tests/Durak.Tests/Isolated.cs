@@ -26,17 +26,19 @@ namespace Durak.Tests
 			}
 		}
 
-		public static void Run(Type type, string method)
+		/// <summary>What the method returns comes back; only core types cross between launches.</summary>
+		public static object Run(Type type, string method, params object[] args)
 		{
 			Launch launch = new Launch();
 			try
 			{
 				Type copy = launch.LoadFromAssemblyName(typeof(Isolated).Assembly.GetName()).GetType(type.FullName);
-				copy.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				return copy.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				return null;
 			}
 			finally
 			{

@@ -10,7 +10,7 @@ using L = LanteTra.Localization;
 
 namespace Durak.Tests
 {
-	/// <summary>The main menu (issue 8): the first run, the pages, Back, the search, the stakes page, the jackpot.</summary>
+	/// <summary>The main menu: the first run, the pages, Back, the search, the stakes page, the jackpot.</summary>
 	public class MenuTests
 	{
 		[Fact]
@@ -199,15 +199,21 @@ namespace Durak.Tests
 
 		static void CancelSearch()
 		{
-			using (Game game = new Game())
+			using (Game game = new Game(s => s.MatchDelay = 4))
 			{
 				Menu(game);
+				// Long in the menu: the lobby's first poll goes out at once, and the bot comes only after the delay.
+				game.host.Wait(6);
 				game.Play();
 				Assert.NotNull(game.Find<SearchGame>());
 				Assert.Equal(LobbyStatus.Classic1vs1, MainMenu.current.lobby.Status);
+				game.host.Wait(2);
+				Assert.Equal("--------", game.TextOf("LABEL: opponent name"));
 				game.Tap(() => game.Find<BigWoodButton>(b => Game.Inside<SearchGame>(b) && b.State == AnchorButton.ButtonState.active), "the active cancel button");
 				game.WaitFor(() => game.Find<SearchGame>() == null, 3, "the search window to close");
 				Assert.Equal(LobbyStatus.None, MainMenu.current.lobby.Status);
+				game.Play();
+				game.WaitFor(() => game.TextOf("LABEL: opponent name") != "--------", 12, "the opponent after the delay");
 			}
 		}
 

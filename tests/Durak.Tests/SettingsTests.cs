@@ -12,7 +12,7 @@ using Slider = Durak.UI.Windows.Settings.SettiningFloatSlider;
 
 namespace Durak.Tests
 {
-	/// <summary>Issue 10: the settings window, the energy window and the developer console.</summary>
+	/// <summary>The settings window, the energy window and the developer console.</summary>
 	public class SettingsTests
 	{
 		[Fact]

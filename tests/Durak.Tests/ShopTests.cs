@@ -12,7 +12,7 @@ using L = LanteTra.Localization;
 
 namespace Durak.Tests
 {
-	/// <summary>Issue 10: the chests page and the store page.</summary>
+	/// <summary>The chests page and the store page.</summary>
 	public class ShopTests
 	{
 		[Fact]

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Durak.Environments;
@@ -15,7 +16,7 @@ using L = LanteTra.Localization;
 
 namespace Durak.Tests
 {
-	/// <summary>The rated game at the table (issue 7): the match, moves by touch, the end, phrases and emoji.</summary>
+	/// <summary>The rated game at the table: the match, moves by touch, the end, the return to a running game, phrases and emoji.</summary>
 	public class TableTests
 	{
 		[Fact]
@@ -123,6 +124,65 @@ namespace Durak.Tests
 			}
 		}
 
+		[Fact]
+		public void A_relaunch_during_a_game_returns_to_the_rebuilt_table_with_PLAY_and_plays_on()
+		{
+			// Both launches play at one server; the second takes the first one's prefs.
+			GameServer.Server server = new GameServer.Server(new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0, MatchDelay = 0 });
+			server.Start();
+			try
+			{
+				object seen = Isolated.Run(typeof(TableTests), nameof(QuitDuringGame), server.Port);
+				Isolated.Run(typeof(TableTests), nameof(ReturnToGame), server.Port, seen);
+			}
+			finally
+			{
+				server.Stop();
+			}
+		}
+
+		static string Copy { get { return Path.Combine(Path.GetTempPath(), "table-return-" + System.Environment.ProcessId + ".prefs"); } }
+
+		/// <summary>A covered pair on the table, then the program ends: what the player saw of the cards.</summary>
+		static string QuitDuringGame(int port)
+		{
+			using (Game game = new Game(null, null, port))
+			{
+				GameTable table = ToTable(game);
+				Play(game, table, Hand(table).OrderBy(c => c.rank).First());
+				game.WaitFor(() => Idle(table) && table.GetOnTableCards().Length == 2, 3, "the cover");
+				game.host.Close();
+				File.Copy(game.prefs, Copy, true);
+				return Cards(table);
+			}
+		}
+
+		static void ReturnToGame(int port, string seen)
+		{
+			using (Game game = new Game(null, Copy, port))
+			{
+				GameTable table = ToTable(game, false);
+				Assert.Equal(seen, Cards(table));
+				Card[] onTable = table.GetOnTableCards();
+				game.WaitFor(() => (onTable[0].position - table.GetCardOnTableTransform(0, false).position).magnitude < 0.01f
+					&& (onTable[1].position - table.GetCardOnTableTransform(0, true).position).magnitude < 0.01f, 3, "the pair in its place");
+				Assert.Equal("24", game.TextOf("LABEL: deck counter"));
+				Assert.Equal("x5", game.TextOf("LABEL: card counter label"));
+				Assert.Equal(AButtonStatus.Attack, table.AButton.status);
+				Assert.NotNull(game.Named("TimerBack"));
+				PlayOut(game, table);
+				game.Tap(() => game.Find<BigWoodButton>(b => Game.Inside<Table_GameEnded>(b) && b.State == AnchorButton.ButtonState.active), "the done button");
+				game.WaitFor(() => LanteTra.Environment.current is MainMenu && PlayerState.rating.ToString() == game.State()["rating"].ToString(), 5, "the menu");
+			}
+		}
+
+		/// <summary>The hand and the cards on the table, pair by pair, as suit and rank.</summary>
+		static string Cards(GameTable table)
+		{
+			return string.Join(" ", Hand(table).Select(c => c.suit + "" + c.rank).OrderBy(c => c)) + " | "
+				+ string.Join(" ", table.GetOnTableCards().Select(c => c.suit + "" + c.rank));
+		}
+
 		/// <summary>Back into the hand where it was, with the refusal sound; the table keeps its cards.</summary>
 		static void Refused(Game game, GameTable table, Card card)
 		{
@@ -144,10 +204,11 @@ namespace Durak.Tests
 			return found.Count;
 		}
 
-		/// <summary>From the launch: the menu, the play button, the match, the countdown, the dealt table.</summary>
-		static GameTable ToTable(Game game)
+		/// <summary>From the launch: the menu (a new player's, or one named before), the play button, the match, the countdown, the dealt table.</summary>
+		static GameTable ToTable(Game game, bool newPlayer = true)
 		{
-			game.Menu();
+			if (newPlayer)
+				game.Menu();
 			game.Play();
 			game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
 			Assert.NotNull(game.Find<AvatarRect>(a => Game.Inside<SearchGame>(a)));

@@ -46,7 +46,7 @@ namespace LanteTra.UI
 		}
 
 		/// <summary>
-		/// Stops the music. Every caller passes false; what true would mean is not known.
+		/// Stops the music; the argument is accepted and ignored.
 		/// </summary>
 		public static void Disable(bool value)
 		{
