@@ -28,7 +28,7 @@ namespace Durak.Tests
 			this.port = port;
 			if (port == 0)
 			{
-				var settings = new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0, MatchDelay = 0 };
+				var settings = Settings();
 				if (configure != null)
 					configure(settings);
 				server = new GameServer.Server(settings);
@@ -38,6 +38,12 @@ namespace Durak.Tests
 			host = new global::Player.Host(720, 1280, 320, Resources(), this.prefs, "http://127.0.0.1:" + this.port + "/");
 			host.realTime = true;
 			host.Frame();
+		}
+
+		/// <summary>The tests' server: a free port, seed 7, a bot that moves and matches at once.</summary>
+		public static GameServer.ServerSettings Settings()
+		{
+			return new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0, MatchDelay = 0 };
 		}
 
 		/// <summary>The game's resources folder.</summary>

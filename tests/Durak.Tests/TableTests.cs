@@ -128,7 +128,7 @@ namespace Durak.Tests
 		public void A_relaunch_during_a_game_returns_to_the_rebuilt_table_with_PLAY_and_plays_on()
 		{
 			// Both launches play at one server; the second takes the first one's prefs.
-			GameServer.Server server = new GameServer.Server(new GameServer.ServerSettings { Port = 0, Seed = 7, BotDelay = 0, MatchDelay = 0 });
+			GameServer.Server server = new GameServer.Server(Game.Settings());
 			server.Start();
 			try
 			{
