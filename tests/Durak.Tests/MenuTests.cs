@@ -160,6 +160,19 @@ namespace Durak.Tests
 				game.host.Drag(500, 600, 200, 600);
 				game.host.Wait(0.5f);
 				WaitPage(game, gui, 4);
+				// On the first page a short drag forward snaps back; one backward shows no page beside it
+				game.Tap(() => game.Named("buttonIconHolder 0"), "the shop button");
+				WaitPage(game, gui, 0);
+				game.host.Drag(500, 600, 420, 600);
+				game.host.Wait(0.5f);
+				game.host.Drag(300, 600, 380, 600);
+				Assert.False(gui.MainMenuSlider.GetPage(1).realVisible);
+				// A direct jump back after a swipe shows the page in place
+				game.host.Wait(0.5f);
+				game.host.Drag(500, 600, 350, 600);
+				WaitPage(game, gui, 1);
+				gui.MainMenuSlider.ShowPage(0);
+				Assert.Equal(0f, gui.MainMenuSlider.GetPage(0).left.value);
 			}
 		}
 

@@ -43,6 +43,10 @@ namespace Durak.Tests
 				// 320 of 400 px gives step 3 of 0..4; the runner's centre sits on it, 90 px a step past the 20 px padding
 				Assert.Equal(3, slider.value);
 				Assert.Equal(100 + Mathf.Floor(20 - 32f / 1334 * 1280 / 2 + 90 * 3), slider.knob.v2Position.x);
+				// Widened to 500 px, the runner keeps to step 3, now 115 px a step
+				slider.Style("width:500px;");
+				bare.Frames();
+				Assert.Equal(100 + Mathf.Floor(20 - 32f / 1334 * 1280 / 2 + 115 * 3), slider.knob.v2Position.x);
 			}
 		}
 
@@ -102,6 +106,15 @@ namespace Durak.Tests
 				Assert.Equal(new Vector3(192, 52, 0), mesh.vertices[10]);
 				Assert.Equal(new Vector3(200, 60, 0), mesh.vertices[15]);
 				Assert.Equal(new Vector3(8, 8, 0), mesh.vertices[5]);
+				// A pixel rect (top-left origin) gives its own uv, not the last panel's
+				StyleRect px = new StyleRect(128, 128, 256, 256);
+				Func<Element, Vector2[]> uv = e => e.gameObject.GetComponent<MeshFilter>().sharedMesh.uv;
+				Assert.Equal(new Vector2(1 - 8f / 256, 8f / 256), uv(new Panel(new Unit(8)).SetTexture(sheet, px, new Unit(8)))[10]);
+				Assert.Equal(new Vector2(1 - 8f / 256, 0), uv(new StretchHorizontal(new Unit(8)).SetTexture(sheet, px, new Unit(8)))[6]);
+				Assert.Equal(new Vector2(1, 8f / 256), uv(new StretchVertical(new Unit(8)).SetTexture(sheet, px, new Unit(8)))[5]);
+				// No texture anywhere and a pixel cap: nothing to measure, nothing changes
+				new StretchHorizontal(new Unit(8)).SetTexture(null, new StyleRect(0, 1, 1, 0, SUnit.uv), new Unit(8));
+				new StretchVertical(new Unit(8)).SetTexture(null, new StyleRect(0, 1, 1, 0, SUnit.uv), new Unit(8));
 			}
 		}
 

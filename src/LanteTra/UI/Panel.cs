@@ -105,7 +105,7 @@ namespace LanteTra.UI
 				// With no texture given, the material's current one is reused; with none there and
 				// pixel units, nothing changes.
 				pTex = material.GetTexture ("_MainTex") as Texture2D;
-				if (pTex == null && unit == SUnit.pixel)
+				if (pTex == null && (unit == SUnit.pixel || width.type == SUnit.pixel))
 					return this;
 			}
             texture = pTex;
@@ -118,7 +118,14 @@ namespace LanteTra.UI
 				bSize.y /= pTex.height;
 			}
 
-			// UVs are written only for uv units; otherwise sUV keeps the values from the last
+			// A pixel rect (top-left origin) is turned into uv, as TexturedRect does.
+			if (unit == SUnit.pixel) {
+				v2P0 = new Vector2 (v2P0.x / pTex.width, 1f - v2P0.y / pTex.height);
+				v2P1 = new Vector2 (v2P1.x / pTex.width, 1f - v2P1.y / pTex.height);
+				unit = SUnit.uv;
+			}
+
+			// UVs are written for uv and pixel rects; otherwise sUV keeps the values from the last
 			// panel that set it.
 			switch (unit) {
 				case SUnit.uv:

@@ -70,9 +70,8 @@ namespace LanteTra.UI
             // Locks out further drags until this gesture ends, or until the rubber band has fully
             // returned.
             touchLocked = true;
-            // Seeded from the x offset but then tracks y; only the first speed sample uses the x
-            // value.
-            float lastDragOffet = state.dragOffset.x;
+            // Seeded from the y offset, so the first speed sample measures y too.
+            float lastDragOffet = state.dragOffset.y;
             float dragSpeed = 0;
             state.onUpdate += f =>
             {

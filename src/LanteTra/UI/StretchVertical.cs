@@ -116,7 +116,7 @@ namespace LanteTra.UI
             else
             {
                 pTex = material.GetTexture("_MainTex") as Texture2D;
-                if (pTex == null && unit == SUnit.pixel)
+                if (pTex == null && (unit == SUnit.pixel || cap.type == SUnit.pixel))
                     return this;
             }
             texture = pTex;
@@ -127,8 +127,16 @@ namespace LanteTra.UI
             if (cap.type == SUnit.pixel)
                 capSize /= pTex.height;
 
-            // UVs are written only for uv rects; other units reuse whatever the shared buffer last
-            // held.
+            // A pixel rect (top-left origin) is turned into uv, as TexturedRect does.
+            if (unit == SUnit.pixel)
+            {
+                v2P0 = new Vector2(v2P0.x / pTex.width, 1f - v2P0.y / pTex.height);
+                v2P1 = new Vector2(v2P1.x / pTex.width, 1f - v2P1.y / pTex.height);
+                unit = SUnit.uv;
+            }
+
+            // UVs are written for uv and pixel rects; other units reuse whatever the shared buffer
+            // last held.
             if (unit == SUnit.uv)
             {
                 sUV[0] = new Vector2(v2P0.x, v2P0.y);

@@ -339,6 +339,8 @@ namespace LanteTra.UI.Advanced
 				else{ mesh.vertices = sVertex; }
 				mesh.RecalculateBounds();
 				mesh.RecalculateNormals();
+				// The runner's place depends on the width, so it moves with it.
+				if (runnerSprite != null) { ValueChanged(); }
 			}
 			return this;
 		}

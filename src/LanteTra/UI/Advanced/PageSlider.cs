@@ -68,6 +68,7 @@ namespace LanteTra.UI.Advanced
 		{
 			if (currentPage != null) { currentPage.Hide(); }
 			currentPage = pages[_currentPageIndex = pageIndex];
+			currentPage.left = new Unit(0.0f);
 			currentPage.Show();
 			if (onPageChangingStarted != null) { onPageChangingStarted(this, pageIndex); }
 			if (onPageChanged != null) { onPageChanged(this, pageIndex); }
@@ -128,6 +129,7 @@ namespace LanteTra.UI.Advanced
 				dragOffset = 0.0f;
 				currentState = State.indle;
 				if(additionPage != null){ additionPage.Hide(); }
+				additionPage = null;
 			};
 		}
 
