@@ -150,7 +150,11 @@ namespace Durak.Tests
 				Element c = bare.Add(new TexturedRect(), "width:100px;height:40px;left:10px;top:20px;pixel-correction:5,6,7,8;z-index:4;", p);
 				Element d = bare.Add(new TexturedRect(), "width:100px;height:50px;left:350px;top:0px;", p);
 				Element outer = bare.Add(new TexturedRect().SetOuter(), "width:100px;height:50px;left:350px;top:60px;", p);
+				// Stacked: the next one starts below the first one's bottom inset, 0.025sh = 32 px
+				bare.Add(new TexturedRect(), "position:top;left:0px;top:0px;width:10px;height:40px;pixel-correction:0,0,0.025,0#sh;", p);
+				Element stacked = bare.Add(new TexturedRect(), "position:top;left:0px;top:0px;width:10px;height:10px;", p);
 				Vector2 o = p.v2Position;
+				Assert.Equal(o.y + 40, stacked.v2Position.y);
 				Assert.Equal(new Vector2(200, 128), a.v2Size);
 				Assert.Equal(o + new Vector2(190, 142), a.v2Position);
 				Assert.Equal(o + new Vector2(170, 120), b.v2Position);
@@ -242,6 +246,11 @@ namespace Durak.Tests
 				e.StopAnimation(true);
 				Assert.Equal(new[] { "faded", "down", "right", "stopped" }, log);
 				Assert.Equal(new Vector2(40, 300), new Vector2(e.left.value, e.top.value));
+				// A sprite clip of frames 4..13 set to frame 7
+				bare.Add(new TexturedRect().PrepareAnimator(out SpriteAnimator sprite), box);
+				sprite.clip = new SpriteClip(4, 13, 1f, new Texture2D(64, 64), new Vector2(16, 16));
+				sprite.currentFrame = 7;
+				Assert.Equal(7, sprite.currentFrame);
 			}
 		}
 
@@ -330,6 +339,36 @@ namespace Durak.Tests
 				Assert.Equal("#UNDEF#", Localization.GetString("missing"));
 				bare.Frames();
 				Assert.True(bare.Shows("Local string 'missing' undefined"));
+				// A removed label no longer follows the language
+				label.Remove();
+				Localization.Clear();
+				Label.LanguageChanged();
+				Assert.Equal("Hello\nworld", label.text);
+			}
+		}
+
+		[Fact]
+		public void Text_aligns_to_the_bottom_or_middle_wraps_words_with_their_positions_and_mirrors_right_to_left() { Isolated.Run(typeof(FrameworkTests), nameof(Text)); }
+
+		static void Text()
+		{
+			using (Bare bare = new Bare())
+			{
+				// System font glyphs: one char size tall, 0.75 wide after a 1/16 bearing, advance 0.875;
+				// "A" 30x40 at the area's right and bottom, then middle
+				Label label = bare.Add(new Label(new Unit(40), LanteTra.UI.Font.TextAlign.right, LanteTra.UI.Font.TextVAlign.bottom).SetText("A"), "width:200px;height:100px;");
+				Mesh mesh = label.gameObject.GetComponent<MeshFilter>().sharedMesh;
+				Assert.Equal(new Vector3(182.5f, 80, 0), mesh.bounds.center);
+				LanteTra.UI.Font.Font.SetTextDiretcion(LanteTra.UI.Font.TextDirection.rightToLeft);
+				label.SetVAlign(LanteTra.UI.Font.TextVAlign.middle).SetText("A<*", true);
+				Assert.Equal(new Vector3(182.5f, 50, 0), mesh.bounds.center);
+				LanteTra.UI.Font.Font.SetTextDiretcion(LanteTra.UI.Font.TextDirection.leftToRight);
+				// The word wraps at its fourth b; the position map (pen after each character) follows it
+				label.fontParams.charPosition = new Vector2[64];
+				label.fontParams.generatePositionMap = true;
+				label.SetAlign(LanteTra.UI.Font.TextAlign.left).SetText("a bbbbbbbbbb", true);
+				Vector2[] map = label.fontParams.charPosition;
+				Assert.Equal(new[] { new Vector2(70, 0), new Vector2(35, 40), new Vector2(140, 40) }, new[] { map[1], map[2], map[5] });
 			}
 		}
 	}

@@ -106,6 +106,20 @@ namespace Durak.Tests
 		}
 
 		[Fact]
+		public void A_cached_object_gets_its_own_mesh_back_after_shared_ones_and_leaves_those_whole() { Isolated.Run(typeof(WidgetTests), nameof(SharedMeshes)); }
+
+		static void SharedMeshes()
+		{
+			CashedObject o = new CashedObject(CashedObjectContent.MeshObject);
+			Mesh own = o.mesh, first = new Mesh { vertices = new[] { Vector3.one } };
+			o.ChangeMesh(first, true);
+			o.ChangeMesh(new Mesh(), true);
+			o.Release();
+			Assert.Same(own, o.mesh);
+			Assert.Single(first.vertices);
+		}
+
+		[Fact]
 		public void A_perspective_pivot_tilts_its_target_and_children_around_its_own_position() { Isolated.Run(typeof(WidgetTests), nameof(Perspective)); }
 
 		static void Perspective()

@@ -32,9 +32,13 @@ namespace LanteTra.UI
 			return this;
 		}
 
+		/// <summary>
+		/// The anchor goes too, since it was appended to the parent in this rect's place.
+		/// </summary>
 		public override void Remove()
 		{
 			base.Remove();
+			anchor.Remove();
 		}
 	}
 }

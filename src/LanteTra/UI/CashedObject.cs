@@ -125,19 +125,21 @@ namespace LanteTra.UI {
             if((mask & CashedObjectContent.mesh) == 0) {
                 throw new Exception("GUI Object have not Mesh");
             }
-            // For a shared mesh, the current mesh is cleared but kept in oldMesh so Release can
-            // put it back. Otherwise the mesh is destroyed, since only this object holds it.
+            // For a shared mesh, the object's own mesh is cleared but kept in oldMesh so Release
+            // can put it back; a mesh shared before is the caller's and stays as it is. Otherwise
+            // the own mesh is destroyed, since only this object holds it.
             if(meshShared) {
-                this.meshShared = meshShared;
-                oldMesh = _mesh;
-                oldMesh.Clear(false); 
-                oldMesh.UploadMeshData(false);
+                if(!this.meshShared) {
+                    oldMesh = _mesh;
+                    oldMesh.Clear(false); 
+                    oldMesh.UploadMeshData(false);
+                }
             } else {
-                GameObject.Destroy(_mesh);
+                GameObject.Destroy(this.meshShared ? oldMesh : _mesh);
             }
             this.meshShared = meshShared;
             
-            // Remove destroys whatever _mesh holds at that time, including a mesh passed in here.
+            // Remove destroys a mesh passed in here, unless it is shared; then the own mesh goes.
             _mesh = newMesh;
             _meshFilter.sharedMesh = newMesh;
         }
@@ -200,7 +202,7 @@ namespace LanteTra.UI {
                 return;
             }
             if(_mesh != null) {
-                UnityEngine.Object.Destroy(_mesh);
+                UnityEngine.Object.Destroy(meshShared ? oldMesh : _mesh);
             }
             // This uses Unity's overloaded null check, so an object that was already destroyed is
             // skipped.

@@ -610,10 +610,10 @@ namespace LanteTra.UI {
 				case ElementAlignH.right :
 					switch ( target.right.type ) {
 					case SUnit.pixel :
-						position.x = zoneRect.right - target.right.value - target.v2Size.x + bSpace.right;
+						position.x = zoneRect.right - target.right.value - target.v2Size.x - bSpace.right;
 						break;
 					case SUnit.percent :
-						position.x = zoneRect.right - (anchor.v2Size.x * target.right.value*0.01f) - target.v2Size.x + bSpace.left;
+						position.x = zoneRect.right - (anchor.v2Size.x * target.right.value*0.01f) - target.v2Size.x - bSpace.right;
 						break;
 					default :
 						DevTools.Report ("GUI-> Invalid unit type for right of element " + target.name, string.Empty, ReportLevel.warning);
@@ -666,7 +666,7 @@ namespace LanteTra.UI {
 					// The stacking offset is advanced only when this element reaches further down
 					// than any earlier sibling. For example, an element at y = 20 with height 30
 					// and a bottom inset of 5 moves the offset to 55.
-					float newOffset = position.y + size.y + target.pixelSizeCorrect.bottom;
+					float newOffset = position.y + size.y + bSpace.bottom;
 					
 					if ( target.parentNode.calcelatedOffsetTop < newOffset ) {
 						target.parentNode.calcelatedOffsetTop = newOffset;

@@ -280,8 +280,8 @@ namespace LanteTra.UI
 		string key;
 
 		/// <summary>
-		/// Each call adds handlers to the static refresh event, and Remove detaches only the named
-		/// method.
+		/// The first call adds RefreshAllLocalizationLabel to the static refresh event, and Remove
+		/// detaches it.
 		/// </summary>
 		public Label SetLocalization(string key, bool rebuilInmediatly = false)
 		{
@@ -291,12 +291,9 @@ namespace LanteTra.UI
 			#endregion
 				
 			this.key = key;
+			if (!haveLocalizationDictionary)
+				refreshAllLocalizationLabel += RefreshAllLocalizationLabel;
 			haveLocalizationDictionary = true;
-            refreshAllLocalizationLabel += () => {
-                _text = Localization.GetString(key);
-                fontParams.needRebuild = true;
-            };
-			refreshAllLocalizationLabel += RefreshAllLocalizationLabel;
 			// The text is set at once from the current language, and it refreshes on every later
 			// LanguageChanged.
 			text = Localization.GetString(key);

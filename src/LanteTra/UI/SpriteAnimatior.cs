@@ -102,7 +102,7 @@ namespace LanteTra.UI
                 if (_clip.frameLength == 0)
                     time = 0;
                 else
-                    time = ((float) value/_clip.frameLength)*clipLength;
+                    time = ((float) (value - _clip.startFrame)/_clip.frameLength)*clipLength;
                 Sample();
             }
         }

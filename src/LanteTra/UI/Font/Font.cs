@@ -37,6 +37,8 @@ namespace LanteTra.UI.Font
         private float kerning;
         private int wordLength;
         private float wordStart;
+        /// <summary>Index in the text of the current word's first character.</summary>
+        private int wordStartChar;
         private string processedText;
         private int processedTextLength;
         private bool isWord;
@@ -293,8 +295,7 @@ namespace LanteTra.UI.Font
                 int index = ch;
                 // Opening tag. Fields are single letters, each written as letter, one separator
                 // character, value, ';' and then a character that is skipped, as in "c=F80;". The
-                // value for 'c' and 'a' is 12-bit hex, four bits per channel: F80 is 15/16, 8/16,
-                // 0.
+                // value for 'c' and 'a' is 12-bit hex, four bits per channel: F80 is 1, 8/15, 0.
                 if ((ch == '<') && ((i < (this.processedTextLength - 1)) && (text[i + 1] == '*')))
                 {
                     int tagStart = i + 2;
@@ -307,9 +308,9 @@ namespace LanteTra.UI.Font
                         i++;
                         ch = text[i];
                     }
-                    // An empty "<*>" only skips over the tag; nothing is pushed, so a later "</"
-                    // still pops.
-                    if (i != tagStart)
+                    // An empty "<*>", or a "<*" that ends the text, only skips over the tag;
+                    // nothing is pushed, so a later "</" still pops.
+                    if (i > tagStart)
                     {
                         TextParam tagParams = this.currentTextParams;
                         string tag = text.Substring(tagStart, i - tagStart);
@@ -326,14 +327,14 @@ namespace LanteTra.UI.Font
                                     // moves on one character.
                                     valueLength = tag.IndexOf(';', pos + 2) - (pos + 2);
                                     int color = Convert.ToInt32(tag.Substring(pos + 2, valueLength), 0x10);
-                                    tagParams.textColor = new Color(((float)(color >> 8)) / 16f, ((float)((color >> 4) & 15)) / 16f, ((float)(color & 15)) / 16f);
+                                    tagParams.textColor = new Color(((float)(color >> 8)) / 15f, ((float)((color >> 4) & 15)) / 15f, ((float)(color & 15)) / 15f);
                                     pos = pos + valueLength + 2;
                                 }
                                 else if (tag[pos] == 'a')
                                 {
                                     valueLength = tag.IndexOf(';', pos + 2) - (pos + 2);
                                     int color2 = Convert.ToInt32(tag.Substring(pos + 2, valueLength), 0x10);
-                                    tagParams.textColor2 = new Color(((float)(color2 >> 8)) / 16f, ((float)((color2 >> 4) & 15)) / 16f, ((float)(color2 & 15)) / 16f);
+                                    tagParams.textColor2 = new Color(((float)(color2 >> 8)) / 15f, ((float)((color2 >> 4) & 15)) / 15f, ((float)(color2 & 15)) / 15f);
                                     pos = pos + valueLength + 2;
                                 }
                                 else if (tag[pos] == 'h')
@@ -473,7 +474,7 @@ namespace LanteTra.UI.Font
                     }
                     else if (this.currentGlyph != null)
                     {
-                        this.ProcessWordChar();
+                        this.ProcessWordChar(i);
                         // printedCount is the slot of the glyph being written;
                         // FinalPrintProcessing increases it after the quad is complete.
                         int vertexOffset = this.printedCount * 4;
@@ -488,7 +489,7 @@ namespace LanteTra.UI.Font
                             this.CreateGlyphTriangles(vertexOffset, triangleOffset);
                             this.ApplayPrintedCharOffset();
                             this.WritePositionMap(i);
-                            this.FinalPrintProcessing();
+                            this.FinalPrintProcessing(i);
                         }
                         catch (Exception exception)
                         {
@@ -621,6 +622,7 @@ namespace LanteTra.UI.Font
             this.kerning = 0f;
             this.wordLength = 0;
             this.wordStart = 0f;
+            this.isWord = false;
             this.totalOffsetX = 0f;
             this.embedsLineStart = -1;
             this.embedsCount = 0;
@@ -698,14 +700,14 @@ namespace LanteTra.UI.Font
             }
         }
 
-        private void FinalPrintProcessing()
+        private void FinalPrintProcessing(int charIndex)
         {
             this.printedCount++;
             switch (direction)
             {
                 // Word wrap is only done left to right; right-to-left text never wraps.
                 case TextDirection.leftToRight:
-                    this.CheckWordWarp_LR();
+                    this.CheckWordWarp_LR(charIndex);
                     break;
             }
         }
@@ -840,13 +842,14 @@ namespace LanteTra.UI.Font
         /// <summary>
         /// Records where the word starts so that wrapping can move the whole word to the next line.
         /// </summary>
-        private void ProcessWordChar()
+        private void ProcessWordChar(int charIndex)
         {
             if (!this.isWord)
             {
                 this.isWord = true;
                 this.wordLength = 1;
                 this.wordStart = this.totalOffsetX;
+                this.wordStartChar = charIndex;
             }
             else
             {
@@ -891,9 +894,8 @@ namespace LanteTra.UI.Font
                     {
                         float lineY = Mathf.Round(this.currentBaseLine + ((this.currentTextParams.lineOffset * this.currentTextParams.lineHeight) * this.charSizeMul));
                         // Mirrors the left-to-right layout: the right edge sits the glyph's right
-                        // bearing to the left of the pen. The bearing is taken from unscaled
-                        // metrics.
-                        float rightBearing = Mathf.Round((this.currentGlyph.addX - offset.x) - this.currentGlyph.planeSize.x);
+                        // bearing to the left of the pen.
+                        float rightBearing = Mathf.Round((this.currentGlyph.addX * this.charSizeMul - offset.x) - this.currentGlyph.planeSize.x * this.charSizeMul);
                         right = Mathf.Round(this.totalOffsetX) - rightBearing;
                         left = right - Mathf.Round(this.currentGlyph.planeSize.x * this.charSizeMul);
                         top = lineY + Mathf.Round(offset.y);
@@ -902,7 +904,7 @@ namespace LanteTra.UI.Font
                     else
                     {
                         float lineY = this.currentBaseLine + ((this.currentTextParams.lineOffset * this.currentTextParams.lineHeight) * this.charSizeMul);
-                        float rightBearing = (this.currentGlyph.addX - offset.x) - this.currentGlyph.planeSize.x;
+                        float rightBearing = (this.currentGlyph.addX * this.charSizeMul - offset.x) - this.currentGlyph.planeSize.x * this.charSizeMul;
                         right = this.totalOffsetX - rightBearing;
                         left = right - (this.currentGlyph.planeSize.x * this.charSizeMul);
                         top = lineY + offset.y;
@@ -1027,9 +1029,9 @@ namespace LanteTra.UI.Font
             {
                 case TextVAlign.bottom:
                     {
-                        // currentBaseLine is the top of the last line, so the last line's height
-                        // is not part of this measure.
-                        float y = this.currentTextParams.areaSize.y - this.currentBaseLine;
+                        // currentBaseLine is the top of the last line, so one line step is added
+                        // to reach its bottom.
+                        float y = this.currentTextParams.areaSize.y - (this.currentBaseLine + this.baseLineStep);
                         if (this.pixelSnap)
                         {
                             y = Mathf.RoundToInt(y);
@@ -1047,7 +1049,7 @@ namespace LanteTra.UI.Font
             }
             if (this.currentTextParams.valign == TextVAlign.middle)
             {
-                float offsetY = (this.currentTextParams.areaSize.y - this.currentBaseLine) * 0.5f;
+                float offsetY = (this.currentTextParams.areaSize.y - (this.currentBaseLine + this.baseLineStep)) * 0.5f;
                 if (this.pixelSnap)
                 {
                     offsetY = Mathf.RoundToInt(offsetY);
@@ -1067,7 +1069,7 @@ namespace LanteTra.UI.Font
         /// Wraps when a glyph pushes the pen past the area's width. A word that fills the whole
         /// line is never moved, since that would leave an empty line.
         /// </summary>
-        private void CheckWordWarp_LR()
+        private void CheckWordWarp_LR(int charIndex)
         {
             if ((this.currentTextParams.multyline && this.isWord) && (this.wordLength != this.printedOnLine))
             {
@@ -1089,7 +1091,12 @@ namespace LanteTra.UI.Font
                         this.meshVert[vertexIndexOffset + 1] += offset;
                         this.meshVert[vertexIndexOffset + 2] += offset;
                         this.meshVert[vertexIndexOffset + 3] += offset;
-                        this.WritePositionMap(i, offset);
+                    }
+                    // The position map is indexed by character, from the word's first one to
+                    // this one.
+                    for (int c = this.wordStartChar; c <= charIndex; c++)
+                    {
+                        this.WritePositionMap(c, offset);
                     }
                     float wordWidth = this.totalOffsetX - this.wordStart;
                     this.totalOffsetX -= wordWidth;
