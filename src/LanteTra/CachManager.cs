@@ -50,7 +50,7 @@ namespace LanteTra
 			{
 				if(soundAssetLoading.ContainsKey(name))
 				{
-					if(readyAction != null) readyAction();
+					if(readyAction != null) BundleManager.GetBundle("snd-" + name, b => readyAction());
 					return;
 				}
 				soundAssetLoading[name] = true;;

@@ -162,9 +162,7 @@ namespace LanteTra
                     }
                 catch (Exception e)
                     {
-                    // Uses _current in the message, so a failure here while no screen is current
-                    // would itself throw.
-                    DevTools.Report("Before update routine e:" + _current.ToString() + "->" + eR.name, e.Message + "\n" + e.StackTrace, ReportLevel.error);
+                    DevTools.Report("Before update routine e:" + _current + "->" + eR.name, e.Message + "\n" + e.StackTrace, ReportLevel.error);
                     }
                 }
 
@@ -184,7 +182,7 @@ namespace LanteTra
                     }
                 catch (Exception e)
                     {
-                    DevTools.Report("Afterupdate routine e:" + _current.ToString() + "->" + eR.name, e.Message + "\n" + e.StackTrace, ReportLevel.error);
+                    DevTools.Report("Afterupdate routine e:" + _current + "->" + eR.name, e.Message + "\n" + e.StackTrace, ReportLevel.error);
                     }
                 }
             }
@@ -397,7 +395,8 @@ namespace LanteTra
 
         /// <summary>
         /// Instantiates the bundle's main asset at the origin. If the screen is not active, the
-        /// scene is kept hidden and its settings wait for Activation.
+        /// scene is kept hidden and its settings wait for Activation. A scene already set is removed
+        /// first, and its bundle unloaded unless it is the same bundle.
         /// </summary>
         public void SetScene(BundleDescriptor bundle)     // set scene
             {
@@ -437,6 +436,8 @@ namespace LanteTra
                 sceneSettining.skyBox = sceneParams.skyBox;
                 }
 
+            if (_sceneGO != null)
+                RemoveScene(sceneBundle != bundle);
             _sceneGO = sceneGO;
             this.sceneBundle = bundle;
 

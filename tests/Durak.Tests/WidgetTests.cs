@@ -142,6 +142,10 @@ namespace Durak.Tests
 				Assert.Null(scene);
 				bare.Frames();
 				bare.SetScene(scene);
+				GameObject first = bare.sceneGO;
+				bare.SetScene(scene);
+				bare.Frames();
+				Assert.False(first);
 				Assert.True(bare.sceneGO.activeSelf);
 				Assert.Equal(new Vector3(0, 3, 0), bare.sceneGO.transform.Find("lamp").position);
 				Environment.PushEnvironment(new Environment());
@@ -159,15 +163,26 @@ namespace Durak.Tests
 				BundleManager.LoadBundle("res:scene", "scene", b => scene = b);
 				bare.Frames();
 				Assert.NotSame(back, scene.GetObject<Texture2D>("back"));
-				bool ready = false;
+				bool ready = false, heard = false;
 				CachManager.LoadSoundAsset("menu", () => ready = true);
+				CachManager.LoadSoundAsset("menu", () => heard = CachManager.ContainsSound("menu.click"));
 				bare.Frames();
-				Assert.True(ready);
+				Assert.True(ready && heard);
 				Assert.Equal("open", CachManager.GetSound("menu.open").name);
 				Assert.True(CachManager.ContainsSound("menu.click"));
 				CachManager.UnloadSoundAsset("menu");
 				Assert.False(CachManager.ContainsSound("menu.click"));
 				Assert.False(BundleManager.BundleExists("snd-menu"));
+				// Five requests, one more than run at once: the waiting one reads no progress yet, and
+				// failed loads are not cached, so a later request loads again.
+				RequestManager.staticServers = new[] { "http://127.0.0.1:1" };
+				var loads = new List<LanteTra.Net.Request.Asset>();
+				var got = new List<AssetBundle>();
+				for (int i = 0; i < 5; i++)
+					loads.Add(LanteTra.Net.Request.Asset.Get("b" + i, got.Add));
+				Assert.Equal(0f, loads[4].progress);
+				bare.WaitFor(() => got.Count == 5);
+				Assert.NotNull(LanteTra.Net.Request.Asset.Get("b0", got.Add));
 			}
 		}
 
@@ -205,6 +220,11 @@ namespace Durak.Tests
 					SocialAPI.current.Friends_GetApps(l => friends = l);
 					bare.WaitFor(() => friends != null);
 					Assert.Equal("Anna", Assert.Single(friends).name);
+					// An answer without a list gives no friends.
+					friends = null;
+					SocialAPI.current.Friends_GetApps(l => friends = l);
+					EvensManager.RiceEvent("IceSDK.VK.FriendsListCom", new Dictionary<string, object>());
+					Assert.Empty(friends);
 					List<SocialAPI.PaymentResult> paid = new List<SocialAPI.PaymentResult>();
 					SocialAPI.current.StartPayment("gold", 10, "Gold", "", "", paid.Add);
 					bare.WaitFor(() => paid.Count == 1);
@@ -212,6 +232,40 @@ namespace Durak.Tests
 					SocialAPI.current.StartPayment("gold", 10, "Gold", "", "", paid.Add);
 					bare.WaitFor(() => paid.Count == 2);
 					Assert.Equal(new[] { SocialAPI.PaymentResult.failed, SocialAPI.PaymentResult.success }, paid);
+					// A failed download and a reply that is no image give no texture.
+					var textures = new List<object>();
+					new LanteTra.Net.Request.Texture("http://127.0.0.1:" + server.Port + "/", textures.Add);
+					new LanteTra.Net.Request.TextureReplace("http://127.0.0.1:1/", new Texture2D(8, 8), ok => textures.Add(ok));
+					bare.WaitFor(() => textures.Count == 2);
+					Assert.Contains(null, textures);
+					Assert.Contains(false, textures);
+					// A result without "res" and an event that is no object are answered and the queue goes
+					// on; the same call signed with another key gets another signature.
+					var fake = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+					fake.Start();
+					var seen = new List<string>();
+					System.Threading.Tasks.Task.Run(() =>
+					{
+						foreach (string body in new[] { "{\"result\":{}}", "{\"result\":{\"res\":0},\"events\":[1]}", "{\"result\":{\"res\":0}}", "{\"result\":{\"res\":0}}" })
+							using (var c = fake.AcceptTcpClient())
+							using (var r = new System.IO.StreamReader(c.GetStream()))
+							{
+								seen.Add(r.ReadLine());
+								while (r.ReadLine() != "") { }
+								c.GetStream().Write(System.Text.Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nContent-Length: " + body.Length + "\r\n\r\n" + body));
+							}
+					});
+					RequestManager.apiServer = "http://127.0.0.1:" + ((System.Net.IPEndPoint)fake.LocalEndpoint).Port + "/";
+					var states = new List<int>();
+					for (int i = 0; i < 4; i++)
+					{
+						RequestManager.secretkey = i < 3 ? 0 : 0x01010101u;
+						LanteTra.Net.Request.Api.Execute("system.Ping", r => states.Add(r.responceState));
+					}
+					bare.WaitFor(() => states.Count == 4);
+					fake.Stop();
+					Assert.Equal(new[] { 255, 0, 0, 0 }, states);
+					Assert.NotEqual(seen[2].Split("&sig=")[1], seen[3].Split("&sig=")[1]);
 				}
 			}
 			finally

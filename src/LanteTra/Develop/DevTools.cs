@@ -268,7 +268,7 @@ namespace LanteTra.Develop
                                 var st3 = touches[2];
                                 if (st3.position.y < h * 0.3f && st3.startPosition.y > h * 0.7f)
                                     {
-                                    HideConsole();
+                                    ShowConsole();
                                     }
                                 }
                             }

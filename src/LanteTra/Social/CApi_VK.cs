@@ -77,8 +77,8 @@ namespace LanteTra.Social
 		public void FriendsListComming(Dictionary<string,object> par)
 		{
 			Debug.Log("Пришел ответ на запрос друзьбяшек");
-			// A response without "list" makes udata null and the loop throws.
-			var udata = par ["list"] as List<object>;
+			// A response without "list" gives the callers an empty list.
+			var udata = (par.ContainsKey ("list") ? par ["list"] as List<object> : null) ?? new List<object> ();
 			List<UserData> app_userata = new List<UserData> (50);
 			for (int i = 0; i < udata.Count; i++)
 			{
@@ -127,7 +127,7 @@ namespace LanteTra.Social
 				DevTools.Report ("Ответ не содержит slot. #CSocialApi.CApi_VK.Users_InfoCome", "Ответ не содержит slot. #CSocialApi.CApi_VK.Users_InfoCome", ReportLevel.warning);
 				return;
 			}
-			var udata = par ["list"] as List<object>;
+			var udata = par.ContainsKey ("list") ? par ["list"] as List<object> : null;
 			if (udata == null) {
 				DevTools.Report ("Ответ не содержит list. #CSocialApi.CApi_VK.Users_InfoCome", "Ответ не содержит list. #CSocialApi.CApi_VK.Users_InfoCome", ReportLevel.warning);
 				return;

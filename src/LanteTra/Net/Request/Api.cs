@@ -85,7 +85,7 @@ namespace LanteTra.Net.Request
 							}
 							
 							
-							if(result == null)throw new Exception("Request result is "+((result==null) ? "equal null" : ((Dictionary<string,object>)srvResponce).GetType().ToString()));
+							if(result == null || !result.ContainsKey("res"))throw new Exception("Request result is "+((result==null) ? "equal null" : "without res"));
 						}catch(Exception e)
 						{
 							Debug.LogError("Парсинг не удался "+e.Message+"\n "+rawResult+"\n");
@@ -99,6 +99,7 @@ namespace LanteTra.Net.Request
 							try{
 								if(callback!=null)callback(res);
 							}catch(Exception e){
+								Debug.LogError("Ошибка в колбеке "+e.Message+"\n"+e.StackTrace);
 							}
 							finally{
 								Close ();
@@ -114,7 +115,7 @@ namespace LanteTra.Net.Request
 							}
 						}catch(Exception e)
 						{
-							Debug.LogError("Ошибка в колбеке "+e.Message+"\n "+www.text);
+							Debug.LogError("Ошибка в колбеке "+e.Message+"\n "+rawResult);
 						}
 					}else{
 						if(!www.error.Contains("401"))
@@ -123,6 +124,7 @@ namespace LanteTra.Net.Request
 						try{
 						if(callback!=null)callback(null);
 						}catch(Exception e){
+							Debug.LogError("Ошибка в колбеке "+e.Message+"\n"+e.StackTrace);
 						}
 						finally{
 							Debug.Log("### Error CLOSE ###");
@@ -154,6 +156,7 @@ namespace LanteTra.Net.Request
 			try{
 				if(callback!=null)callback(null);
 			}catch(Exception e){
+				Debug.LogError("Ошибка в колбеке "+e.Message+"\n"+e.StackTrace);
 			}
 			finally{
 				Close ();
@@ -207,18 +210,13 @@ namespace LanteTra.Net.Request
 				{
 					byte cmdByte = i<method.Length?(byte)method[i]:(byte)0 ;
 					
-					for(int j=0;j<4;j++)
-					{
-						// берем байт из значения ключа
-						byte xor = (byte)((k>>(i*8))&0xFF);
-						// сдвигаем на позицю индетификатора
-						int nextMove = _cmdid%8;
-						xor = (byte)((xor<<nextMove) | (xor>>(8-nextMove)));
-						
-						cmdByte = (byte)(cmdByte ^ xor);
-						
-						
-					}
+					// берем байт из значения ключа
+					byte xor = (byte)((k>>(i*8))&0xFF);
+					// сдвигаем на позицю индетификатора
+					int nextMove = _cmdid%8;
+					xor = (byte)((xor<<nextMove) | (xor>>(8-nextMove)));
+					
+					cmdByte = (byte)(cmdByte ^ xor);
 					
 					// складываем
 					summ = summ^cmdByte;

@@ -120,7 +120,7 @@ namespace LanteTra.Net.Request
 					{
 						DevTools.Report("AssetBoundle '"+fullURL+"' decode exception","Exception: "+e.Message+"\nstack"+e.StackTrace,ReportLevel.warning);
 					}
-					if(cashing)cashedAsset[url] = bundle;
+					if(cashing && bundle != null)cashedAsset[url] = bundle;
 					
 					// обработка события оповещения
 					try{
@@ -219,8 +219,8 @@ namespace LanteTra.Net.Request
 		
 		public float progress{
 			get{
-				if(emulateProgress)return 0.5f;
-				return closed?1f:www.progress;
+				if(emulateProgress && !closed)return 0.5f;
+				return closed?1f:(www==null?0f:www.progress);
 			}
 		}
 	}

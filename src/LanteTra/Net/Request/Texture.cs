@@ -23,7 +23,8 @@ namespace LanteTra.Net.Request
 			{
 				Texture2D texture = null;
 				try{
-					texture = (www.texture);
+					texture = new Texture2D(2, 2);
+					if(www.error != null || !texture.LoadImage(www.bytes))texture = null;
 				}catch(Exception e)
 				{
 					Debug.LogError("ошибка чтения текстуры "+e.Message+"\n "+www.text+"\n");
@@ -58,8 +59,7 @@ namespace LanteTra.Net.Request
 			{
 				bool suc = false;
 				try{
-					www.LoadImageIntoTexture(targetTexture);
-					suc= true;
+					suc = www.error == null && targetTexture.LoadImage(www.bytes);
 				}catch(Exception e)
 				{
 					Debug.LogError("ошибка чтения текстуры "+e.Message+"\n "+www.text+"\n");
