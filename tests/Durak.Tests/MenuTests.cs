@@ -243,9 +243,14 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				Menu(game);
+				// Long in the menu: the lobby's first poll, at once, finds the match during the window's intro.
+				game.host.Wait(6);
 				game.Play();
 				game.WaitFor(() => game.Find<Label>(l => l.name == "LABEL: opponent name" && l.text != "--------") != null, 10, "the opponent");
 				Assert.Equal(LobbyStatus.InGame, MainMenu.current.lobby.Status);
+				// Cancel stays hidden in the countdown.
+				game.host.Wait(2);
+				Assert.Null(game.Find<BigWoodButton>(b => Game.Inside<SearchGame>(b)));
 			}
 		}
 

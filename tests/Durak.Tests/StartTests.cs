@@ -13,6 +13,7 @@ namespace Durak.Tests
 			using (Game game = new Game())
 			{
 				game.WaitFor(() => game.Named("Progress") != null, 5, "the splash's progress bar");
+				Assert.Equal("en", ((Durak.Environments.Initialization)LanteTra.Environment.current).langaugePrefix);
 				game.WaitFor(() => game.Named("EnterNameWindow") != null, 20, "the name window");
 				Assert.Null(game.Named("SplashScreen"));
 				Assert.NotNull(game.Find<Label>(l => l.name == "textLabel_name" && l.text.Length > 0 && !l.text.Contains("#UNDEF#")));

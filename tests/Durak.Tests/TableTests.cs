@@ -39,6 +39,10 @@ namespace Durak.Tests
 				Assert.Equal(server["gold"].ToString(), game.TextOf("GoldLabel"));
 				Assert.Equal(server["energy"] + "/5", game.TextOf("EnergyLabel"));
 				Assert.Equal(server["rating"].ToString(), game.Find<Label>(l => l.name == "ratingLabel" && Game.Inside<PVP_Section>(l)).text);
+				// Results with no table: the button closes them.
+				new Table_GameEnded(null, GameEndingStatus.lose, 0, 0, 0);
+				game.Tap(() => game.Find<BigWoodButton>(b => Game.Inside<Table_GameEnded>(b) && b.State == AnchorButton.ButtonState.active), "the menu button");
+				game.WaitFor(() => game.Find<Table_GameEnded>() == null, 3, "the results to close");
 			}
 		}
 

@@ -187,6 +187,7 @@ namespace Durak.Environments
 
 		public void LocalizationInited(string language)
 		{
+			currentLanguage = language;
 			switch(language)
 			{
 			case "fa":

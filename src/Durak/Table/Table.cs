@@ -1382,7 +1382,7 @@ namespace Durak.Table
                 Vector3 bPos = GetCardOnTableTransform(i, false).position;
                 bottomCard.position += (bPos - bottomCard.position) * dTime * speed;
 
-                if (bottomCard.position.x == float.NaN)
+                if (float.IsNaN(bottomCard.position.x))
                     Debug.Log("bottom card | i: " + i + " | target_pos: " + bPos + " | dTime: " + dTime);
 
                 if (cardsOnTable[i].covered)
@@ -1391,8 +1391,8 @@ namespace Durak.Table
                     Vector3 tPos = GetCardOnTableTransform(i, true).position;
                     topCard.position += (tPos - topCard.position) * dTime * speed;
 
-                    if (bottomCard.position.x == float.NaN)
-                        Debug.Log("top card | i: " + i + " | target_pos: " + bPos + " | dTime: " + dTime);
+                    if (float.IsNaN(topCard.position.x))
+                        Debug.Log("top card | i: " + i + " | target_pos: " + tPos + " | dTime: " + dTime);
                 }
             }
         }
@@ -1989,12 +1989,13 @@ namespace Durak.Table
         }
 
         /// <summary>
-        /// Frees seats, the trump card and the hand holder; deck, discard and table cards are
+        /// Frees seats, the trump card and the hand and bomb holders; deck, discard and table cards are
         /// handled by RemoveGame.
         /// </summary>
         public void Remove()
         {
             GameObject.Destroy(currentPlayerCardHolder);
+            GameObject.Destroy(wickbomb_plane);
             for (int i = 0; i < players.Length; i++)
             {
                 TablePlayer player = players[i];

@@ -306,9 +306,8 @@ namespace Durak.UI
             string[] lines = textOffset.text.Split('\n');
             for (int i = 0; i < lines.Length; i++){
                 string[] str = lines[i].Split(' ');
-                // float.Parse follows the current culture, so the decimal separator in the file
-                // must match it.
-                Offset.Add(str[0], new Vector2(float.Parse(str[1]), float.Parse(str[2])));
+                // The file uses a decimal dot, whatever the device's culture.
+                Offset.Add(str[0], new Vector2(float.Parse(str[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(str[2], System.Globalization.CultureInfo.InvariantCulture)));
             }
         }
     }

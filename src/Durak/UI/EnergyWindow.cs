@@ -138,7 +138,7 @@ namespace Durak.UI
 			if (Durak.Purshasing.PurchasManager.manager.IsInitialized()) {
 				setEnergyUnlimitProduct();
 			} else {
-				Durak.Purshasing.PurchasManager.manager.onInit += () => { setEnergyUnlimitProduct(); };
+				Durak.Purshasing.PurchasManager.manager.onInit += setEnergyUnlimitProduct;
 			}
 
 			
@@ -155,8 +155,11 @@ namespace Durak.UI
 		void	Close()
 		{
 			// The escape action pushed in the constructor is popped here. Push and pop must stay
-			// paired, or the escape key would act on a stale entry.
+			// paired, or the escape key would act on a stale entry, so a second call does nothing.
+			if (removed)
+				return;
 			Progress.PlayerState.onStateChanged -= changeStats;
+			Durak.Purshasing.PurchasManager.manager.onInit -= setEnergyUnlimitProduct;
 			(LanteTra.Environment.current as Durak.Environments.MainMenu).PopEscapeAction();
 			Remove();
 		}

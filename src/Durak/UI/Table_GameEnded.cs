@@ -156,7 +156,7 @@ namespace Durak.UI
 			}
 
 			// With no positive reward, the button is labelled as a return to the menu instead of
-			// done. Both labels call LeaveTable.
+			// done. Both labels call LeaveTable; with no table the button closes this window.
 			string buttonTitle = "pvp.window.after_game_statistics.done";
 			if (rew_gold <= 0 && rew_cry <= 0) {
 				buttonTitle = "pvp.window.after_game_statistics.menu";
@@ -173,7 +173,13 @@ namespace Durak.UI
 
 			var button = new BigWoodButton(buttonTitle, () =>
 			{
-				table.LeaveTable(Authorization.StartAuthorization);
+				if (table != null)
+					table.LeaveTable(Authorization.StartAuthorization);
+				else
+				{
+					Remove();
+					Authorization.StartAuthorization();
+				}
 			}, AnchorButton.ButtonState.deactive).Style(buttonPosition).AppendTo(window) as BigWoodButton;
 
 			// Worked example: a rating of 1200 with add_rating -30 gives a result of 1170. The
@@ -377,7 +383,7 @@ namespace Durak.UI
 			{
 				// Rows after the first get a separator element.
 				if (i != 0)
-					new TexturedRect().Style("center:-0.05sh;top:" + (registersStartTop + i * registersOffset) + "px;width:0.05sh;height:0.01sh;z-index:20;color:#fff3;").AppendTo(window);
+					new TexturedRect().Style("center:-0.05sh;top:" + (registersStartTop + i * registersOffset) + "sh;width:0.05sh;height:0.01sh;z-index:20;color:#fff3;").AppendTo(window);
 
 				var tableSlot = table.GetPlayer(i);
 				// Rows are numbered from 1, and the row shows only the seat number, not the

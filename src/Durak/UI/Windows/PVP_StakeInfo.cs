@@ -131,9 +131,9 @@ namespace Durak.UI.Windows
                 }
             }
 
-            // Only the name header gets fade handlers here.
-            onAppear += () => title_name.FadeIn(0.2f);
-            onDessapear += () => title_name.FadeOut(0.12f);
+            // The column headers fade with the rows.
+            onAppear += () => { title_name.FadeIn(0.2f); title_reward.FadeIn(0.2f); };
+            onDessapear += () => { title_name.FadeOut(0.12f); title_reward.FadeOut(0.12f); };
         }
 
         void CreateRules()

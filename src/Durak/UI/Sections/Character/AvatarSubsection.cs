@@ -337,10 +337,10 @@ namespace Durak.UI.Sections.Character
 					float scale = 1f;
 					
 					// Shrinks the icon to at most 0.08sh on its longer side. A 0.1 by 0.05 icon
-					// gets scale 0.8 and becomes 0.08 by 0.04. A square icon keeps scale 1.
+					// gets scale 0.8 and becomes 0.08 by 0.04. A square icon is scaled by its height.
 					if(h > max_size || w > max_size)
 					{
-						if(h > w){
+						if(h >= w){
 							scale = max_size/h;
 						}
 						if(w > h){
@@ -372,8 +372,8 @@ namespace Durak.UI.Sections.Character
 		
 		/// <summary>
 		/// Resets every drawn slot to its inactive background except the one just picked. Slots
-		/// past itemOnLastPage on the last page were never created in this pass, so they are
-		/// skipped.
+		/// past itemOnLastPage on the last page, and slots left empty for a missing sprite, were
+		/// not created in this pass, so they are skipped.
 		/// </summary>
 		private void deactivateItemBacks(int except_item)
 		{
@@ -384,7 +384,7 @@ namespace Durak.UI.Sections.Character
 					break;
 				}
 				
-				if (i == except_item)
+				if (i == except_item || ItemsOnPage[i] == null || ItemsOnPage[i].removed)
 				{
 					continue;
 				}

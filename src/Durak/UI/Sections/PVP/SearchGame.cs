@@ -30,8 +30,8 @@ namespace Durak.UI.Sections.PVP
 		Rect OpAvatarContainer;
 		TexturedRect OpAvatar;
 		/// <summary>
-		/// Set at the end of ShowSearchGame; findGame waits longer while this is still false so the
-		/// intro animation can finish first.
+		/// Set by the intro's last step, 1.0 second after ShowSearchGame; findGame waits longer
+		/// while this is still false so the intro, which fades cancel in, can finish first.
 		/// </summary>
 		bool show;
 
@@ -477,10 +477,9 @@ namespace Durak.UI.Sections.PVP
                 op_rating_container.FadeInChildrenRecursively(0.4f);
 				// Enabling cancel here means it becomes usable 1.0 second after the window opens.
 				ButtonCancel.State = AnchorButton.ButtonState.active;
+				// The intro is over: a match found from now on hides cancel after 0.1 second.
+				show = true;
 			}, "sg_delay_6", false);
-
-			// Set synchronously, before any of the intro timers have fired.
-			show = true;
 		}
 
 		/// <summary>
@@ -563,7 +562,7 @@ namespace Durak.UI.Sections.PVP
 		}
 
 		/// <summary>
-		/// Called when an opponent is found; waits 1.0 second if the window is not shown yet,
+		/// Called when an opponent is found; waits 1.0 second if the intro has not finished yet,
 		/// otherwise 0.1 second, then hides cancel, fills in the opponent and starts the countdown.
 		/// </summary>
 		public void findGame(string name, string rating, ulong avatar)
