@@ -1989,8 +1989,8 @@ namespace Durak.Table
         }
 
         /// <summary>
-        /// Frees seats, the trump card and the hand and bomb holders; deck, discard and table cards are
-        /// handled by RemoveGame.
+        /// Frees seats, the trump card and the hand and bomb holders; deck, discard and table
+        /// cards are handled by RemoveGame.
         /// </summary>
         public void Remove()
         {
