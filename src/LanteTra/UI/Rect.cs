@@ -64,6 +64,12 @@ namespace LanteTra.UI
 			CashedObject co = GetObject (CashedObjectContent.MeshObject);
 			return co;
 		}
+
+		/// <summary>A point of a pixel rect (top-left origin) in the texture's uv units.</summary>
+		protected static Vector2 PixelToUV(Vector2 p, Texture t)
+		{
+			return new Vector2(p.x / t.width, 1f - p.y / t.height);
+		}
 	}
 
 }

@@ -130,8 +130,8 @@ namespace LanteTra.UI
             // A pixel rect (top-left origin) is turned into uv, as TexturedRect does.
             if (unit == SUnit.pixel)
             {
-                v2P0 = new Vector2(v2P0.x / pTex.width, 1f - v2P0.y / pTex.height);
-                v2P1 = new Vector2(v2P1.x / pTex.width, 1f - v2P1.y / pTex.height);
+                v2P0 = PixelToUV(v2P0, pTex);
+                v2P1 = PixelToUV(v2P1, pTex);
                 unit = SUnit.uv;
             }
 
