@@ -16,7 +16,7 @@ namespace LanteTra
 		readonly Action action;
 		float left;
 
-		public Timer(float delay, Action action, string name, bool flag = true)
+		public Timer(float delay, Action action, string name, bool ignored = true)
 		{
 			this.name = name;
 			this.action = action;
