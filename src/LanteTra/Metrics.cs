@@ -1,5 +1,4 @@
-// Metrics stands in for the analytics service: it sends nothing anywhere and only writes each
-// event and error to the developer log.
+// Metrics sends nothing anywhere: it only writes each event and error to the developer log.
 using System.Collections;
 using System.Text;
 using UnityEngine;
@@ -8,7 +7,7 @@ public static class Metrics
 {
 	public static void Init()
 	{
-		Debug.Log("Metrics: analytics stand-in, events are written to this log");
+		Debug.Log("Metrics: events are written to this log");
 	}
 
 	public static void LogEvent(string category, MetricEventParam param)
