@@ -24,11 +24,11 @@ namespace LanteTra.Net.Sockets {
 		}
 		public DatagrammBuilder SetType(byte datagrammType)
 		{
-			data[10] = (byte)datagrammType;
+			data[10] = datagrammType;
 			return this;
 		}
 		public DatagrammBuilder WriteByte(byte value) {
-			data[pointer] = (byte)(value);
+			data[pointer] = value;
 			pointer++;
 			return this;
 		}
