@@ -123,7 +123,7 @@ namespace LanteTra
             }else
             {
 				// Unloading an unknown name is only logged as a metric, not an error.
-				Metrics.LogEvent("issue", new MetricEventParam("bundles", new MetricEventParam("async unload", (object)name)));
+				Metrics.LogEvent("issue", new MetricEventParam("bundles", new MetricEventParam("async unload", name)));
             }
         }
 
@@ -233,9 +233,9 @@ namespace LanteTra
 
             var arr = Resources.LoadAll<T>("bundles/" + path + "/");
             listByType[typeof(T)] = arr;
-            foreach (var name in arr)
+            foreach (var asset in arr)
             {
-                assetsList[name.name] = name;
+                assetsList[asset.name] = asset;
             }
             return arr;
         }
@@ -277,7 +277,6 @@ namespace LanteTra
         AssetBundle bundle;
         public AssetBundleLoader(string url, string name, bool lowPriority) : base(url,name, lowPriority)
         {
-            var mpath = url;
             Action<AssetBundle> cb = (asset)=>{
                 // A null bundle leaves loaded false, so waiting callbacks never fire.
                 if (asset == null)
@@ -288,7 +287,7 @@ namespace LanteTra
                 bundle = asset;
                 Loaded();
             };
-            Asset.Get(mpath, cb, false, null, AssetLoadingErrorReporting.everything, lowPriority);
+            Asset.Get(url, cb, false, null, AssetLoadingErrorReporting.everything, lowPriority);
         }
 
         public override string[] GetAssetsNames()
@@ -311,7 +310,7 @@ namespace LanteTra
         {
             if (!loaded)
                 throw new Exception("Try prewarm '" + path + "' until loading complite");
-            var list = bundle.LoadAllAssets();
+            bundle.LoadAllAssets();
         }
 
         public override T GetObject<T>(string name)
