@@ -39,9 +39,8 @@ namespace LanteTra.Math
 		}
 		public static Matrix2x2 operator * (Matrix2x2 A, Matrix2x2 B)
 		{
-			var mat = new Matrix2x2 (A.elems [0]*B.elems [0]+A.elems [1]*B.elems [2],A.elems [0]*B.elems [1]+A.elems [1]*B.elems [3],
+			return new Matrix2x2 (A.elems [0]*B.elems [0]+A.elems [1]*B.elems [2],A.elems [0]*B.elems [1]+A.elems [1]*B.elems [3],
 			                         A.elems [2]*B.elems [0]+A.elems [3]*B.elems [2],A.elems [2]*B.elems [1]+A.elems [3]*B.elems [3]);
-			return mat;
 		}
 		public override string ToString ()
 		{

@@ -228,9 +228,7 @@ namespace LanteTra.Net.Request
 						.Append("&sig=").Append(summ);
 				URL = urlBuilder.ToString();
 			}
-			var request = new Api(URL, callback, method);
-
-			return  request;
+			return new Api(URL, callback, method);
 		}
 	}
 }
