@@ -33,27 +33,27 @@ namespace LanteTra.Net.Sockets
 		}
 		public int ReadInt()
 		{
-			var tmp = BitConverter.ToInt32(data,readPointer);
+			var value = BitConverter.ToInt32(data,readPointer);
 			readPointer+=4;
-			return tmp;
+			return value;
 		}
 		public UInt16 ReadUShort()
 		{
-			var tmp = BitConverter.ToUInt16(data,readPointer);
+			var value = BitConverter.ToUInt16(data,readPointer);
 			readPointer+=2;
-			return tmp;
+			return value;
 		}	
 		public Int16 ReadShort()
 		{
-			var tmp = BitConverter.ToInt16(data,readPointer);
+			var value = BitConverter.ToInt16(data,readPointer);
 			readPointer+=2;
-			return tmp;
+			return value;
 		}
 		public float ReadFloat()
 		{
-			var tmp = BitConverter.ToSingle(data,readPointer);
+			var value = BitConverter.ToSingle(data,readPointer);
 			readPointer+=4;
-			return tmp;
+			return value;
 		}
 		public byte ReadByte()
 		{
