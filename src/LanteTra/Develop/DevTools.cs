@@ -174,13 +174,13 @@ namespace LanteTra.Develop
             var headerBG = new TexturedRect().Style("width:100%;height:0.065sh;color:#fff2;")
                 .AppendTo(rectFullBG);
 
-            var headerHeader = new Label(LanteTra.UI.Font.Font.Get("System"),
+            var headerLabel = new Label(LanteTra.UI.Font.Font.Get("System"),
                     new Unit(0.02f, SUnit.screenHeight), TextAlign.left, TextVAlign.top).SDF_SetThreshold(0.1f, 0.5f)
                     .SetText(report.header)
                 .Style("width:100%;height:100%;pixel-correction:0,0.07,0,0.07#sh;")
                 .AppendTo(headerBG);
 
-            var headerContent =
+            var contentLabel =
                 new Label(LanteTra.UI.Font.Font.Get("System"),
                         new Unit(0.015f, SUnit.screenHeight), TextAlign.left, TextVAlign.top).SDF_SetThreshold(0.1f, 0.5f)
                     .SetText(report.content).SetLineHeight(1.1f)
