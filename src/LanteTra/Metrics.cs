@@ -1,4 +1,5 @@
-// Metrics sends nothing anywhere: it only writes each event and error to the developer log.
+// Metrics stands in for the analytics service: it sends nothing anywhere and only writes each
+// event and error to the developer log.
 using System.Collections;
 using System.Text;
 using UnityEngine;
@@ -7,7 +8,7 @@ public static class Metrics
 {
 	public static void Init()
 	{
-		Debug.Log("Metrics: events are written to this log");
+		Debug.Log("Metrics: analytics stand-in, events are written to this log");
 	}
 
 	public static void LogEvent(string category, MetricEventParam param)
