@@ -53,20 +53,20 @@ namespace LanteTra.UI {
         bool forcedFingerOut;
         bool focusWasSeted;
 
-		public GUI( Environment plte ) {
+		public GUI( Environment env ) {
             fingersState = new List<FingerTouchState>(10);
 
-			environment = plte;
+			environment = env;
 			
 			rootNode = CreateRootNode();
 			
             pRoot3dGUI = new Element( this );
-            pRoot3dGUI.SetName( "GUI " + plte.ToString() + " 3d" ).haveOuterElement = true;
+            pRoot3dGUI.SetName( "GUI " + env.ToString() + " 3d" ).haveOuterElement = true;
             pRoot3dGUI.eventReference = rootNode;
             pRoot3dGUI.zIndex = -99;
             pRoot3dGUI.curentZIndex = -999;
 
-            camera3d = plte.GetCamera();
+            camera3d = env.GetCamera();
             pRoot3dGUI.cursor = CursorType.arrow;
 
             
