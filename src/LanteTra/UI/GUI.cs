@@ -263,10 +263,10 @@ namespace LanteTra.UI {
 		int GetDeepLevel ( Element target )
 		{
 			int i = 0;
-			Element pElem = (Element)target;
+			Element pElem = target;
 			
 			while ( pElem != null ) {
-				pElem = (Element)pElem.parentNode;
+				pElem = pElem.parentNode;
 				++i;
 			}
 			
@@ -275,7 +275,7 @@ namespace LanteTra.UI {
 		
 		CursorType GetInheritedCursor ( Element target )
 		{
-			Element elem = (Element) target;
+			Element elem = target;
 
 			while ( elem.cursor == CursorType.none ) {
                 if (elem.parentNode == null)
@@ -1152,7 +1152,7 @@ namespace LanteTra.UI {
                     Element tmpElement;
                     if (finger.state == FingerState.touchBegin)
                     {
-                        tmpElement = (Element)_topElement;
+                        tmpElement = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerDown;
                         currentEvent.sourceElement = tmpElement;
@@ -1180,7 +1180,7 @@ namespace LanteTra.UI {
 
                     if (finger.state == FingerState.touchMoving)
                     {
-                        tmpElement = (Element)_topElement;
+                        tmpElement = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerMove;
                         currentEvent.sourceElement = tmpElement;
@@ -1216,7 +1216,7 @@ namespace LanteTra.UI {
                             {
                                 finger.dragStarted = true;
                                 finger.dragStartPosition = finger.position;
-                                tmpElement = (Element)_topElement;
+                                tmpElement = _topElement;
                                 currentEvent.addParams = finger;
                                 currentEvent.eventType = EventType.fingerDragStart;
                                 currentEvent.sourceElement = tmpElement;
@@ -1244,7 +1244,7 @@ namespace LanteTra.UI {
 
                     if (finger.state == FingerState.touchMoving || finger.state == FingerState.touchStanding)
                     {
-                        tmpElement = (Element)_topElement;
+                        tmpElement = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerHover;
                         currentEvent.sourceElement = tmpElement;
@@ -1268,7 +1268,7 @@ namespace LanteTra.UI {
 
                     if (finger.state == FingerState.touchEnded)
                     {
-                        tmpElement = (Element)_topElement;
+                        tmpElement = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerUp;
                         currentEvent.sourceElement = tmpElement;
@@ -1303,7 +1303,7 @@ namespace LanteTra.UI {
 
                         if (distance <= tapZoneSize)
                         {
-                            tmpElement = (Element)_topElement;
+                            tmpElement = _topElement;
                             currentEvent.addParams = finger;
                             currentEvent.eventType = EventType.tap;
                             currentEvent.sourceElement = tmpElement;
