@@ -441,7 +441,7 @@ namespace LanteTra.UI {
 			size.y = Mathf.Round (size.y - bSpace.top - bSpace.bottom );
 			target.SetSize ( size );
 			
-			Vector2 position = NewMethod ();
+			Vector2 position = Vector2.zero;
 
 			
 			#region category Вычисление базовых координат
@@ -753,11 +753,6 @@ namespace LanteTra.UI {
 
             target.Crop(parentCropRect);
             ForcedRebuildChild(target);
-        }
-
-        private static Vector2 NewMethod()
-        {
-            return Vector2.zero;
         }
 
         private void FingerHoverOnElement(Element target, FingerTouchState finger)
