@@ -588,7 +588,7 @@ namespace LanteTra.UI {
 			case EPosition.calculatedTop:
 				anchor = GetAbsPositionAnchor ( target );
 				zoneRect = anchor.clientRect;
-				Vector2 size2 = new Vector2 ( zoneRect.right - zoneRect.left, zoneRect.bottom - zoneRect.top );
+				Vector2 zoneSize = new Vector2 ( zoneRect.right - zoneRect.left, zoneRect.bottom - zoneRect.top );
 
 				switch ( target.GetAlignH () )
 				{
@@ -624,13 +624,13 @@ namespace LanteTra.UI {
 				case ElementAlignH.center :
 					switch ( target.center.type ) {
 					case SUnit.pixel :
-						position.x = size2.x*0.5f - target.v2Size.x*0.5f + (target.center.value);
+						position.x = zoneSize.x*0.5f - target.v2Size.x*0.5f + (target.center.value);
 						break;
 					case SUnit.percent :
-						position.x = size2.x*0.5f - target.v2Size.x*0.5f + size2.x * target.center.value * 0.01f;
+						position.x = zoneSize.x*0.5f - target.v2Size.x*0.5f + zoneSize.x * target.center.value * 0.01f;
 						break;
 					case SUnit.screenHeight :
-						position.x = size2.x * 0.5f - target.v2Size.x * 0.5f + target.center.value * screenHeight;
+						position.x = zoneSize.x * 0.5f - target.v2Size.x * 0.5f + target.center.value * screenHeight;
 						break;
 					default :
 						DevTools.Report ("GUI-> Invalid unit type for center of element " + target.name, string.Empty, ReportLevel.warning);
