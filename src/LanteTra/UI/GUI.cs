@@ -958,10 +958,10 @@ namespace LanteTra.UI {
 				throw new System.Exception ( "Try pop root element without push" );
 			}
 
-			Element tmpRoot = rootNode;
+			Element oldRoot = rootNode;
 
             // Если вершинный объект уже был удалён, то всё прервётся
-            if (tmpRoot.removed) {
+            if (oldRoot.removed) {
                 return;
 			}
 
@@ -974,7 +974,7 @@ namespace LanteTra.UI {
 			rootNode = gslr.root;
 			rootNode.Show ();
 
-			tmpRoot.Remove ();
+			oldRoot.Remove ();
 		}
 
 		public virtual void Update () {
