@@ -1204,10 +1204,8 @@ namespace LanteTra.UI {
                             // pixels from where it went down, which means a squared distance above
                             // 100.
                             float distance = (finger.position - finger.startPosition).sqrMagnitude;
-                            float tmpTapZoneSize = tapZoneSize;
-                            tmpTapZoneSize *= tmpTapZoneSize;
 
-                            if (distance > tmpTapZoneSize)
+                            if (distance > tapZoneSize * tapZoneSize)
                             {
                                 finger.dragStarted = true;
                                 finger.dragStartPosition = finger.position;
