@@ -129,9 +129,9 @@ namespace LanteTra.UI
 		}
 
 
-		public Label SetAlign(Font.TextAlign direction)
+		public Label SetAlign(Font.TextAlign align)
 		{
-			fontParams.align = direction;
+			fontParams.align = align;
 			fontParams.needRebuild = true;
 			return this;
 		}
@@ -262,13 +262,13 @@ namespace LanteTra.UI
 			return this;
 		}
 
-		public Label SetText(string te, bool rebuilInmediatly = false)
+		public Label SetText(string text, bool rebuilInmediatly = false)
 		{
 			#region developer
 			if (removed)
 				throw new System.Exception("Set text to removed label");
 			#endregion
-			text = te;
+			this.text = text;
 			if (rebuilInmediatly)
 			{
 				RebuildTextMesh();
