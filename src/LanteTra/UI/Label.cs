@@ -473,9 +473,9 @@ namespace LanteTra.UI
             // nothing.
             if(ontextRebuild!=null)
             {
-                Event g = new Event();
-                g.eventType = EventType.textRenderingComplite;
-                this.Event(g);
+                Event evnt = new Event();
+                evnt.eventType = EventType.textRenderingComplite;
+                this.Event(evnt);
             }
 		}
 
