@@ -1166,19 +1166,19 @@ namespace LanteTra.UI.Font
         /// </summary>
         public static Font AddPixelCorrectFont(string name, Texture desTexture, string mapping, FontRenderMode renderMode)
         {
-            Font item = new Font {
+            Font font = new Font {
                 renderMode = renderMode
             };
-            item.ParsePizelCorrectFontData(desTexture, mapping, false);
+            font.ParsePizelCorrectFontData(desTexture, mapping, false);
             if (name != null)
             {
-                fontsBase.Add(name, item);
+                fontsBase.Add(name, font);
             }
             else
             {
-                defaultFont = item;
+                defaultFont = font;
             }
-            return item;
+            return font;
         }
 
         public static void SetDefault(Font font)
