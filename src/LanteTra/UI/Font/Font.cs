@@ -960,26 +960,26 @@ namespace LanteTra.UI.Font
                 }
                 // Moves the line by the space left over (all of it for right alignment, half for
                 // centre). Example: area 200, line width 150, centred gives +25.
-                Vector3 vector = new Vector3((this.currentTextParams.areaSize.x - this.totalOffsetX) * ((this.currentTextParams.align == TextAlign.center) ? 0.5f : 1f), 0f);
+                Vector3 lineShift = new Vector3((this.currentTextParams.areaSize.x - this.totalOffsetX) * ((this.currentTextParams.align == TextAlign.center) ? 0.5f : 1f), 0f);
                 if (this.pixelSnap)
                 {
-                    vector.x = Mathf.RoundToInt(vector.x);
+                    lineShift.x = Mathf.RoundToInt(lineShift.x);
                 }
                 // Only the quads of the current line move, the last printedOnLine written.
                 for (int i = this.printedCount - this.printedOnLine; i < this.printedCount; i++)
                 {
                     int vertexIndex = i * 4;
-                    this.meshVert[vertexIndex] += vector;
-                    this.meshVert[vertexIndex + 1] += vector;
-                    this.meshVert[vertexIndex + 2] += vector;
-                    this.meshVert[vertexIndex + 3] += vector;
+                    this.meshVert[vertexIndex] += lineShift;
+                    this.meshVert[vertexIndex + 1] += lineShift;
+                    this.meshVert[vertexIndex + 2] += lineShift;
+                    this.meshVert[vertexIndex + 3] += lineShift;
                 }
                 if (this.embedsLineStart != -1)
                 {
-                    Vector2 vector2 = new Vector2(vector.x, vector.y);
+                    Vector2 embedShift = new Vector2(lineShift.x, lineShift.y);
                     for (int j = this.embedsLineStart; j < this.embedsCount; j++)
                     {
-                        embeds[j].position += vector2;
+                        embeds[j].position += embedShift;
                     }
                     this.embedsLineStart = -1;
                 }
@@ -996,27 +996,27 @@ namespace LanteTra.UI.Font
                 }
                 // In right-to-left layout totalOffsetX is the free space on the left, so left
                 // alignment moves the line by all of it.
-                Vector3 vector = new Vector3(-this.totalOffsetX * ((this.currentTextParams.align == TextAlign.center) ? 0.5f : 1f), 0f);
+                Vector3 lineShift = new Vector3(-this.totalOffsetX * ((this.currentTextParams.align == TextAlign.center) ? 0.5f : 1f), 0f);
                 if (this.pixelSnap)
                 {
-                    vector.x = Mathf.RoundToInt(vector.x);
-                    vector.y = Mathf.RoundToInt(vector.y);
-                    vector.z = Mathf.RoundToInt(vector.z);
+                    lineShift.x = Mathf.RoundToInt(lineShift.x);
+                    lineShift.y = Mathf.RoundToInt(lineShift.y);
+                    lineShift.z = Mathf.RoundToInt(lineShift.z);
                 }
                 for (int i = this.printedCount - this.printedOnLine; i < this.printedCount; i++)
                 {
                     int vertexIndex = i * 4;
-                    this.meshVert[vertexIndex] += vector;
-                    this.meshVert[vertexIndex + 1] += vector;
-                    this.meshVert[vertexIndex + 2] += vector;
-                    this.meshVert[vertexIndex + 3] += vector;
+                    this.meshVert[vertexIndex] += lineShift;
+                    this.meshVert[vertexIndex + 1] += lineShift;
+                    this.meshVert[vertexIndex + 2] += lineShift;
+                    this.meshVert[vertexIndex + 3] += lineShift;
                 }
                 if (this.embedsLineStart != -1)
                 {
-                    Vector2 vector2 = new Vector2(vector.x, vector.y);
+                    Vector2 embedShift = new Vector2(lineShift.x, lineShift.y);
                     for (int j = this.embedsLineStart; j < this.embedsCount; j++)
                     {
-                        embeds[j].position += vector2;
+                        embeds[j].position += embedShift;
                     }
                     this.embedsLineStart = -1;
                 }
