@@ -126,8 +126,8 @@ namespace LanteTra.UI.Font
             // "base" are scaled when "base" arrives; values parsed before then are otherwise
             // unscaled.
             float scale = 1f;
-            float uvScaleX = 1f / ((float)desTexture.width);
-            float uvScaleY = 1f / ((float)desTexture.height);
+            float uvScaleX = 1f / desTexture.width;
+            float uvScaleY = 1f / desTexture.height;
             string[] lines = mapping.Split(new char[] { '\n' });
             for (int i = 0; i < lines.Length; i++)
             {
@@ -327,14 +327,14 @@ namespace LanteTra.UI.Font
                                     // moves on one character.
                                     valueLength = tag.IndexOf(';', pos + 2) - (pos + 2);
                                     int color = Convert.ToInt32(tag.Substring(pos + 2, valueLength), 0x10);
-                                    tagParams.textColor = new Color(((float)(color >> 8)) / 15f, ((float)((color >> 4) & 15)) / 15f, ((float)(color & 15)) / 15f);
+                                    tagParams.textColor = new Color((color >> 8) / 15f, ((color >> 4) & 15) / 15f, (color & 15) / 15f);
                                     pos = pos + valueLength + 2;
                                 }
                                 else if (tag[pos] == 'a')
                                 {
                                     valueLength = tag.IndexOf(';', pos + 2) - (pos + 2);
                                     int color2 = Convert.ToInt32(tag.Substring(pos + 2, valueLength), 0x10);
-                                    tagParams.textColor2 = new Color(((float)(color2 >> 8)) / 15f, ((float)((color2 >> 4) & 15)) / 15f, ((float)(color2 & 15)) / 15f);
+                                    tagParams.textColor2 = new Color((color2 >> 8) / 15f, ((color2 >> 4) & 15) / 15f, (color2 & 15) / 15f);
                                     pos = pos + valueLength + 2;
                                 }
                                 else if (tag[pos] == 'h')
