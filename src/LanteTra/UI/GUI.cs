@@ -1144,57 +1144,57 @@ namespace LanteTra.UI {
                     finger.topElement = _topElement;
                     finger.Update();
 
-                    Element tmpElement;
+                    Element element;
                     if (finger.state == FingerState.touchBegin)
                     {
-                        tmpElement = _topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerDown;
-                        currentEvent.sourceElement = tmpElement;
+                        currentEvent.sourceElement = element;
                         // The event bubbles from the top element up through parentNode until the
                         // root or until a handler stops propagation. Elements with an
                         // eventReference pass the event to that element instead.
-                        while (tmpElement != null)
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
                     }
 
                     if (finger.state == FingerState.touchMoving)
                     {
-                        tmpElement = _topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerMove;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
 
                         if (!finger.dragStarted)
@@ -1209,27 +1209,27 @@ namespace LanteTra.UI {
                             {
                                 finger.dragStarted = true;
                                 finger.dragStartPosition = finger.position;
-                                tmpElement = _topElement;
+                                element = _topElement;
                                 currentEvent.addParams = finger;
                                 currentEvent.eventType = EventType.fingerDragStart;
-                                currentEvent.sourceElement = tmpElement;
-                                while (tmpElement != null)
+                                currentEvent.sourceElement = element;
+                                while (element != null)
                                 {
 
-                                    currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                                    if (tmpElement.eventReference == null)
+                                    currentEvent.relCursorPoint = finger.position - element.v2Position;
+                                    if (element.eventReference == null)
                                     {
-                                        tmpElement.Event(currentEvent);
+                                        element.Event(currentEvent);
                                     }
                                     else
                                     {
-                                        tmpElement.eventReference.Event(currentEvent);
+                                        element.eventReference.Event(currentEvent);
                                     }
 
                                     if (currentEvent.propagationStoped)
                                         break;
 
-                                    tmpElement = tmpElement.parentNode;
+                                    element = element.parentNode;
                                 }
                             }
                         }
@@ -1237,50 +1237,50 @@ namespace LanteTra.UI {
 
                     if (finger.state == FingerState.touchMoving || finger.state == FingerState.touchStanding)
                     {
-                        tmpElement = _topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerHover;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
                     }
 
                     if (finger.state == FingerState.touchEnded)
                     {
-                        tmpElement = _topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerUp;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
 
                         // forcedFingerOut makes the hover-out pass below skip re-entering outer
@@ -1296,26 +1296,26 @@ namespace LanteTra.UI {
 
                         if (distance <= tapZoneSize)
                         {
-                            tmpElement = _topElement;
+                            element = _topElement;
                             currentEvent.addParams = finger;
                             currentEvent.eventType = EventType.tap;
-                            currentEvent.sourceElement = tmpElement;
-                            while (tmpElement != null)
+                            currentEvent.sourceElement = element;
+                            while (element != null)
                             {
-                                currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                                if (tmpElement.eventReference == null)
+                                currentEvent.relCursorPoint = finger.position - element.v2Position;
+                                if (element.eventReference == null)
                                 {
-                                    tmpElement.Event(currentEvent);
+                                    element.Event(currentEvent);
                                 }
                                 else
                                 {
-                                    tmpElement.eventReference.Event(currentEvent);
+                                    element.eventReference.Event(currentEvent);
                                 }
 
                                 if (currentEvent.propagationStoped)
                                     break;
 
-                                tmpElement = tmpElement.parentNode;
+                                element = element.parentNode;
                             }
                         }
 
