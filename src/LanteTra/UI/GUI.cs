@@ -53,20 +53,20 @@ namespace LanteTra.UI {
         bool forcedFingerOut;
         bool focusWasSeted;
 
-		public GUI( Environment plte ) {
+		public GUI( Environment env ) {
             fingersState = new List<FingerTouchState>(10);
 
-			environment = plte;
+			environment = env;
 			
 			rootNode = CreateRootNode();
 			
             pRoot3dGUI = new Element( this );
-            pRoot3dGUI.SetName( "GUI " + plte.ToString() + " 3d" ).haveOuterElement = true;
+            pRoot3dGUI.SetName( "GUI " + env.ToString() + " 3d" ).haveOuterElement = true;
             pRoot3dGUI.eventReference = rootNode;
             pRoot3dGUI.zIndex = -99;
             pRoot3dGUI.curentZIndex = -999;
 
-            camera3d = plte.GetCamera();
+            camera3d = env.GetCamera();
             pRoot3dGUI.cursor = CursorType.arrow;
 
             
@@ -263,10 +263,10 @@ namespace LanteTra.UI {
 		int GetDeepLevel ( Element target )
 		{
 			int i = 0;
-			Element pElem = (Element)target;
+			Element pElem = target;
 			
 			while ( pElem != null ) {
-				pElem = (Element)pElem.parentNode;
+				pElem = pElem.parentNode;
 				++i;
 			}
 			
@@ -275,7 +275,7 @@ namespace LanteTra.UI {
 		
 		CursorType GetInheritedCursor ( Element target )
 		{
-			Element elem = (Element) target;
+			Element elem = target;
 
 			while ( elem.cursor == CursorType.none ) {
                 if (elem.parentNode == null)
@@ -441,7 +441,7 @@ namespace LanteTra.UI {
 			size.y = Mathf.Round (size.y - bSpace.top - bSpace.bottom );
 			target.SetSize ( size );
 			
-			Vector2 position = NewMethod ();
+			Vector2 position = Vector2.zero;
 
 			
 			#region category Вычисление базовых координат
@@ -588,7 +588,7 @@ namespace LanteTra.UI {
 			case EPosition.calculatedTop:
 				anchor = GetAbsPositionAnchor ( target );
 				zoneRect = anchor.clientRect;
-				Vector2 size2 = new Vector2 ( zoneRect.right - zoneRect.left, zoneRect.bottom - zoneRect.top );
+				Vector2 zoneSize = new Vector2 ( zoneRect.right - zoneRect.left, zoneRect.bottom - zoneRect.top );
 
 				switch ( target.GetAlignH () )
 				{
@@ -624,13 +624,13 @@ namespace LanteTra.UI {
 				case ElementAlignH.center :
 					switch ( target.center.type ) {
 					case SUnit.pixel :
-						position.x = size2.x*0.5f - target.v2Size.x*0.5f + (target.center.value);
+						position.x = zoneSize.x*0.5f - target.v2Size.x*0.5f + (target.center.value);
 						break;
 					case SUnit.percent :
-						position.x = size2.x*0.5f - target.v2Size.x*0.5f + size2.x * target.center.value * 0.01f;
+						position.x = zoneSize.x*0.5f - target.v2Size.x*0.5f + zoneSize.x * target.center.value * 0.01f;
 						break;
 					case SUnit.screenHeight :
-						position.x = size2.x * 0.5f - target.v2Size.x * 0.5f + target.center.value * screenHeight;
+						position.x = zoneSize.x * 0.5f - target.v2Size.x * 0.5f + target.center.value * screenHeight;
 						break;
 					default :
 						DevTools.Report ("GUI-> Invalid unit type for center of element " + target.name, string.Empty, ReportLevel.warning);
@@ -753,11 +753,6 @@ namespace LanteTra.UI {
 
             target.Crop(parentCropRect);
             ForcedRebuildChild(target);
-        }
-
-        private static Vector2 NewMethod()
-        {
-            return Vector2.zero;
         }
 
         private void FingerHoverOnElement(Element target, FingerTouchState finger)
@@ -963,10 +958,10 @@ namespace LanteTra.UI {
 				throw new System.Exception ( "Try pop root element without push" );
 			}
 
-			Element tmpRoot = rootNode;
+			Element oldRoot = rootNode;
 
             // Если вершинный объект уже был удалён, то всё прервётся
-            if (tmpRoot.removed) {
+            if (oldRoot.removed) {
                 return;
 			}
 
@@ -979,7 +974,7 @@ namespace LanteTra.UI {
 			rootNode = gslr.root;
 			rootNode.Show ();
 
-			tmpRoot.Remove ();
+			oldRoot.Remove ();
 		}
 
 		public virtual void Update () {
@@ -1149,57 +1144,57 @@ namespace LanteTra.UI {
                     finger.topElement = _topElement;
                     finger.Update();
 
-                    Element tmpElement;
+                    Element element;
                     if (finger.state == FingerState.touchBegin)
                     {
-                        tmpElement = (Element)_topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerDown;
-                        currentEvent.sourceElement = tmpElement;
+                        currentEvent.sourceElement = element;
                         // The event bubbles from the top element up through parentNode until the
                         // root or until a handler stops propagation. Elements with an
                         // eventReference pass the event to that element instead.
-                        while (tmpElement != null)
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
                     }
 
                     if (finger.state == FingerState.touchMoving)
                     {
-                        tmpElement = (Element)_topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerMove;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
 
                         if (!finger.dragStarted)
@@ -1209,34 +1204,32 @@ namespace LanteTra.UI {
                             // pixels from where it went down, which means a squared distance above
                             // 100.
                             float distance = (finger.position - finger.startPosition).sqrMagnitude;
-                            float tmpTapZoneSize = tapZoneSize;
-                            tmpTapZoneSize *= tmpTapZoneSize;
 
-                            if (distance > tmpTapZoneSize)
+                            if (distance > tapZoneSize * tapZoneSize)
                             {
                                 finger.dragStarted = true;
                                 finger.dragStartPosition = finger.position;
-                                tmpElement = (Element)_topElement;
+                                element = _topElement;
                                 currentEvent.addParams = finger;
                                 currentEvent.eventType = EventType.fingerDragStart;
-                                currentEvent.sourceElement = tmpElement;
-                                while (tmpElement != null)
+                                currentEvent.sourceElement = element;
+                                while (element != null)
                                 {
 
-                                    currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                                    if (tmpElement.eventReference == null)
+                                    currentEvent.relCursorPoint = finger.position - element.v2Position;
+                                    if (element.eventReference == null)
                                     {
-                                        tmpElement.Event(currentEvent);
+                                        element.Event(currentEvent);
                                     }
                                     else
                                     {
-                                        tmpElement.eventReference.Event(currentEvent);
+                                        element.eventReference.Event(currentEvent);
                                     }
 
                                     if (currentEvent.propagationStoped)
                                         break;
 
-                                    tmpElement = tmpElement.parentNode;
+                                    element = element.parentNode;
                                 }
                             }
                         }
@@ -1244,50 +1237,50 @@ namespace LanteTra.UI {
 
                     if (finger.state == FingerState.touchMoving || finger.state == FingerState.touchStanding)
                     {
-                        tmpElement = (Element)_topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerHover;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
                     }
 
                     if (finger.state == FingerState.touchEnded)
                     {
-                        tmpElement = (Element)_topElement;
+                        element = _topElement;
                         currentEvent.addParams = finger;
                         currentEvent.eventType = EventType.fingerUp;
-                        currentEvent.sourceElement = tmpElement;
-                        while (tmpElement != null)
+                        currentEvent.sourceElement = element;
+                        while (element != null)
                         {
-                            currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                            if (tmpElement.eventReference == null)
+                            currentEvent.relCursorPoint = finger.position - element.v2Position;
+                            if (element.eventReference == null)
                             {
-                                tmpElement.Event(currentEvent);
+                                element.Event(currentEvent);
                             }
                             else
                             {
-                                tmpElement.eventReference.Event(currentEvent);
+                                element.eventReference.Event(currentEvent);
                             }
 
                             if (currentEvent.propagationStoped)
                                 break;
 
-                            tmpElement = tmpElement.parentNode;
+                            element = element.parentNode;
                         }
 
                         // forcedFingerOut makes the hover-out pass below skip re-entering outer
@@ -1303,26 +1296,26 @@ namespace LanteTra.UI {
 
                         if (distance <= tapZoneSize)
                         {
-                            tmpElement = (Element)_topElement;
+                            element = _topElement;
                             currentEvent.addParams = finger;
                             currentEvent.eventType = EventType.tap;
-                            currentEvent.sourceElement = tmpElement;
-                            while (tmpElement != null)
+                            currentEvent.sourceElement = element;
+                            while (element != null)
                             {
-                                currentEvent.relCursorPoint = finger.position - tmpElement.v2Position;
-                                if (tmpElement.eventReference == null)
+                                currentEvent.relCursorPoint = finger.position - element.v2Position;
+                                if (element.eventReference == null)
                                 {
-                                    tmpElement.Event(currentEvent);
+                                    element.Event(currentEvent);
                                 }
                                 else
                                 {
-                                    tmpElement.eventReference.Event(currentEvent);
+                                    element.eventReference.Event(currentEvent);
                                 }
 
                                 if (currentEvent.propagationStoped)
                                     break;
 
-                                tmpElement = tmpElement.parentNode;
+                                element = element.parentNode;
                             }
                         }
 
