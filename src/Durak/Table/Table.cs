@@ -236,19 +236,19 @@ namespace Durak.Table
                 // Opponent seat numbers are counted clockwise from the local player. Example with
                 // 4 slots and local index 2: slot 0 gives -2 + 4 = 2, slot 1 gives 3, slot 3 gives
                 // 1.
-                int realIndex1 = (i - _currentPlayerIndex);
+                int seatOffset = (i - _currentPlayerIndex);
 
-                if (realIndex1 < 0)
-                    realIndex1 = trfPlayersCards.Length + realIndex1;
+                if (seatOffset < 0)
+                    seatOffset = trfPlayersCards.Length + seatOffset;
 
-                Debug.Log("Для игрока индексом " + i + "->" + realIndex1);
+                Debug.Log("Для игрока индексом " + i + "->" + seatOffset);
 
 
                 // Offset 0 is the local seat itself, which has no opponent holder.
-                if (realIndex1 == 0)
+                if (seatOffset == 0)
                     continue;
 
-                trfPlayersCards[i] = playersHolder.Find(realIndex1.ToString());
+                trfPlayersCards[i] = playersHolder.Find(seatOffset.ToString());
             }
 
             var actbutton = tableGO.transform.Find("dummy_actionButton");
