@@ -556,18 +556,18 @@ namespace Durak.Table
                             // product magnitude with a unit direction is the perpendicular
                             // distance from the card to the ray.
                             int cardIndex = -1;
-                            float last_v = 999999;
+                            float nearestDistance = 999999;
 
                             for (int i = 0; i < cardsOnTable.Count; i++)
                                 if (cardsOnTable[i].coveredCard == null)
                                 {
                                     var cardTransform = GetCardOnTableTransform(i, false);
 
-                                    float p = Vector3.Cross(unityRay.direction, cardTransform.position - unityRay.origin).magnitude;
-                                    if (last_v > p)
+                                    float rayDistance = Vector3.Cross(unityRay.direction, cardTransform.position - unityRay.origin).magnitude;
+                                    if (nearestDistance > rayDistance)
                                     {
                                         cardIndex = i;
-                                        last_v = p;
+                                        nearestDistance = rayDistance;
                                     }
                                 }
 
