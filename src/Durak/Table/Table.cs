@@ -683,10 +683,10 @@ namespace Durak.Table
         /// </summary>
         public void CreateWich()
         {
-            var v2 = environment.tableGUI.tableTimer.screenPosition;
+            var timerPosition = environment.tableGUI.tableTimer.screenPosition;
             var distance = 0f;
 
-            var unityRay = (environment.GUI.camera3d.unityCamera.ScreenPointToRay(new Vector3(v2.x, v2.y, 0)));
+            var unityRay = (environment.GUI.camera3d.unityCamera.ScreenPointToRay(new Vector3(timerPosition.x, timerPosition.y, 0)));
 
             this.WickBombPlane.Raycast(unityRay, out distance);
             var highPoint = unityRay.GetPoint(distance);
