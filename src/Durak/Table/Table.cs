@@ -741,12 +741,12 @@ namespace Durak.Table
             this.WickBombPlane.Raycast(unityRay, out distance);
             var highPoint = unityRay.GetPoint(distance);
 
-            var Explode = GameObject.Instantiate(Resources.Load("Prefabs/Explode", typeof(GameObject))) as GameObject;
+            var explosion = GameObject.Instantiate(Resources.Load("Prefabs/Explode", typeof(GameObject))) as GameObject;
             // Small offset so the blast appears up and to the left of the touch point.
-            Explode.transform.position = highPoint + (new Vector3(-0.1f, 0.1f, 0f));
+            explosion.transform.position = highPoint + (new Vector3(-0.1f, 0.1f, 0f));
             var timeBeforeRemoveExplosion = new LanteTra.Timer(1.5f, () =>
             {
-                GameObject.Destroy(Explode);
+                GameObject.Destroy(explosion);
             }, "Remove_BlowUpTimerBomb");
             LanteTra.UI.SoundManager.PlayIntarface(Resources.Load("sound/table.bomb") as AudioClip);
         }
