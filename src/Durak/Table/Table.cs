@@ -1249,12 +1249,10 @@ namespace Durak.Table
             var x = card.posX * 0.3f;
             var y = card.posY * 0.02f;
             var z = card.posX * 0.005f;
-            var target = new CardTransform(
+            return new CardTransform(
                 trfCurrentPlayerCards.position + trfCurrentPlayerCards.right * x + trfCurrentPlayerCards.forward * y + trfCurrentPlayerCards.up * z,
                 trfCurrentPlayerCards.rotation
                 );
-
-            return target;
         }
 
         public Transform GetPlayerTransform(int playerIndex)
