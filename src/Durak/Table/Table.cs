@@ -1676,7 +1676,7 @@ namespace Durak.Table
                         var prizes = (param["prizeList"] as List<object>);
                         var ratings = (param["rating"] as List<object>);
 
-                        var wins_format = (int.Parse(param["wstate"].ToString()));
+                        var winnerBits = (int.Parse(param["wstate"].ToString()));
 
                         int[] curPrizeList = new int[prizes.Count];
                         int[] curRating = new int[ratings.Count];
@@ -1694,7 +1694,7 @@ namespace Durak.Table
                             // Bit n of wstate set means seat n won; wstate 0 overrides this as a
                             // draw. Example: wstate 5 with local seat 2 gives (5 >> 2) & 1 = 1, a
                             // win.
-                            if (((wins_format >> _currentPlayerIndex) & 1) != 0)
+                            if (((winnerBits >> _currentPlayerIndex) & 1) != 0)
                             {
                                 curStatus = GameEndingStatus.win;
                             }
@@ -1704,7 +1704,7 @@ namespace Durak.Table
                             }
                         }
 
-                        if (wins_format == 0)
+                        if (winnerBits == 0)
                         {
                             curStatus = GameEndingStatus.draw;
                         }
