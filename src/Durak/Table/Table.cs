@@ -1737,10 +1737,10 @@ namespace Durak.Table
                         TablePlayer player = players[_deffenderIndex];
                         this.AddRoutine(new TE_PickupCard(_deffenderIndex));
 
-                        TablePlayer player2 = players[this.currentAttacker];
+                        TablePlayer attacker = players[this.currentAttacker];
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_beri);
 
-                        player2.holder.ShowTextBaloon("Бери");
+                        attacker.holder.ShowTextBaloon("Бери");
                         break;
                     }
                 case TableEvent_Type.passed:
@@ -1748,11 +1748,11 @@ namespace Durak.Table
                         TE_ClearTablePassing passAction = new TE_ClearTablePassing();
                         this.AddRoutine(passAction);
 
-                        TablePlayer player2 = players[this.currentAttacker];
+                        TablePlayer attacker = players[this.currentAttacker];
 
                         environment.tableGUI.ShowPlayerMessage(this.currentAttacker, 0);
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_bito);
-                        player2.holder.ShowTextBaloon("Бито");
+                        attacker.holder.ShowTextBaloon("Бито");
                         break;
                     }
                 case TableEvent_Type.changeRoles:
