@@ -1727,7 +1727,7 @@ namespace Durak.Table
                     {
                         TablePlayer player = players[_deffenderIndex];
                         player.holder.ShowTextBaloon("Я беру");
-                        environment.tableGUI.ShowPlayerMessage(_deffenderIndex, 1);
+                        environment.tableGUI.ShowPlayerMessage(_deffenderIndex, UI.PlayerMessages.put);
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_vziat);
                         this.SetTakeReady();
                         break;
@@ -1750,7 +1750,7 @@ namespace Durak.Table
 
                         TablePlayer attacker = players[this.currentAttacker];
 
-                        environment.tableGUI.ShowPlayerMessage(this.currentAttacker, 0);
+                        environment.tableGUI.ShowPlayerMessage(this.currentAttacker, UI.PlayerMessages.check);
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_bito);
                         attacker.holder.ShowTextBaloon("Бито");
                         break;
