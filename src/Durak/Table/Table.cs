@@ -1591,13 +1591,13 @@ namespace Durak.Table
         {
 
             var events = response["events"] as List<object>;
-            int curEvents = -1;
+            int actionEventId = -1;
 
-            var curE = response["actionEvent"];
+            var actionEvent = response["actionEvent"];
 
-            if (curE != null)
+            if (actionEvent != null)
             {
-                curEvents = int.Parse(curE.ToString());
+                actionEventId = int.Parse(actionEvent.ToString());
             }
 
             if (events != null)
@@ -1623,7 +1623,7 @@ namespace Durak.Table
                     // The third argument is true only for the event whose id equals the response's
                     // actionEvent, which is what lets placeCard and biteCard start early as
                     // predictions.
-                    ProcessEvent(eventType, pkg, curEvents == eventId);
+                    ProcessEvent(eventType, pkg, actionEventId == eventId);
                 }
             }
         }
