@@ -25,9 +25,9 @@ namespace Durak.Table
         public Vector3 position;
         public Quaternion rotation;
 
-        public CardTransform(Vector3 p, Quaternion r) {
-            this.position = p;
-            this.rotation = r;
+        public CardTransform(Vector3 position, Quaternion rotation) {
+            this.position = position;
+            this.rotation = rotation;
         }
     }
 
