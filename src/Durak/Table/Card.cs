@@ -135,9 +135,9 @@ namespace Durak.Table
         /// </summary>
         public Card (int hash) : this ((CardSuit) (hash/20) , hash%20) 
         {
-            var s = (int) hash/20;
+            var s = hash/20;
             suit = (CardSuit) s;
-            rank = (int) hash%20;
+            rank = hash%20;
         }
 
         /// <summary>
@@ -176,13 +176,13 @@ namespace Durak.Table
 
         public void SetValue (int hash) 
         {
-            SetValue( (CardSuit) (hash/20) , (int) hash%20);
+            SetValue( (CardSuit) (hash/20) , hash%20);
         }
 
         public void SetTextures () 
         {
             // Symbol index counts from rank 2, so rank 2 maps to 0.
-            var index = (int) rank - 2;
+            var index = rank - 2;
             float y = 0;
             var color = new Color (0.16f, 0.17f, 0.18f);
 
