@@ -150,8 +150,7 @@ namespace Durak.Table
 
         public int GetCardHash () 
         {
-            var s = (int) suit * 20 + rank;
-            return s;
+            return (int) suit * 20 + rank;
         }
 
         public override string ToString ()
