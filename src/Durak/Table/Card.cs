@@ -182,16 +182,16 @@ namespace Durak.Table
         {
             // Symbol index counts from rank 2, so rank 2 maps to 0.
             var index = rank - 2;
-            float y = 0;
+            float column = 0;
             var color = new Color (0.16f, 0.17f, 0.18f);
 
             switch (suit) {
-                case CardSuit.clubs:  y = 2; break;
-                case CardSuit.spades: y = 3; break;
-                case CardSuit.hearts: y = 0; 
+                case CardSuit.clubs:  column = 2; break;
+                case CardSuit.spades: column = 3; break;
+                case CardSuit.hearts: column = 0; 
                     color = Color.red;
                     break;
-                case CardSuit.diamonds: y = 1;
+                case CardSuit.diamonds: column = 1;
                     color = Color.red;
                     break;
             }
@@ -200,7 +200,7 @@ namespace Durak.Table
             var step = 0.16601562f;
 
             materialCard.mainTexture = Resources.Load("texture/cards/texture_card") as Texture;
-            materialCard.mainTextureOffset = new Vector2(y*step, 0);            
+            materialCard.mainTextureOffset = new Vector2(column*step, 0);            
 
             // The Russian prefix uses its own glyph sheet for rank symbols; every other language
             // uses the default sheet.
