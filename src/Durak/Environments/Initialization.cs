@@ -251,10 +251,9 @@ namespace Durak.Environments
 			}
 			
 			// parce resources
-			string lang = language;
-			string localPath = "local/" + lang + "/GUI/";
+			string localPath = "local/" + language + "/GUI/";
 
-			LanteTra.Localization.ParceResourceFolder(lang, localPath);
+			LanteTra.Localization.ParceResourceFolder(language, localPath);
 		}
 
 		void Authorization()
