@@ -1960,11 +1960,11 @@ namespace Durak.Table
             if (player.current)
             {
                 // parse cards
-                List<object> trader_cards = param["cards"] as List<object>;
+                List<object> handCards = param["cards"] as List<object>;
 
-                for (int i = 0; i < trader_cards.Count; i++)
+                for (int i = 0; i < handCards.Count; i++)
                 {
-                    object card_hash = trader_cards[i];
+                    object card_hash = handCards[i];
 
                     Card card = new Card(int.Parse(card_hash.ToString()));
 
