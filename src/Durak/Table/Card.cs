@@ -25,9 +25,9 @@ namespace Durak.Table
         public Vector3 position;
         public Quaternion rotation;
 
-        public CardTransform(Vector3 p, Quaternion r) {
-            this.position = p;
-            this.rotation = r;
+        public CardTransform(Vector3 position, Quaternion rotation) {
+            this.position = position;
+            this.rotation = rotation;
         }
     }
 
@@ -135,9 +135,9 @@ namespace Durak.Table
         /// </summary>
         public Card (int hash) : this ((CardSuit) (hash/20) , hash%20) 
         {
-            var s = (int) hash/20;
+            var s = hash/20;
             suit = (CardSuit) s;
-            rank = (int) hash%20;
+            rank = hash%20;
         }
 
         /// <summary>
@@ -150,8 +150,7 @@ namespace Durak.Table
 
         public int GetCardHash () 
         {
-            var s = (int) suit * 20 + rank;
-            return s;
+            return (int) suit * 20 + rank;
         }
 
         public override string ToString ()
@@ -176,23 +175,23 @@ namespace Durak.Table
 
         public void SetValue (int hash) 
         {
-            SetValue( (CardSuit) (hash/20) , (int) hash%20);
+            SetValue( (CardSuit) (hash/20) , hash%20);
         }
 
         public void SetTextures () 
         {
             // Symbol index counts from rank 2, so rank 2 maps to 0.
-            var index = (int) rank - 2;
-            float y = 0;
+            var index = rank - 2;
+            float column = 0;
             var color = new Color (0.16f, 0.17f, 0.18f);
 
             switch (suit) {
-                case CardSuit.clubs:  y = 2; break;
-                case CardSuit.spades: y = 3; break;
-                case CardSuit.hearts: y = 0; 
+                case CardSuit.clubs:  column = 2; break;
+                case CardSuit.spades: column = 3; break;
+                case CardSuit.hearts: column = 0; 
                     color = Color.red;
                     break;
-                case CardSuit.diamonds: y = 1;
+                case CardSuit.diamonds: column = 1;
                     color = Color.red;
                     break;
             }
@@ -201,7 +200,7 @@ namespace Durak.Table
             var step = 0.16601562f;
 
             materialCard.mainTexture = Resources.Load("texture/cards/texture_card") as Texture;
-            materialCard.mainTextureOffset = new Vector2(y*step, 0);            
+            materialCard.mainTextureOffset = new Vector2(column*step, 0);            
 
             // The Russian prefix uses its own glyph sheet for rank symbols; every other language
             // uses the default sheet.

@@ -236,19 +236,19 @@ namespace Durak.Table
                 // Opponent seat numbers are counted clockwise from the local player. Example with
                 // 4 slots and local index 2: slot 0 gives -2 + 4 = 2, slot 1 gives 3, slot 3 gives
                 // 1.
-                int realIndex1 = (i - _currentPlayerIndex);
+                int seatOffset = (i - _currentPlayerIndex);
 
-                if (realIndex1 < 0)
-                    realIndex1 = trfPlayersCards.Length + realIndex1;
+                if (seatOffset < 0)
+                    seatOffset = trfPlayersCards.Length + seatOffset;
 
-                Debug.Log("Для игрока индексом " + i + "->" + realIndex1);
+                Debug.Log("Для игрока индексом " + i + "->" + seatOffset);
 
 
                 // Offset 0 is the local seat itself, which has no opponent holder.
-                if (realIndex1 == 0)
+                if (seatOffset == 0)
                     continue;
 
-                trfPlayersCards[i] = playersHolder.Find(realIndex1.ToString());
+                trfPlayersCards[i] = playersHolder.Find(seatOffset.ToString());
             }
 
             var actbutton = tableGO.transform.Find("dummy_actionButton");
@@ -556,18 +556,18 @@ namespace Durak.Table
                             // product magnitude with a unit direction is the perpendicular
                             // distance from the card to the ray.
                             int cardIndex = -1;
-                            float last_v = 999999;
+                            float nearestDistance = 999999;
 
                             for (int i = 0; i < cardsOnTable.Count; i++)
                                 if (cardsOnTable[i].coveredCard == null)
                                 {
                                     var cardTransform = GetCardOnTableTransform(i, false);
 
-                                    float p = Vector3.Cross(unityRay.direction, cardTransform.position - unityRay.origin).magnitude;
-                                    if (last_v > p)
+                                    float rayDistance = Vector3.Cross(unityRay.direction, cardTransform.position - unityRay.origin).magnitude;
+                                    if (nearestDistance > rayDistance)
                                     {
                                         cardIndex = i;
-                                        last_v = p;
+                                        nearestDistance = rayDistance;
                                     }
                                 }
 
@@ -683,10 +683,10 @@ namespace Durak.Table
         /// </summary>
         public void CreateWich()
         {
-            var v2 = environment.tableGUI.tableTimer.screenPosition;
+            var timerPosition = environment.tableGUI.tableTimer.screenPosition;
             var distance = 0f;
 
-            var unityRay = (environment.GUI.camera3d.unityCamera.ScreenPointToRay(new Vector3(v2.x, v2.y, 0)));
+            var unityRay = (environment.GUI.camera3d.unityCamera.ScreenPointToRay(new Vector3(timerPosition.x, timerPosition.y, 0)));
 
             this.WickBombPlane.Raycast(unityRay, out distance);
             var highPoint = unityRay.GetPoint(distance);
@@ -741,12 +741,12 @@ namespace Durak.Table
             this.WickBombPlane.Raycast(unityRay, out distance);
             var highPoint = unityRay.GetPoint(distance);
 
-            var Explode = GameObject.Instantiate(Resources.Load("Prefabs/Explode", typeof(GameObject))) as GameObject;
+            var explosion = GameObject.Instantiate(Resources.Load("Prefabs/Explode", typeof(GameObject))) as GameObject;
             // Small offset so the blast appears up and to the left of the touch point.
-            Explode.transform.position = highPoint + (new Vector3(-0.1f, 0.1f, 0f));
+            explosion.transform.position = highPoint + (new Vector3(-0.1f, 0.1f, 0f));
             var timeBeforeRemoveExplosion = new LanteTra.Timer(1.5f, () =>
             {
-                GameObject.Destroy(Explode);
+                GameObject.Destroy(explosion);
             }, "Remove_BlowUpTimerBomb");
             LanteTra.UI.SoundManager.PlayIntarface(Resources.Load("sound/table.bomb") as AudioClip);
         }
@@ -1249,12 +1249,10 @@ namespace Durak.Table
             var x = card.posX * 0.3f;
             var y = card.posY * 0.02f;
             var z = card.posX * 0.005f;
-            var target = new CardTransform(
+            return new CardTransform(
                 trfCurrentPlayerCards.position + trfCurrentPlayerCards.right * x + trfCurrentPlayerCards.forward * y + trfCurrentPlayerCards.up * z,
                 trfCurrentPlayerCards.rotation
                 );
-
-            return target;
         }
 
         public Transform GetPlayerTransform(int playerIndex)
@@ -1593,13 +1591,13 @@ namespace Durak.Table
         {
 
             var events = response["events"] as List<object>;
-            int curEvents = -1;
+            int actionEventId = -1;
 
-            var curE = response["actionEvent"];
+            var actionEvent = response["actionEvent"];
 
-            if (curE != null)
+            if (actionEvent != null)
             {
-                curEvents = int.Parse(curE.ToString());
+                actionEventId = int.Parse(actionEvent.ToString());
             }
 
             if (events != null)
@@ -1625,7 +1623,7 @@ namespace Durak.Table
                     // The third argument is true only for the event whose id equals the response's
                     // actionEvent, which is what lets placeCard and biteCard start early as
                     // predictions.
-                    ProcessEvent(eventType, pkg, curEvents == eventId);
+                    ProcessEvent(eventType, pkg, actionEventId == eventId);
                 }
             }
         }
@@ -1678,7 +1676,7 @@ namespace Durak.Table
                         var prizes = (param["prizeList"] as List<object>);
                         var ratings = (param["rating"] as List<object>);
 
-                        var wins_format = (int.Parse(param["wstate"].ToString()));
+                        var winnerBits = (int.Parse(param["wstate"].ToString()));
 
                         int[] curPrizeList = new int[prizes.Count];
                         int[] curRating = new int[ratings.Count];
@@ -1696,7 +1694,7 @@ namespace Durak.Table
                             // Bit n of wstate set means seat n won; wstate 0 overrides this as a
                             // draw. Example: wstate 5 with local seat 2 gives (5 >> 2) & 1 = 1, a
                             // win.
-                            if (((wins_format >> _currentPlayerIndex) & 1) != 0)
+                            if (((winnerBits >> _currentPlayerIndex) & 1) != 0)
                             {
                                 curStatus = GameEndingStatus.win;
                             }
@@ -1706,7 +1704,7 @@ namespace Durak.Table
                             }
                         }
 
-                        if (wins_format == 0)
+                        if (winnerBits == 0)
                         {
                             curStatus = GameEndingStatus.draw;
                         }
@@ -1729,7 +1727,7 @@ namespace Durak.Table
                     {
                         TablePlayer player = players[_deffenderIndex];
                         player.holder.ShowTextBaloon("Я беру");
-                        environment.tableGUI.ShowPlayerMessage(_deffenderIndex, 1);
+                        environment.tableGUI.ShowPlayerMessage(_deffenderIndex, UI.PlayerMessages.put);
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_vziat);
                         this.SetTakeReady();
                         break;
@@ -1739,10 +1737,10 @@ namespace Durak.Table
                         TablePlayer player = players[_deffenderIndex];
                         this.AddRoutine(new TE_PickupCard(_deffenderIndex));
 
-                        TablePlayer player2 = players[this.currentAttacker];
+                        TablePlayer attacker = players[this.currentAttacker];
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_beri);
 
-                        player2.holder.ShowTextBaloon("Бери");
+                        attacker.holder.ShowTextBaloon("Бери");
                         break;
                     }
                 case TableEvent_Type.passed:
@@ -1750,11 +1748,11 @@ namespace Durak.Table
                         TE_ClearTablePassing passAction = new TE_ClearTablePassing();
                         this.AddRoutine(passAction);
 
-                        TablePlayer player2 = players[this.currentAttacker];
+                        TablePlayer attacker = players[this.currentAttacker];
 
-                        environment.tableGUI.ShowPlayerMessage(this.currentAttacker, 0);
+                        environment.tableGUI.ShowPlayerMessage(this.currentAttacker, UI.PlayerMessages.check);
                         LanteTra.UI.SoundManager.PlayIntarface(Sound_bito);
-                        player2.holder.ShowTextBaloon("Бито");
+                        attacker.holder.ShowTextBaloon("Бито");
                         break;
                     }
                 case TableEvent_Type.changeRoles:
@@ -1962,11 +1960,11 @@ namespace Durak.Table
             if (player.current)
             {
                 // parse cards
-                List<object> trader_cards = param["cards"] as List<object>;
+                List<object> handCards = param["cards"] as List<object>;
 
-                for (int i = 0; i < trader_cards.Count; i++)
+                for (int i = 0; i < handCards.Count; i++)
                 {
-                    object card_hash = trader_cards[i];
+                    object card_hash = handCards[i];
 
                     Card card = new Card(int.Parse(card_hash.ToString()));
 
