@@ -5,7 +5,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Height(float dest)
 		{
@@ -20,12 +20,12 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.height;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.height = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.height = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Left(float dest)
 		{
@@ -21,12 +21,12 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.left;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.left = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.left = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 
@@ -35,7 +35,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Center(float dest)
 		{
@@ -51,12 +51,12 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.center;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.center = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.center = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 
@@ -65,7 +65,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Right(float dest)
 		{
@@ -80,12 +80,12 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.right;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.right = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.right = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Middle(float dest)
 		{
@@ -23,12 +23,12 @@ namespace LanteTra.UI.Animations
 			}
 			Unit x = this.target.verticalRaw;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.middle = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.middle = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Top(float dest)
 		{
@@ -19,7 +19,7 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.top;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace LanteTra.UI.Animations
 
 		public override void Update(float progress)
 		{
-			target.top = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.top = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }

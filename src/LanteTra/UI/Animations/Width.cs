@@ -5,7 +5,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Width(float dest)
 		{
@@ -20,12 +20,12 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.width;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		public override void Update(float progress)
 		{
-			target.width = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.width = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }
