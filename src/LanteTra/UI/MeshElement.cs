@@ -24,8 +24,7 @@ namespace LanteTra.UI
 
 		protected override CashedObject InitGO()
 		{
-			CashedObject co = GetObject(CashedObjectContent.MeshObject);
-			return co;
+			return GetObject(CashedObjectContent.MeshObject);
 		}
 	}
 

@@ -61,8 +61,7 @@ namespace LanteTra.UI
 
 		protected override CashedObject InitGO()
 		{
-			CashedObject co = GetObject (CashedObjectContent.MeshObject);
-			return co;
+			return GetObject (CashedObjectContent.MeshObject);
 		}
 
 		/// <summary>A point of a pixel rect (top-left origin) in the texture's uv units.</summary>

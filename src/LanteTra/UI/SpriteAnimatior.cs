@@ -94,8 +94,7 @@ namespace LanteTra.UI
             {
                 // Rounds to the nearest frame, e.g. normalized 0.55 over 10 steps from frame 4
                 // gives frame 10.
-                int currentFrame = _clip.startFrame + Mathf.RoundToInt(normalizedTime*_clip.frameLength);
-                return currentFrame;
+                return _clip.startFrame + Mathf.RoundToInt(normalizedTime*_clip.frameLength);
             }
             set
             {
