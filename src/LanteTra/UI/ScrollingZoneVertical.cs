@@ -224,13 +224,13 @@ namespace LanteTra.UI
                 {
                     // Deceleration scales with screen height so the fling feels the same on any
                     // resolution.
-                    float inty = GUI.active.screenHeight;
+                    float screenHeight = GUI.active.screenHeight;
                     if (inertialSpeed > 0)
                     {
                         // Constant friction of one screen height per second squared plus a drag
                         // proportional to speed; e.g. at 1000 px height and speed 1300, about 1000
                         // + 1000 = 2000 per second.
-                        inertialSpeed -= (inty*friction + inertialSpeed/(inty*dynamicFriction))
+                        inertialSpeed -= (screenHeight*friction + inertialSpeed/(screenHeight*dynamicFriction))
                                          *Time.deltaTime;
                         if (inertialSpeed <= 0)
                         {
@@ -251,7 +251,7 @@ namespace LanteTra.UI
                     }
                     else if (inertialSpeed < 0)
                     {
-                        inertialSpeed += (inty*friction - inertialSpeed/(inty*dynamicFriction))*Time.deltaTime;
+                        inertialSpeed += (screenHeight*friction - inertialSpeed/(screenHeight*dynamicFriction))*Time.deltaTime;
                         if (inertialSpeed >= 0)
                         {
                             inertialSpeed = 0;
