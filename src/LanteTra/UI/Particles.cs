@@ -42,14 +42,14 @@ namespace LanteTra.UI
 			return this;
 		}
 
-		public Particles SetParticleSpeed(Unit size)
+		public Particles SetParticleSpeed(Unit speed)
 		{
-			switch(size.type)
+			switch(speed.type)
 			{
-			case SUnit.pixel: emitter.startSpeed = size.value;
+			case SUnit.pixel: emitter.startSpeed = speed.value;
 				break;
 			case SUnit.screenHeight: 
-				emitter.startSpeed = size.value * GUI.active.screenHeight;
+				emitter.startSpeed = speed.value * GUI.active.screenHeight;
 				break;
 			}
 
