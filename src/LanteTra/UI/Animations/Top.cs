@@ -26,9 +26,9 @@ namespace LanteTra.UI.Animations
 		/// Replaces both ends. Calling it before Init has no lasting effect on the start, since
 		/// Init overwrites it with the live value.
 		/// </summary>
-		public void ChangeValues(float source, float dist)
+		public void ChangeValues(float source, float dest)
 		{
-			endValue = dist;
+			endValue = dest;
 			startValue = source;
 		}
 
