@@ -48,7 +48,7 @@ namespace LanteTra.UI
 		/// <summary>
 		/// Stops the music; the argument is accepted and ignored.
 		/// </summary>
-		public static void Disable(bool value)
+		public static void Disable(bool ignored)
 		{
 			if (source != null)
 				source.Stop();

@@ -62,7 +62,7 @@ namespace LanteTra.UI
 		/// <summary>
 		/// The two trailing numbers are 0 at every call site and change nothing.
 		/// </summary>
-		public TexturedRect SetSprite(AtlasSprite sprite, SpriteSetMode mode, int a, int b)
+		public TexturedRect SetSprite(AtlasSprite sprite, SpriteSetMode mode, int ignoredA, int ignoredB)
 		{
 			return SetSprite(sprite, mode);
 		}
