@@ -71,7 +71,7 @@ namespace LanteTra.UI.Advanced
 				float mapSize = (f.position.x - v2Position.x) / v2Size.x;
 				if (mapSize < 0.0f) { mapSize = 0f; }
 				if (mapSize > 1.0f) { mapSize = 1f; }
-				int variant = (int)(((float)(variantCount - 1)) * mapSize + 0.5f);
+				int variant = (int)((variantCount - 1) * mapSize + 0.5f);
 				// Assigns only on change, because the setter always repositions the runner and
 				// logs.
 				if (variant != _value)

@@ -167,7 +167,7 @@ namespace LanteTra.UI.Advanced
 			// which side the addition page is placed on.
 			if(dragInterpolateSrc == 0.0f)
 			{
-				dragInterpolateSrc = (float)(_currentPageIndex - pageIndex);
+				dragInterpolateSrc = _currentPageIndex - pageIndex;
 			}
 
 			if (onPageChangingStarted != null)
