@@ -44,16 +44,16 @@ namespace LanteTra.UI
 				return;
 			foreach (string line in description.text.Split('\n'))
 			{
-				string[] f = line.Trim().Split(new[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
-				if (f.Length == 0 || f[0].StartsWith("#"))
+				string[] fields = line.Trim().Split(new[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
+				if (fields.Length == 0 || fields[0].StartsWith("#"))
 					continue;
-				if (f[0] == "size" && f.Length == 3)
+				if (fields[0] == "size" && fields.Length == 3)
 				{
-					texWidth = Number(f[1]);
-					texHeight = Number(f[2]);
+					texWidth = Number(fields[1]);
+					texHeight = Number(fields[2]);
 				}
-				else if (f.Length == 5)
-					sprites[f[0]] = new AtlasSprite(f[0], texture, Number(f[1]), Number(f[2]), Number(f[3]), Number(f[4]), texWidth, texHeight);
+				else if (fields.Length == 5)
+					sprites[fields[0]] = new AtlasSprite(fields[0], texture, Number(fields[1]), Number(fields[2]), Number(fields[3]), Number(fields[4]), texWidth, texHeight);
 				else
 					Debug.LogWarning("Atlas " + name + ": bad line '" + line.Trim() + "'");
 			}
