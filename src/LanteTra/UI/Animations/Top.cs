@@ -7,7 +7,7 @@ namespace LanteTra.UI.Animations
 		float startValue;
 		float endValue;
 
-		SUnit unityType;
+		SUnit unitType;
 
 		public Top(float dest)
 		{
@@ -19,22 +19,22 @@ namespace LanteTra.UI.Animations
 			base.Init(target);
 			Unit x = this.target.top;
 			startValue = x.value;
-			unityType = x.type;
+			unitType = x.type;
 		}
 
 		/// <summary>
 		/// Replaces both ends. Calling it before Init has no lasting effect on the start, since
 		/// Init overwrites it with the live value.
 		/// </summary>
-		public void ChangeValues(float source, float dist)
+		public void ChangeValues(float source, float dest)
 		{
-			endValue = dist;
+			endValue = dest;
 			startValue = source;
 		}
 
 		public override void Update(float progress)
 		{
-			target.top = new Unit((endValue - startValue) * progress + startValue, unityType);
+			target.top = new Unit((endValue - startValue) * progress + startValue, unitType);
 		}
 	}
 }
