@@ -33,7 +33,7 @@ namespace Durak.UI.Sections.PVP
 		/// Set by the intro's last step, 1.0 second after ShowSearchGame; findGame waits longer
 		/// while this is still false so the intro, which fades cancel in, can finish first.
 		/// </summary>
-		bool show;
+		bool introDone;
 
 		GameType gameType;
 		/// <summary>
@@ -50,7 +50,7 @@ namespace Durak.UI.Sections.PVP
 		/// </summary>
 		public SearchGame(System.Action cancel_search_game, GameType game_type)
 		{
-			show = false;
+			introDone = false;
 
 			gameType = game_type;
 
@@ -79,8 +79,8 @@ namespace Durak.UI.Sections.PVP
 			SetName("Window_SearchGame").Style("width:100%;height:100%;center:0sh;top:0.015sh;z-index:50;").AppendToRoot();
 
 
-			string rating_1_s = "";
-			string rating_2_s = "";
+			string playerRatingText = "";
+			string opponentRatingText = "";
 
 			AtlasSprite backSprite;
 			// PVP shows the rating on the rating background; every other game type shows the
@@ -89,15 +89,15 @@ namespace Durak.UI.Sections.PVP
 			{
 				backSprite 	= atlasGame["rating_back"];
 
-				rating_1_s = PlayerState.rating.ToString();
-				rating_2_s = op_rating;
+				playerRatingText = PlayerState.rating.ToString();
+				opponentRatingText = op_rating;
 			}
 			else
 			{
 				backSprite 	= atlasMenu["stake_back"];
 
-				rating_1_s = PlayerState.playerScore.ToString();
-				rating_2_s = op_rating;;
+				playerRatingText = PlayerState.playerScore.ToString();
+				opponentRatingText = op_rating;
 			}
 
 
@@ -258,7 +258,7 @@ namespace Durak.UI.Sections.PVP
 
 				// player rating
 				Label p_Rating = new Label(fontDigital, new Unit(0.035f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
-					.SetText(rating_1_s)
+					.SetText(playerRatingText)
 					.Style("right:0.054sh;top:0.017sh;")
 					.AppendTo(p_Rating_Back)
 					.SetName("ratingLabel") as Label;
@@ -324,7 +324,7 @@ namespace Durak.UI.Sections.PVP
 
 				//opponent rating
 				opRatingLabel = new Label(fontDigital, new Unit(0.035f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
-					.SetText(rating_2_s)
+					.SetText(opponentRatingText)
 					.Style("right:0.054sh;top:0.017sh;")
 					.AppendTo(op_Rating_Back)
 					.SetName("ratingLabel") as Label;
@@ -338,7 +338,7 @@ namespace Durak.UI.Sections.PVP
 					.AppendTo(this) as WoodButton;
 
 			//mast container
-			Rect nearMars = new Rect()
+			Rect mastContainer = new Rect()
 				.Style("width:1px;height:1px;top:0.21sh;center:0sh;")
 				.SetName("mast_container")
 				.AppendTo(this) as Rect;
@@ -349,17 +349,17 @@ namespace Durak.UI.Sections.PVP
 					.Style("middle:0sh;center:0sh;")
 					.SetOuter()
 					.SetName("mast")
-					.AppendTo(nearMars)
+					.AppendTo(mastContainer)
 					as TexturedRect;
 				sg_mast.color = new Color(1.0f,1.0f,1.0f,0.0f);
 
-					//search game opponentName text
-					Label opponentName = new Label(new Unit(0.033f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
+					//search game search text
+					Label searchLabel = new Label(new Unit(0.033f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
 						.SetLocalization("pvp.finding")
 						.Style("width:0.3sh;height:0.1sh;center:0sh;top:0.179sh;color:#fff;")
 						.AppendTo(sg_mast)
 						.SetName("searchOpponent_label") as Label;
-					opponentName.color = new Color(1.0f,1.0f,1.0f,0.0f);
+					searchLabel.color = new Color(1.0f,1.0f,1.0f,0.0f);
 
 				//search game mars
 				TexturedRect sg_mars = new TexturedRect()
@@ -367,7 +367,7 @@ namespace Durak.UI.Sections.PVP
 					.Style("center:0sh;top:-0.023sh;z-index:11;")
 					.SetOuter()
 					.SetName("mars")
-					.AppendTo(nearMars)
+					.AppendTo(mastContainer)
 					as TexturedRect;
 				sg_mars.color = new Color(1.0f,1.0f,1.0f,0.0f);
 
@@ -375,7 +375,7 @@ namespace Durak.UI.Sections.PVP
 			SpriteClip animationClip = new SpriteClip (0, 30, 2.0f, Resources.Load<Texture>("texture/search-animation"), new Vector2 (85.0f, 92.0f), new Unit(0.0637f, SUnit.screenHeight), new Unit(0.069f, SUnit.screenHeight));
 			SpriteAnimator animator;
 
-			Element obj = new TexturedRect ()
+			Element sailor = new TexturedRect ()
 				.PrepareAnimator (out animator)
 				.Style ("center:0.0025sh;top:0.124sh;z-index:10;")
 				.SetOuter()
@@ -390,7 +390,7 @@ namespace Durak.UI.Sections.PVP
 			animator.Play ();
 
 			// Faded in over 1 second right away, unlike the timer-delayed pieces.
-			obj.color = new Color(1.0f,1.0f,1.0f,0.0f);
+			sailor.color = new Color(1.0f,1.0f,1.0f,0.0f);
 
 
 			// ветвление анимаций
@@ -405,14 +405,14 @@ namespace Durak.UI.Sections.PVP
                 );
                     background.FadeIn(0.6f);
 
-            nearMars.Animate (0.6f, new KeyFrame[] {
+            mastContainer.Animate (0.6f, new KeyFrame[] {
                         new ScaleCustom(easeOutBack)
                     }
                 );
-                    nearMars.FadeInChildrenRecursively(0.6f);
+                    mastContainer.FadeInChildrenRecursively(0.6f);
 
 
-            obj.FadeIn(1.0f);
+            sailor.FadeIn(1.0f);
 
 			// Timer names are distinct per step; each delay counts from this call, e.g. the
 			// opponent rating appears at 1.0 + 0.4 = 1.4 seconds.
@@ -478,7 +478,7 @@ namespace Durak.UI.Sections.PVP
 				// Enabling cancel here means it becomes usable 1.0 second after the window opens.
 				ButtonCancel.State = AnchorButton.ButtonState.active;
 				// The intro is over: a match found from now on hides cancel after 0.1 second.
-				show = true;
+				introDone = true;
 			}, "sg_delay_6", false);
 		}
 
@@ -568,7 +568,7 @@ namespace Durak.UI.Sections.PVP
 		public void findGame(string name, string rating, ulong avatar)
 		{
 			float delay = 0.1f;
-			if (!show)
+			if (!introDone)
 				delay = 1.0f;
 
 			new LanteTra.Timer (delay, delegate() {
