@@ -95,9 +95,9 @@ namespace Durak.UI.Sections.PVP
 		void CreateStateHolder ()
 		{
 			// Anything other than rating uses the stake background.
-			AtlasSprite stateHolderAtlas = stateType == StateType.rating ? atlas ["rating_back"] : atlas ["stake_back"];
+			AtlasSprite backSprite = stateType == StateType.rating ? atlas ["rating_back"] : atlas ["stake_back"];
 
-			stateHolder = new TexturedRect().SetSprite (stateHolderAtlas, SpriteSetMode.textureAndSize).Style ("right:0.084sh;top:0.0sh;z-index:20;").AppendTo (this) as TexturedRect;
+			stateHolder = new TexturedRect().SetSprite (backSprite, SpriteSetMode.textureAndSize).Style ("right:0.084sh;top:0.0sh;z-index:20;").AppendTo (this) as TexturedRect;
 			stateLabel = new Label(digitalFont, new ScreenHeight(0.035f), TextAlign.center, TextVAlign.top)
                 .Style("right:0.054sh;top:0.017sh;")
                 .AppendTo(stateHolder)
