@@ -47,37 +47,35 @@ namespace Durak.UI.Sections.Character
 			// belong to collection k+1. For list[0] = 7, index is 2 and the slots show ids 6 to
 			// 10.
 			int index = (list[0]-1)/5 + 1;
-			// This local hides the field of the same name; here it means "owned" for the current
-			// slot.
-			bool locked;
-			int l = 0;
+			bool owned;
+			int ownedCount = 0;
 			for (int i = 0, j = 5*(index-1)+1; j < 5*index + 1; i++, j++)
 			{
-				locked = false;
+				owned = false;
 				for (int k = 0; k < list.Length; k++)
 				{
 					if (list[k] == j)
 					{
 						slots[i].SetImage(j);
-						l++;
-						locked = true;
+						ownedCount++;
+						owned = true;
 						break;
 					}
 				}
 
-				if (!locked) slots[i].SetImage(j, false);
+				if (!owned) slots[i].SetImage(j, false);
 			}
 			
 			// Every id in the collection was found in the list, so the collection is available.
-			if(l==5) this.locked = false;
+			if(ownedCount==5) this.locked = false;
 			
-			Label phraseLabel;
+			Label collectionLabel;
 			LanteTra.UI.Font.Font font = LanteTra.UI.Font.Font.Get("BlocExtCondC");
 			
-			phraseLabel = new Label(font, new Unit(0.028f, SUnit.screenHeight), TextAlign.left, TextVAlign.middle)
+			collectionLabel = new Label(font, new Unit(0.028f, SUnit.screenHeight), TextAlign.left, TextVAlign.middle)
 				.Style("width:0.5sh;left:0.059sh;top:0.02sh;color:#e2e2ff;").AppendTo(this).SetName("phraseLabel") as Label;
 
-			phraseLabel.SetLocalization("emodji.collection."+index);
+			collectionLabel.SetLocalization("emodji.collection."+index);
 
 			onTap += OnTap;
 		}
