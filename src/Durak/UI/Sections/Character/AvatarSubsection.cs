@@ -286,7 +286,7 @@ namespace Durak.UI.Sections.Character
 					}
 					// Copy of the index for the closure; capturing the loop variable i would give
 					// every handler its final value.
-					int I = i-1;
+					int slotIndex = i-1;
 					ItemsOnPage[i-1].OnTap (delegate {
 						PlayerState.avatar[curSecIndex] = 0;
 						
@@ -297,8 +297,8 @@ namespace Durak.UI.Sections.Character
 						// Restarts the send delay, so a burst of taps produces a single request.
 						lastChangeTime = Time.realtimeSinceStartup;
 						
-						ItemsOnPage[I].SetSprite(sprite_NoItemBackActive, SpriteSetMode.textureAndSize, 0, 0);
-						deactivateItemBacks(I);
+						ItemsOnPage[slotIndex].SetSprite(sprite_NoItemBackActive, SpriteSetMode.textureAndSize, 0, 0);
+						deactivateItemBacks(slotIndex);
 					});
 					continue;
 				}
@@ -353,7 +353,7 @@ namespace Durak.UI.Sections.Character
 					
 					itemIcon.Render_Correction(RMode_Correction.alphaSmoothStep).SetAlphaSmoothStep(0.01f,0.05f);
 					
-					int I = i-1;
+					int slotIndex = i-1;
 					ItemsOnPage[i-1].OnTap(delegate {
 						PlayerState.avatar[curSecIndex] = sprite_id;
 						
@@ -363,8 +363,8 @@ namespace Durak.UI.Sections.Character
 						CHANGE = true;
 						lastChangeTime = Time.realtimeSinceStartup;
 						
-						ItemsOnPage[I].SetSprite(sprite_ItemBackActive, SpriteSetMode.textureAndSize, 0, 0);
-						deactivateItemBacks(I);
+						ItemsOnPage[slotIndex].SetSprite(sprite_ItemBackActive, SpriteSetMode.textureAndSize, 0, 0);
+						deactivateItemBacks(slotIndex);
 					});
 				}
 			}
