@@ -58,13 +58,13 @@ namespace Durak.UI.Windows
             });
         }
 
-        void SetTextHeight(float newHeight)
+        void SetTextHeight(float textHeight)
         {
             // Height in screen-height fractions: text height over screen height plus 0.1. For
             // example, 100 px of text on a 1000 px screen gives 0.2.
-            float additionalHeight = newHeight / GUI.active.screenHeight + 0.1f;
+            float additionalHeight = textHeight / GUI.active.screenHeight + 0.1f;
 
-            // Outside phone_3_4 two buttons are stacked vertically (see Appear), so extra room is
+            // On tall screens two buttons are stacked vertically (see Appear), so extra room is
             // added for the second row.
             if(GUI.active.screenType != ScreenType.normal && buttons.Count == 2)
             {
@@ -73,9 +73,9 @@ namespace Durak.UI.Windows
 
             // Continuing the example, 0.2 + 0.15 - 0.023 = 0.327 of screen height. The background
             // top is then 0.48 - 0.1635, which keeps the window centred around 0.48.
-            float screenHeight = additionalHeight + 0.15f - 0.023f;
+            float windowHeight = additionalHeight + 0.15f - 0.023f;
             messageCanvas.SetHeight(additionalHeight+0.04f);
-            background.ChangeSize(0.48f - (screenHeight / 2f), screenHeight);    
+            background.ChangeSize(0.48f - (windowHeight / 2f), windowHeight);    
         }
 
         public Button CreateButton(string textLocalID, System.Action action, ButtonStyle style = ButtonStyle.window_blue)
@@ -110,7 +110,7 @@ namespace Durak.UI.Windows
                     var okButton = buttons[0].Appear();
                     var cancelButton = buttons[1].Appear();
 
-                    // Outside phone_3_4 the first button sits above the second. On phone_3_4 they
+                    // On tall screens the first button sits above the second. On normal ones they
                     // sit side by side at ±0.12 screen heights.
                     if(GUI.active.screenType != ScreenType.normal)
                     {
