@@ -59,13 +59,13 @@ namespace Durak.UI.Windows
         {
             Canvas historyCanvas = CreateCanvas(0.075f, 0.562f, CanvasStyle.beige);
 
-            float height = GUI.active.screenHeight;        
+            float screenHeight = GUI.active.screenHeight;        
 
             int i = 0;
             // Offsets are rounded to whole pixels. For example, on a 1000 px screen the first row
             // is at 55 px and rows are 48 px apart.
-            float firstItemTop = (int)(0.055f * height + 0.5f);
-            float itemPadding = (int)(0.048f * height + 0.5f);
+            float firstItemTop = (int)(0.055f * screenHeight + 0.5f);
+            float itemPadding = (int)(0.048f * screenHeight + 0.5f);
 
             var title_name = new LanteTra.UI.Label(textFont, new ScreenHeight(0.025f), TextAlign.left, TextVAlign.top)
                 .SetLocalization("pvp.name")
@@ -103,7 +103,7 @@ namespace Durak.UI.Windows
                 winner_reward.top = new Unit(curentTop);
                 // The gold icon is nudged down by 0.1% of screen height relative to the text in
                 // its row.
-                gold_icon.top = new Unit(curentTop + height * 0.001f);
+                gold_icon.top = new Unit(curentTop + screenHeight * 0.001f);
                 
                 winner_reward.SDF_Effect_Stroke(new Color(0, 0, 0), 0.3f, 0.2f);
 
