@@ -139,11 +139,11 @@ namespace Durak.UI.Windows.Settings
                 float paddingBetween = 0.07f;
                 // Flags are centred around 0 with 0.07 sh spacing. For two languages the centers
                 // are -0.035 and 0.035.
-                float startLeft = -(float)(langCount - 1) * paddingBetween / 2;
-                float langSize = startLeft + i * paddingBetween;
+                float startLeft = -(langCount - 1) * paddingBetween / 2;
+                float centerPos = startLeft + i * paddingBetween;
                 LangItem.Add(new LangItem(langs[i])
                     .Style("center:" +
-                        langSize +
+                        centerPos +
                         "sh;"
                     )
                     .AppendTo(this) as LangItem);
