@@ -80,7 +80,7 @@ namespace Durak.UI.Windows.Settings
     internal class LanguageController : Rect
     {
         private LanteTra.UI.Label buttonLangLabel;
-        private System.Collections.Generic.List<LangItem> LangItem;
+        private System.Collections.Generic.List<LangItem> langItems;
         private int curentLangNum;
         private string[] Langs;
         private int langCount;
@@ -133,7 +133,7 @@ namespace Durak.UI.Windows.Settings
                 .Style("top:0.1sh;center:0.15sh;")
                 .AppendTo(this) as RightSimpleButton;
             curentLangNum = 0;
-            LangItem = new System.Collections.Generic.List<LangItem>();
+            langItems = new System.Collections.Generic.List<LangItem>();
             for(int i = 0; i < langCount; i++)
             {
                 float paddingBetween = 0.07f;
@@ -141,7 +141,7 @@ namespace Durak.UI.Windows.Settings
                 // are -0.035 and 0.035.
                 float startLeft = -(langCount - 1) * paddingBetween / 2;
                 float centerPos = startLeft + i * paddingBetween;
-                LangItem.Add(new LangItem(langs[i])
+                langItems.Add(new LangItem(langs[i])
                     .Style("center:" +
                         centerPos +
                         "sh;"
@@ -151,11 +151,11 @@ namespace Durak.UI.Windows.Settings
                 // curentLangNum stays 0.
                 if (Localization.prefix == langs[i])
                 {
-                    LangItem[i].Active();
+                    langItems[i].Active();
                     curentLangNum = i + 1;
                 }
                 else
-                    LangItem[i].Deactive();
+                    langItems[i].Deactive();
             }
             if (curentLangNum == 0)
                 Debug.LogWarning("Текущий язык не задан в LanguageSettings.langs[]");
@@ -180,9 +180,9 @@ namespace Durak.UI.Windows.Settings
             for (int i = 0; i < langCount; i++)
             {
                 if (curentLangNum == i + 1)
-                    LangItem[i].Active();
+                    langItems[i].Active();
                 else
-                    LangItem[i].Deactive();
+                    langItems[i].Deactive();
             }
         }
 
