@@ -45,32 +45,32 @@ namespace Durak.UI.Sections.Character
 
             for (int i = 0; i < 6; i++)
             {
-                PhraseSlot nextPhrase = new PhraseSlot(i, SlotAction).AppendTo(this) as PhraseSlot;
-                slots[i] = nextPhrase;
+                PhraseSlot slot = new PhraseSlot(i, SlotAction).AppendTo(this) as PhraseSlot;
+                slots[i] = slot;
                 // Indexes 0 to 2 pin to the bottom edge and 3 to 5 to the top edge.
                 if (i < 3)
                 {
-                    nextPhrase.bottom = new Unit(0, SUnit.pixel);
+                    slot.bottom = new Unit(0, SUnit.pixel);
                 }
                 else
                 {
-                    nextPhrase.top = new Unit(0, SUnit.pixel);
+                    slot.top = new Unit(0, SUnit.pixel);
                 }
                 // Position within the row picks the anchor: 0 left, 1 centre, 2 right.
                 int indexIn3 = i % 3;
                 if (indexIn3 == 0)
                 {
-                    nextPhrase.left = new Unit(0, SUnit.pixel);
+                    slot.left = new Unit(0, SUnit.pixel);
                 }
                 else if (indexIn3 == 1)
                 {
-                    nextPhrase.center = new Unit(0, SUnit.pixel);
+                    slot.center = new Unit(0, SUnit.pixel);
                 }
                 else
                 {
-                    nextPhrase.right = new Unit(0, SUnit.pixel);
+                    slot.right = new Unit(0, SUnit.pixel);
                 }
-                nextPhrase.width = new Unit(buttonWidth);
+                slot.width = new Unit(buttonWidth);
             }
         }
 
