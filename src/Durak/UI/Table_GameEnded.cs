@@ -64,20 +64,20 @@ namespace Durak.UI
 			var window = new Rect().Style("width:100%;height:100%;center:0sh;top:0.015sh;").AppendTo(this) as Rect;
 
 			//PLV
-			var s_plv = new TopBar().AppendTo(window) as TopBar;
+			var topBar = new TopBar().AppendTo(window) as TopBar;
 
 			// This 1x1 px anchor is rotated every frame in Update. The backlight sprite is centred
 			// on it, so it spins around its own centre. The sprite differs for a win or draw
 			// versus a loss.
 			backlight_1 = new Rect().Style("width:1px;height:1px;top:0.405sh;center:0sh;").SetName("backlight_1").AppendTo(window) as Rect;
-			TexturedRect s1;
+			TexturedRect backlight;
 			if (status == GameEndingStatus.win || status == GameEndingStatus.draw)
 			{
-				s1 = new TexturedRect().SetSprite(gameAtlas["win_backlight"], SpriteSetMode.textureAndSize).SetOuter(true).Style("width:0.8sh;height:0.8sh;middle:0sh;center:0sh;").SetName("backlight 1").AppendTo(backlight_1) as TexturedRect;
+				backlight = new TexturedRect().SetSprite(gameAtlas["win_backlight"], SpriteSetMode.textureAndSize).SetOuter(true).Style("width:0.8sh;height:0.8sh;middle:0sh;center:0sh;").SetName("backlight 1").AppendTo(backlight_1) as TexturedRect;
 			}
 			else
 			{
-				s1 = new TexturedRect().SetSprite(gameAtlas["lose_backlight"], SpriteSetMode.textureAndSize).SetOuter(true).Style("width:0.8sh;height:0.8sh;middle:0sh;center:0sh;").SetName("backlight 1").AppendTo(backlight_1) as TexturedRect;
+				backlight = new TexturedRect().SetSprite(gameAtlas["lose_backlight"], SpriteSetMode.textureAndSize).SetOuter(true).Style("width:0.8sh;height:0.8sh;middle:0sh;center:0sh;").SetName("backlight 1").AppendTo(backlight_1) as TexturedRect;
 			}
 
 			//window image
@@ -86,73 +86,73 @@ namespace Durak.UI
 			switch (status)
 			{
 				case GameEndingStatus.win:
-					var s2 = new TexturedRect().SetSprite(gameAtlas["win_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;width:0.2781sh;height:0.0749sh;").SetName("label").AppendTo(window) as TexturedRect;
-					var s3 = new TexturedRect().SetSprite(gameAtlas["parrot_win"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
+					var winLabel = new TexturedRect().SetSprite(gameAtlas["win_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;width:0.2781sh;height:0.0749sh;").SetName("label").AppendTo(window) as TexturedRect;
+					var winParrot = new TexturedRect().SetSprite(gameAtlas["parrot_win"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
 					SoundManager.PlayIntarface(Resources.Load("sound/win") as AudioClip, 1, false,0,1);
 					break;
 				case GameEndingStatus.lose:
-					var s4 = new TexturedRect().SetSprite(gameAtlas["lose_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;width:0.3718sh;height:0.0764sh;").SetName("label").AppendTo(window) as TexturedRect;
-					var s5 = new TexturedRect().SetSprite(gameAtlas["parrot_lose"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
+					var loseLabel = new TexturedRect().SetSprite(gameAtlas["lose_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;width:0.3718sh;height:0.0764sh;").SetName("label").AppendTo(window) as TexturedRect;
+					var loseParrot = new TexturedRect().SetSprite(gameAtlas["parrot_lose"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
 					SoundManager.PlayIntarface(Resources.Load("sound/lose") as AudioClip, 1, false,0,1);
 					break;
 				case GameEndingStatus.draw:
-					var s6 = new TexturedRect().SetSprite(gameAtlas["draw_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;").SetName("label").AppendTo(window) as TexturedRect;
-					var s7 = new TexturedRect().SetSprite(gameAtlas["parrot_lose"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
+					var drawLabel = new TexturedRect().SetSprite(gameAtlas["draw_label_" + Localization.prefix], SpriteSetMode.textureAndSize).Style("top:0.217sh;center:0sh;z-index:7;").SetName("label").AppendTo(window) as TexturedRect;
+					var drawParrot = new TexturedRect().SetSprite(gameAtlas["parrot_lose"], SpriteSetMode.textureAndSize).Style("top:0.19sh;center:-0.2sh;z-index:6;").SetName("parrot").AppendTo(window) as TexturedRect;
 					SoundManager.PlayIntarface(Resources.Load("sound/lose") as AudioClip, 1, false,0,1);
 					break;
 			}
 
 			//lower image
-			var s8 = new TexturedRect().SetSprite(gameAtlas["large_avatar_back"], SpriteSetMode.textureAndSize).Style("top:0.117sh;center:0sh;").SetName("avatarBack").AppendTo(windowTRect) as TexturedRect;
-			var s10 = new AvatarPlayer(0.24f).Style("top:0.064sh;center:0sh;z-index:2;").AppendTo(windowTRect) as TexturedRect;
-			var s9 = new TexturedRect().SetSprite(gameAtlas["large_name_back"], SpriteSetMode.textureAndSize).Style("top:0.23sh;center:0sh;z-index:5;").SetName("nameBack").AppendTo(windowTRect) as TexturedRect;
-			var s11 = new Label(font, new Unit(0.023f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
+			var avatarBack = new TexturedRect().SetSprite(gameAtlas["large_avatar_back"], SpriteSetMode.textureAndSize).Style("top:0.117sh;center:0sh;").SetName("avatarBack").AppendTo(windowTRect) as TexturedRect;
+			var avatar = new AvatarPlayer(0.24f).Style("top:0.064sh;center:0sh;z-index:2;").AppendTo(windowTRect) as TexturedRect;
+			var nameBack = new TexturedRect().SetSprite(gameAtlas["large_name_back"], SpriteSetMode.textureAndSize).Style("top:0.23sh;center:0sh;z-index:5;").SetName("nameBack").AppendTo(windowTRect) as TexturedRect;
+			var nameLabel = new Label(font, new Unit(0.023f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
 				.SetText(PlayerState.name.ToUpper(), false)
 				.Style("width:100%;center:0sh;top:0.013sh;")
 				.SetName("LABEL: player name")
-				.AppendTo(s9) as Label;
+				.AppendTo(nameBack) as Label;
 
-			var s12 = new TexturedRect().SetSprite(ratingBackSprite , SpriteSetMode.textureAndSize).Style("top:0.277sh;center:0sh;").SetName("ratingBack").AppendTo(windowTRect) as TexturedRect;
+			var ratingBack = new TexturedRect().SetSprite(ratingBackSprite , SpriteSetMode.textureAndSize).Style("top:0.277sh;center:0sh;").SetName("ratingBack").AppendTo(windowTRect) as TexturedRect;
 			var ratingLabel = new Label(font, new Unit(0.035f, SUnit.screenHeight), TextAlign.center, TextVAlign.top)
 				.SetText(temp_raiting.ToString(), false)
 				.Style("right:0.054sh;top:0.017sh;")
-				.AppendTo(s12)
+				.AppendTo(ratingBack)
 				.SetName("ratingLabel") as Label;
 
  			ratingLabel.SDF_Effect_Stroke(new Color(0,0,0), 0.19f, 0.2f);
 
 			// reward
-			TexturedRect s15_1, s16_1, s15_2, s16_2;
-			Label s17_1, s17_2;
+			TexturedRect goldBack, goldIcon, crystalBack, crystalIcon;
+			Label goldCount, crystalCount;
 
 			// Reward layout: with both rewards, the gold and crystal panels sit at -0.07sh and
 			// +0.07sh. With one reward, that panel is centred. With none, no panel is built.
 			if (rew_gold > 0 && rew_cry > 0)
 			{
-				s15_1 = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:-0.07sh;").SetName("reward_gold").AppendTo(window) as TexturedRect;
-				s16_1 = new TexturedRect().SetSprite(gameAtlas["rew_gold"], SpriteSetMode.textureAndSize).Style("top:0.01sh;center:0sh;").SetName("rew_img_gold").AppendTo(s15_1) as TexturedRect;
-				s17_1 = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_gold.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(s15_1).SetName("reward_count") as Label;
-				s17_1.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
+				goldBack = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:-0.07sh;").SetName("reward_gold").AppendTo(window) as TexturedRect;
+				goldIcon = new TexturedRect().SetSprite(gameAtlas["rew_gold"], SpriteSetMode.textureAndSize).Style("top:0.01sh;center:0sh;").SetName("rew_img_gold").AppendTo(goldBack) as TexturedRect;
+				goldCount = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_gold.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(goldBack).SetName("reward_count") as Label;
+				goldCount.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
 
-				s15_2 = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0.07sh;").SetName("reward_cry").AppendTo(window) as TexturedRect;
-				s16_2 = new TexturedRect().SetSprite(gameAtlas["rew_cry"], SpriteSetMode.textureAndSize).Style("top:0.012sh;center:0sh;").SetName("rew_img_cry").AppendTo(s15_2) as TexturedRect;
-				s17_2 = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_cry.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(s15_2).SetName("reward_count") as Label;
-				s17_2.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
+				crystalBack = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0.07sh;").SetName("reward_cry").AppendTo(window) as TexturedRect;
+				crystalIcon = new TexturedRect().SetSprite(gameAtlas["rew_cry"], SpriteSetMode.textureAndSize).Style("top:0.012sh;center:0sh;").SetName("rew_img_cry").AppendTo(crystalBack) as TexturedRect;
+				crystalCount = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_cry.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(crystalBack).SetName("reward_count") as Label;
+				crystalCount.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
 
 			}
 			else if (rew_gold > 0)
 			{
-				s15_1 = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0sh;").SetName("reward_gold").AppendTo(window) as TexturedRect;
-				s16_1 = new TexturedRect().SetSprite(gameAtlas["rew_gold"], SpriteSetMode.textureAndSize).Style("top:0.01sh;center:0sh;").SetName("rew_img_gold").AppendTo(s15_1) as TexturedRect;
-				s17_1 = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_gold.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(s15_1).SetName("reward_count") as Label;
-				s17_1.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
+				goldBack = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0sh;").SetName("reward_gold").AppendTo(window) as TexturedRect;
+				goldIcon = new TexturedRect().SetSprite(gameAtlas["rew_gold"], SpriteSetMode.textureAndSize).Style("top:0.01sh;center:0sh;").SetName("rew_img_gold").AppendTo(goldBack) as TexturedRect;
+				goldCount = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_gold.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(goldBack).SetName("reward_count") as Label;
+				goldCount.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
 			}
 			else if (rew_cry > 0)
 			{
-				s15_2 = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0sh;").SetName("reward_cry").AppendTo(window) as TexturedRect;
-				s16_2 = new TexturedRect().SetSprite(gameAtlas["rew_cry"], SpriteSetMode.textureAndSize).Style("top:0.012sh;center:0sh;").SetName("rew_img_cry").AppendTo(s15_2) as TexturedRect;
-				s17_2 = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_cry.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(s15_2).SetName("reward_count") as Label;
-				s17_2.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
+				crystalBack = new TexturedRect().SetSprite(gameAtlas["reward_back"], SpriteSetMode.textureAndSize).Style("top:0.607sh;center:0sh;").SetName("reward_cry").AppendTo(window) as TexturedRect;
+				crystalIcon = new TexturedRect().SetSprite(gameAtlas["rew_cry"], SpriteSetMode.textureAndSize).Style("top:0.012sh;center:0sh;").SetName("rew_img_cry").AppendTo(crystalBack) as TexturedRect;
+				crystalCount = new Label(font, new Unit(0.03f, SUnit.screenHeight), TextAlign.right, TextVAlign.top).SetText(rew_cry.ToString(), false).Style("right:0.02sh;top:0.065sh;color:#fff;z-index:5;").AppendTo(crystalBack).SetName("reward_count") as Label;
+				crystalCount.SDF_Effect_Stroke(new Color(0.1f, 0.1f, 0.8f), 0.218f, 0.535f);
 			}
 
 			// With no positive reward, the button is labelled as a return to the menu instead of
@@ -391,11 +391,11 @@ namespace Durak.UI
 				int number = i + 1;
 				float top = registersStartTop + i * registersOffset;
 
-				var l0 = new Rect().Style("width:240px;height:20px;center:-0.13sh;top:" + top + "sh;z-index:10;").AppendTo(window);
-				var l1 = new Label(new Unit(0.02f, SUnit.screenHeight), TextAlign.left, TextVAlign.top)
+				var numberCell = new Rect().Style("width:240px;height:20px;center:-0.13sh;top:" + top + "sh;z-index:10;").AppendTo(window);
+				var numberLabel = new Label(new Unit(0.02f, SUnit.screenHeight), TextAlign.left, TextVAlign.top)
 					.SDF_SetThreshold(0.2f, 0.5f)
 					.SetText(number + ".").Style("width:300px;height:20px;")
-					.AppendTo(l0) as Label;
+					.AppendTo(numberCell) as Label;
 
 				// Values of zero or more are green and negative values are red. The same rule
 				// applies to the rating column.
