@@ -138,7 +138,7 @@ namespace Durak.UI
 					.Style("center:0px;top:0.085sh;z-index:2;color:#fff;")
 					.SetName("Label Page "+(i + 1)+" Name")
 					.AppendTo(buttonBack[i]);
-				((Label)pageName[i]).SDF_Effect_Stroke(new Color(0.055f, 0.015f, 0.153f), 0.45f, 0.25f);
+				pageName[i].SDF_Effect_Stroke(new Color(0.055f, 0.015f, 0.153f), 0.45f, 0.25f);
 
 				pageNameShadow[i] = (TexturedRect)new TexturedRect()
 					.Style("center:-2px;bottom:0sh;width:"+(pageName[i].fontParams.calculatedSize.x-4)+"px;height:19%;color:#225D92;")
