@@ -27,7 +27,7 @@ namespace Durak.UI
                 .SDF_Effect_Stroke(new Color(0, 0, 0), 0.5f, 0.406f)
                 .Style("top:0.01sh;width:0.3sh;z-index:40;left:0.07sh;").AppendTo(this).SetName("priceLabel") as Label;
             // A currency icon is drawn over the button at the same z-index as the price.
-            TexturedRect cry = new TexturedRect().SetSprite(Atlas.Get("game")["rew_cry"], SpriteSetMode.textureAndSize).Style("bottom:0.035sh;width:0.04sh;height:0.04sh;z-index:40;center:0.03sh;middle:0sh;").AppendTo(this) as TexturedRect;
+            TexturedRect crystalIcon = new TexturedRect().SetSprite(Atlas.Get("game")["rew_cry"], SpriteSetMode.textureAndSize).Style("bottom:0.035sh;width:0.04sh;height:0.04sh;z-index:40;center:0.03sh;middle:0sh;").AppendTo(this) as TexturedRect;
         }
     }
 }

@@ -168,9 +168,9 @@ namespace Durak.UI
             slideShow.onEnded += Remove;
             // Taps are ignored while Open's reveal sequence runs, so the slideshow cannot skip
             // ahead mid-reveal.
-            onTap += (Element esender, LanteTra.UI.Event eevent) =>  {
+            onTap += (Element sender, LanteTra.UI.Event e) =>  {
                 if (allowTap) {
-                    slideShow.tap(eevent.touchState);
+                    slideShow.tap(e.touchState);
                 }
             };
             if (startIntermidiatly) {
