@@ -308,8 +308,8 @@ namespace Durak.UI
 					}
 					if(i != pageCount -1) {
 						int localArrowIndex2 = i*2;
-						Action arrowIndex2Animation = () => arrow[localArrowIndex2].Animate(0.1f, new Animations.Right(3.5f));
-						arrow[localArrowIndex2].Animate(0.1f, arrowIndex2Animation, new Animations.Right(1f)).FadeIn(0.01f);
+						Action arrowShowAnimation2 = () => arrow[localArrowIndex2].Animate(0.1f, new Animations.Right(3.5f));
+						arrow[localArrowIndex2].Animate(0.1f, arrowShowAnimation2, new Animations.Right(1f)).FadeIn(0.01f);
 					}
 
 				} else {
