@@ -65,7 +65,7 @@ namespace Durak.UI
     class LanguageSettings : Rect
     {
         Label buttonLangLabel;
-        List<LangItem> LangItem;
+        List<LangItem> langItems;
 
         int curentLangNum;
         int langCount;
@@ -90,7 +90,7 @@ namespace Durak.UI
             TexturedRect arrow_right = new TexturedRect().SetSprite( SettingsAtlas["arrow_right"] ).Style( "top:0.069sh;center:0.15sh;" ).SetName( "arrow_right" ).AppendTo( this ) as TexturedRect;
 
             curentLangNum = 0;
-            LangItem = new List<LangItem>();
+            langItems = new List<LangItem>();
             for(int i=0;i<langCount;i++)
             {
                 // Flags are spread evenly around the block centre. With 3 languages, startStep =
@@ -99,18 +99,18 @@ namespace Durak.UI
                    float startStep = -(langCount - 1) * step / 2;
                    float CenterPos = startStep + (i) * step;
 
-                   LangItem.Add(new LangItem(langs[i]).Style("center:"+(CenterPos+"sh;")).AppendTo(this) as LangItem);
+                   langItems.Add(new LangItem(langs[i]).Style("center:"+(CenterPos+"sh;")).AppendTo(this) as LangItem);
 
                    if(Localization.prefix == langs[i])
                     {
-                        LangItem[i].Active();
+                        langItems[i].Active();
                         // Stored 1-based so that 0 can mean "no match". The arrow handlers and
                         // SwitchLanguage all rely on this numbering.
                         curentLangNum = i+1;
                     }
                     else
                     {
-                        LangItem[i].Deactive();
+                        langItems[i].Deactive();
                     }
             }
         
@@ -184,11 +184,11 @@ namespace Durak.UI
               {
                 if (curentLangNum == (i+1))
                 {
-                    LangItem[i].Active();
+                    langItems[i].Active();
                 }
                 else
                 {
-                    LangItem[i].Deactive();
+                    langItems[i].Deactive();
                 }
               }
 
