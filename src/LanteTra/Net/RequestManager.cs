@@ -121,12 +121,12 @@ namespace LanteTra.Net
 		public static void Update()
 		{
 			int 	lastProcess = lastRequestProcess;
-			int 	request = 0;
+			int 	processed = 0;
 			float 	startTime = Time.realtimeSinceStartup;
 
-			while(request<activeRequests.Count)
+			while(processed<activeRequests.Count)
 			{
-				request++;
+				processed++;
 				lastProcess++;
 				if(lastProcess >= activeRequests.Count)lastProcess = 0;
 
