@@ -118,15 +118,15 @@ namespace Durak.UI
 				SoundManager.PlayIntarface (Resources.Load ("sound/button_click") as AudioClip, 1, false);	Close();	});
 			buyUnlimitButton = new TexturedRect().SetSprite(atlas["energy_window_button"], SpriteSetMode.textureAndSize).Style("center:-0.09sh;top:0.432sh;").SetName("buy_unlimit_button").AppendTo(window) as TexturedRect;
 
-			string debugLabel = Progress.PlayerState.unlimitPrice.ToString();
-			int	chislo = debugLabel.Length;
-			Label unlimitPriceLabel = new Label(BlocExtCondC, new Unit(0.045f,SUnit.screenHeight),TextAlign.center, TextVAlign.top,null).SetText(debugLabel).Style("top:0.0255sh;center:-0.017sh;").AppendTo(buyUnlimitButton).SetName("unlimitPriceLabel") as Label;
+			string priceText = Progress.PlayerState.unlimitPrice.ToString();
+			int	priceDigits = priceText.Length;
+			Label unlimitPriceLabel = new Label(BlocExtCondC, new Unit(0.045f,SUnit.screenHeight),TextAlign.center, TextVAlign.top,null).SetText(priceText).Style("top:0.0255sh;center:-0.017sh;").AppendTo(buyUnlimitButton).SetName("unlimitPriceLabel") as Label;
 			unlimitPriceLabel.SDF_Effect_Stroke (new Color(0,0,0), 0.13f, 0.2f);
 
 			// The crystal icon sits to the right of the price text, so its offset grows with the
 			// number of digits: 0.011sh plus 0.013sh per character. A price of 150 has 3
 			// characters, giving center 0.05sh.
-			TexturedRect diamondImage = new TexturedRect ().SetSprite(atlas["toppanel_crystal"], SpriteSetMode.textureAndSize).Style ("top:0.026sh;center:" + (0.011f + chislo * 0.013f).ToString() + "sh;").AppendTo (buyUnlimitButton).SetName ("diamondImage") as TexturedRect;
+			TexturedRect diamondImage = new TexturedRect ().SetSprite(atlas["toppanel_crystal"], SpriteSetMode.textureAndSize).Style ("top:0.026sh;center:" + (0.011f + priceDigits * 0.013f).ToString() + "sh;").AppendTo (buyUnlimitButton).SetName ("diamondImage") as TexturedRect;
 
 			// если еще не подключили безлимит и нажали кнопку - то покупка за камни
 			buyUnlimitButton.OnTap(buyUnlimit);
